@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class GornBlur : PostEffectsBase {
+
+
+	// Begin Property
+	public Material mat;
+	public float intensity = 0;
+	// End Property
+
+
+	private void OnRenderImage (RenderTexture src, RenderTexture dest) {
+		// Each rendered frame is drawn through mat into dest.
+		Graphics.Blit(src, dest, mat);
+	}
+
+	public override bool CheckResources () {
+		return true;
+	}
+}
