@@ -116,7 +116,7 @@ public class Arrow : WeaponHandle
 			{
 				// In normal play a fallen arrow is kept with FireTime set 10 s in the past. In any
 				// other state it is destroyed.
-				if (GameController.GameState == State.Normal)
+				if (GameController.GameState == GameController.State.Fighting)
 				{
 					this.FireTime = Time.time - 10f;
 				}

@@ -160,7 +160,7 @@ public class BadgerHead : MonoBehaviour
                 if (attachedTo.GetComponent<SeverableLimb>() == null || attachedTo.GetComponent<SeverableLimb>().IsSevered == false)
                 {
                     damageCounter -= damageDelay;
-                    attachedTo.Damage(DamageType.Bite, GetComponent<Rigidbody>().velocity, Vector3.forward * 150, biteTransform.position, gameObject, Vector3.zero);
+                    attachedTo.Damage(DamageType.Bite, GetComponent<Rigidbody>().velocity, Vector3.forward * 150, biteTransform.position, gameObject, Vector3.zero, null, null);
                 }
                 if (attachedTo.GetComponent<SeverableLimb>() != null && attachedTo.GetComponent<SeverableLimb>().IsSevered == true)
                 {
@@ -219,7 +219,7 @@ public class BadgerHead : MonoBehaviour
             attachJoint.connectedBody = col.rigidbody;
 
             attachedTo = col.rigidbody.GetComponent<DamageRelay>();
-            attachedTo.Damage(DamageType.Bite, GetComponent<Rigidbody>().velocity, Vector3.forward * 100, biteTransform.position, gameObject, Vector3.zero);
+            attachedTo.Damage(DamageType.Bite, GetComponent<Rigidbody>().velocity, Vector3.forward * 100, biteTransform.position, gameObject, Vector3.zero, null, null);
 
             damageCounter = 0f;
             detachCounter = 0f;

@@ -120,7 +120,7 @@ public class ComplexLimbFollowClip : CharacterActionClip
 				Vector3 offset = new Vector3(subClip.xScale * subClip.xCurve.Evaluate(this.progress), subClip.yScale * subClip.yCurve.Evaluate(this.progress), subClip.zScale * subClip.zCurve.Evaluate(this.progress)) * Mathf.Max(this.guy.scale, 1f);
 				Vector3 targetPos = Vector3.zero;
 				Vector3 forceDir = Vector3.zero;
-				if (subClip.type == LimbFollowSubClip.SubClipType.Relative)
+				if (subClip.type == LimbFollowSubClip.SubClipType.RelativePointToTransform)
 				{
 					targetPos = subClip.relativeTo.TransformPoint(offset);
 					forceDir = (targetPos - subClip.limb.transform.position).normalized;

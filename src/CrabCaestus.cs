@@ -181,7 +181,7 @@ public class CrabCaestus : GrabHand
                     {
                         LansaTor.SoundController.PlaySoundEffect("CutLimb", 0.75f, transform.position);
                         BloodController.CreateSliceImpact(damagePoint.position, transform.up);
-                        BloodController.SpawnBlood(damagePoint.position, transform.right, 15f, 3f, 8, 1.5f);
+                        BloodController.SpawnBlood(damagePoint.position, transform.right, 15f, 3f, 8, 1.5f, Vector3.zero);
                     }
                 }
             }

@@ -144,22 +144,22 @@ public class DiageticOptionsController : MonoBehaviour
         print(d.name + " pressed");
         if (d == pinyataButton)
         {
-            LansaTor.Options.Instance.pinataMode = !LansaTor.Options.Instance.pinataMode;
+            Options.Instance.pinataMode = !Options.Instance.pinataMode;
         }
 
         if (d == vignetteButton)
         {
-            LansaTor.Options.Instance.comfortVignette = !LansaTor.Options.Instance.comfortVignette;
+            Options.Instance.comfortVignette = !Options.Instance.comfortVignette;
         }
 
         if (d == strictChaperoneButton)
         {
-            LansaTor.Options.Instance.strictChaperone = !LansaTor.Options.Instance.strictChaperone;
+            Options.Instance.strictChaperone = !Options.Instance.strictChaperone;
         }
 
         if(d == smoothCameraButton)
         {
-            LansaTor.Options.Instance.autoEnableThirdPersonCamera = !LansaTor.Options.Instance.autoEnableThirdPersonCamera;
+            Options.Instance.autoEnableThirdPersonCamera = !Options.Instance.autoEnableThirdPersonCamera;
         }
 
         if (d == quitButton)

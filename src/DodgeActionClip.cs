@@ -1,5 +1,4 @@
 using UnityEngine;
-using Architome.Enums;
 
 public class DodgeActionClip : CharacterActionClip {
 
@@ -80,7 +79,7 @@ public class DodgeActionClip : CharacterActionClip {
 	public override void StartClip ( ) {
 		base.StartClip ( );
 
-		guy.Speak ("Effort", true,  Architome.Enums.Head.Expression.Neutral);
+		guy.Speak ("Effort", true,  Head.Expression.Neutral);
 
 		direction = guy.AI.inputMoveTarget;
 		// With no move input the dodge goes backwards, opposite the chest's facing; normalizing

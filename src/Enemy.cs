@@ -1129,7 +1129,7 @@ public class Enemy : MonoBehaviour, AITargetable {
             // 3 s of the level have passed, is reported as a foul. Bleed damage never counts.
             if (!dead && AI.state == EnemyAI.State.Waiting && GameController.GamePausedByGong && dmg > 5.0f) {
                 GameController.PlayerHitWhilePause();
-            } else if (!dead && AI.state == EnemyAI.State.Saluting && GameController.GameState == GameState.Start && Time.timeSinceLevelLoad > 3.0f) {
+            } else if (!dead && AI.state == EnemyAI.State.Saluting && GameController.GameState == GameController.State.Tutorial && Time.timeSinceLevelLoad > 3.0f) {
                 GameController.PlayerHitDuringSalute();
             }
             lastNonBleedDamageTime = Time.time;

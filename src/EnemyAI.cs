@@ -334,17 +334,17 @@ public class EnemyAI : MonoBehaviour {
                     if (selectionHighlightFlashTimer % .4f < .2f)
                     {
                         SelectionHighlightRenderer.enabled = true;
-                        InputReader.RumbleController(controlledBy.inputDevice, .35f);
+                        LansaTor.InputReader.RumbleController(controlledBy.inputDevice, .35f);
                     }
                     else
                     {
                         SelectionHighlightRenderer.enabled = false;
-                        InputReader.RumbleController(controlledBy.inputDevice, 0);
+                        LansaTor.InputReader.RumbleController(controlledBy.inputDevice, 0);
                     }
                     // Once the timer runs out, the highlight is left on and the rumble is stopped.
                     if (selectionHighlightFlashTimer < 0)
                     {
-                        InputReader.RumbleController(controlledBy.inputDevice, 0);
+                        LansaTor.InputReader.RumbleController(controlledBy.inputDevice, 0);
                         SelectionHighlightRenderer.enabled = true;
                     }
                     SelectionHighlightRenderer.material.color = controlledBy.color;
@@ -1155,7 +1155,7 @@ public class EnemyAI : MonoBehaviour {
     {
         if (controlledBy != null && state != State.Saluting)
         {
-            InputReader.GetInput(controlledBy.inputDevice, controlledBy.inputState);
+            LansaTor.InputReader.GetInput(controlledBy.inputDevice, controlledBy.inputState);
             inputMoveTarget = Vector3.zero;
             inputMoveTarget += controlledBy.inputState.yAxis * Vector3.forward;
             inputMoveTarget += controlledBy.inputState.xAxis * Vector3.right;

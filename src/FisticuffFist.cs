@@ -365,7 +365,7 @@ public class FisticuffFist : SeverableLimb
 			
 			temporarilyWeakenM = Mathf.MoveTowards(temporarilyWeakenM, 0f, Time.deltaTime);
 			
-			if(owner.AI.state == EnemyAI.State.LosingConsciousness)
+			if(owner.IsDazed)
 				toTarget *= 0.2f;
 			
 			// The left hand stays still while the other hand salutes, except for the BadgerMancer.

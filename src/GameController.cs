@@ -751,7 +751,7 @@ public class GameController : MonoBehaviour
 		{
 			instance.gamePausedByPlayerGong = false;
 			instance.playerCheated = true;
-			CrowdController.Boo();
+			CrowdController.Boo(1f);
 			CrowdController.PunishPlayer();
 			CrowdController.PunishPlayer();
 			GroupAIController.EveryoneSay("InsultPlayerCheated", Head.Expression.Angry);
@@ -768,7 +768,7 @@ public class GameController : MonoBehaviour
 		{
 			instance.gamePausedByPlayerGong = false;
 			instance.playerCheated = true;
-			CrowdController.Boo();
+			CrowdController.Boo(1f);
 			CrowdController.PunishPlayer();
 			CrowdController.PunishPlayer();
 			GroupAIController.EveryoneSay("InsultPlayerCheated", Head.Expression.Angry);

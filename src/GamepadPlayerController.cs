@@ -199,9 +199,9 @@ public class GamepadPlayerController: MonoBehaviour {
 
                 // The new player takes over the first enemy not already steered by input. With no
                 // free enemy they stay active without one.
-                if (GameController.GameState == GameController.STATE.RUNNING)
+                if (GameController.GameState == GameController.State.Fighting)
                 {
-                    Enemy[] enemies = GameController.GetEnemies();
+                    Enemy[] enemies = GameController.GetEnemies().ToArray();
                     bool foundOne = false;
 
                     foreach (Enemy enemy in enemies)

@@ -26,7 +26,7 @@ public class GibHolder : MonoBehaviour
 				foreach (Gib gib in array)
 				{
 						Vector3 position = gib.rigidbody.position;
-						position.DoNothing();
+						Extensions.DoNothing(position);
 						// Each gib gets a radial impulse from a jittered centre plus the hit force
 						// capped at 30% of explosionForce (15 with the defaults), so one huge hit
 						// cannot launch pieces arbitrarily far.

@@ -31,8 +31,8 @@ public class ObjectiveDisplay : MonoBehaviour
 			}
 		}
 
-		// "None" hides the header and bar but keeps the counter.
-		if( objective.info.type == ObjectiveInfo.Type.None )
+		// A style-action objective hides the header and bar but keeps the counter.
+		if( objective.info.type == ObjectiveInfo.Type.StyleAction )
 		{
 			headerText.gameObject.SetActive( false );
 			progressBar.gameObject.SetActive( false );

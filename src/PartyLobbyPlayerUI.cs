@@ -18,7 +18,7 @@ public class PartyLobbyPlayerUI : MonoBehaviour
 			text.color = player.color;
 
 			// Polls this player's device every frame to move the preview.
-			InputReader.GetInput( player.inputDevice, player.inputState );
+			LansaTor.InputReader.GetInput( player.inputDevice, player.inputState );
 
 			Vector3 lp = text.rectTransform.localPosition;
 			// Left stick pushes the label up to 20 units from its centre.

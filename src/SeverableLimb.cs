@@ -126,7 +126,7 @@ public class SeverableLimb : MonoBehaviour
 			// rate per beat.
 			if(Time.time - owner.lastNonBleedDamageTime > 7.5f)
             {
-				owner.Damage(owner.heartRate * 0.5f, 1f, null, DamageType.Bleed);
+				owner.Damage(owner.heartRate * 0.5f, 1f, null, DamageType.Bleed, false, null);
             }
 
 			GetComponent<Choppable>().parentSpurter.Spurt();

@@ -301,7 +301,8 @@ public class SimpleCameraMoveAndPush : MonoBehaviour, AITargetable {
 				Enemy enemySpawner = this.enemySpawner.SpawnEnemy(
 					esi,
 					spawnHit.point,
-					Quaternion.identity
+					Quaternion.identity,
+					null
 				);
 				
 			}

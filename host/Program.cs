@@ -1,0 +1,1 @@
+namespace GameHost { static class Program { static void Main(string[] args) { } } }

@@ -1,0 +1,3 @@
+public enum Arena {
+	Standard, Great, StandardNight, DeathPit
+}

@@ -1,0 +1,3 @@
+public enum ArmorType {
+	Steel, Leather, Wood, Heavy
+}

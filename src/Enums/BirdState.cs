@@ -1,0 +1,3 @@
+public enum BirdState {
+	Resting, Flocking, ReturningToPosition, Feasting
+}

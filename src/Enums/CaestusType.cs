@@ -1,0 +1,3 @@
+public enum CaestusType {
+	None, Punch, Wolverine, Grapple, Mobility, ThrowingKnife, Crossbow, CrabClaw
+}

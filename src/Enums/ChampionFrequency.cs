@@ -1,0 +1,3 @@
+public enum ChampionFrequency {
+	Standard, None, Always, BossRushUltra
+}

@@ -1,0 +1,3 @@
+public enum ChampionType {
+	Nothing, Achilles, BadgerMancer, Berserker, Crab, Defender, Fencer, Giant, Mountain
+}

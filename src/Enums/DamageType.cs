@@ -1,0 +1,3 @@
+public enum DamageType {
+	Blunt, Cut, Stab, Arrow, Bite, Bleed, Fist, Punch, HeartRip
+}

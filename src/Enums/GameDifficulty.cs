@@ -1,0 +1,3 @@
+public enum GameDifficulty {
+	Easy, Normal, Hard, Nightmare
+}

@@ -1,0 +1,3 @@
+public enum GameMode {
+	Champion, Endless, Party, Trial
+}

@@ -1,0 +1,3 @@
+public enum GroupFlavour {
+	BossOneSpecial, BossTwoSpecial, BossThreeSpecial, BossFourSpecial, BossFiveSpecial, BossSixSpecial, BossLocoSpecial
+}

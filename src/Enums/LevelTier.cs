@@ -1,0 +1,3 @@
+public enum LevelTier {
+	Easy, Normal, Hard, VeryHard
+}

@@ -1,0 +1,3 @@
+public enum MovementMode {
+	Gorn, GornTouchpadPress, InferiorTouchpad, InferiorTouchpadControllerOriented
+}

@@ -1,0 +1,3 @@
+public enum RankObjectiveType {
+	WinBattles, UnlockWeapons, CompleteChallenge, WinMainEvent, WinSpecial
+}

@@ -1,0 +1,3 @@
+public enum RotationHand {
+	None, LeftHand, RightHand, LeftHandSmooth, RightHandSmooth
+}

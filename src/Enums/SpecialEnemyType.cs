@@ -1,0 +1,3 @@
+public enum SpecialEnemyType {
+	Standard, Achilles, BadgerMancer, Berserker, Crab, Defender, Fencer, Giant, Mountain, ShoulderLackey
+}

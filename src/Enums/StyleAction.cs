@@ -1,0 +1,3 @@
+public enum StyleAction {
+	KillEnemy, DoubleKill, TripleKill, PlayerDealtDamage, Parry, ParryKill, BlockAttacks, Disarm, LimbSevered, LimbKill, CleanDecapitation, HeartRemoval, BleedOut, BeatADudeToDeathWithHisOwnLimb, UndressOpponent, GuyKnockedOutOfArena, CrowdPleaser, ArrowEfficiency, ArrowHeadshot, KnifeHeadshot, FrisbeeThrowKillCatch, ThrownWeaponKill, ThrowingKnifeKill, RockKill, PunchKill, SwordKill, AxeKill, MaceKill, MorningStarKill, SpearKill, WarhammerKill, DefeatChampion, DefeatAchilles, DefeatBadgermander, DefeatBerserker, DefeatCrab, DefeatDefender, DefeatFencer, DefeatGiant, DefeatMountain
+}
