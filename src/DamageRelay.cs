@@ -88,7 +88,7 @@ public class DamageRelay : MonoBehaviour
             flag = true;
         }
         // Hits from an object this enemy holds itself are ignored.
-        if (sender.GetComponent<Grabbable>() != null && sender.GetComponent<Grabbable>().grabbedBy != null && sender.GetComponent<Grabbable>().grabbedBy.owner == this.owner.gameObject)
+        if (sender.GetComponent<Grabbable>() != null && sender.GetComponent<Grabbable>().grabbedBy != null && sender.GetComponent<Grabbable>().grabbedBy.owner == this.owner)
         {
             return false;
         }

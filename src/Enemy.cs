@@ -1322,6 +1322,7 @@ public class Enemy : MonoBehaviour, AITargetable {
             // Both mount links are cleared before Stun below. Stun calls Dismount while MountedTo
             // is set, so clearing it first stops that call from repeating.
             if (MountedTo != null) {
+                formelyMountedTo = MountedTo;
                 MountedTo.ShoulderLackey = null;
                 MountedTo = null;
             }

@@ -25,7 +25,10 @@ public class FistDamageRelay : DamageRelay
 			bool blockedWithWeapon = sender.GetComponent<DamagerRigidbody>() != null && sender.GetComponent<DamagerRigidbody>().weaponBase != null && sender.GetComponent<DamagerRigidbody>().weaponBase.wieldedByPlayer;
 			
 			if(blockedWithWeapon && fist.IsAttacking)
+			{
 				GameController.NotifyStyleAction(StyleAction.Parry, transform.position);
+				fist.owner.NotifyParried();
+			}
 			
 			if(fist != null && fist.owner.AI.respondToInput == false)
 			{

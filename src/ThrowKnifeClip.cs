@@ -202,6 +202,7 @@ public class ThrowKnifeClip : CharacterActionClip
         guy.leftFist.keepUpright = false;
         rightGrabHand = guy.rightFist.GetComponent<GrabHand>();
         rightGrabhandTest = guy.rightFist.GetComponent<TestGrabJoint>();
+        heldKnifePouch = guy.leftFist.grabHand.GrabbedObject != null ? guy.leftFist.grabHand.GrabbedObject.GetComponent<KnifePouch>() : null;
         haveWarned = false;
         rightGrabhandTest.grab = false;
         rightGrabhandTest.letGo = false;

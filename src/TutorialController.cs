@@ -37,7 +37,7 @@ public class TutorialController : MonoBehaviour
 
 	public bool debugPassCriteria;
 
-	public static bool[] haveCompletedTutorial = null;
+	public static bool[] haveCompletedTutorial = new bool[System.Enum.GetValues(typeof(CutscenePart.CompletionCriteria)).Length];
 
 	float currentClipProgressDelay;
 

@@ -108,6 +108,7 @@ public class UnlockProgressDisplayController : MonoBehaviour {
         foreach (StyleActionCount sac in info.styleActionCounts) {
             //spawn the stat display
             WeaponUnlockProgressDisplay upd = GameObject.Instantiate(weaponUnlockProgressDisplayPrefab, transform);
+            upd.Setup(sac.forWeapon, sac.styleAction, sac.countBeforeRound, sac.countBeforeRound + sac.countThisRound);
             weaponUnlockProgressDisplays.Add(upd);
 
             SoundController.PlaySoundEffect(SoundController.UISounds, "FanfareTitlePopin", 0.75f, transform.position);

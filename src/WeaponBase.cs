@@ -31,6 +31,8 @@ public class WeaponBase : MonoBehaviour {
 	}
 
 	protected virtual void Start() {
+		if (grabbable == null)
+			grabbable = GetComponentInChildren<Grabbable>();
 	}
 
 	protected virtual void FixedUpdate() {
@@ -62,7 +64,7 @@ public class WeaponBase : MonoBehaviour {
 		grabbedByHand = hand;
 		wieldedByPlayer = hand != null && hand.isPlayer;
 		wieldedBy = hand != null ? hand.owner : null;
-		if (wieldedByPlayer)
+		if (wieldedByPlayer && GameController.IsInCombatScene)
 			lastWieldedBy = GameController.Player;
 		else if (wieldedBy != null)
 			lastWieldedBy = wieldedBy;

@@ -1,7 +1,6 @@
 // Stand-in for SteamVR's Valve.VR types (button ids, play-area quad) that the game names.
 namespace Valve.VR {
 	public enum EVRButtonId {
-		k_EButton_System = 0,
 		k_EButton_ApplicationMenu = 1,
 		k_EButton_Grip = 2,
 		k_EButton_A = 7,

@@ -40,17 +40,17 @@ public static class SteamVR_Controller {
 		}
 
 		public bool GetPress(EVRButtonId button) {
-			Update();
+			Poll();
 			return Has(pressed, button);
 		}
 
 		public bool GetPressDown(EVRButtonId button) {
-			Update();
+			Poll();
 			return Has(pressed, button) && !Has(lastPressed, button);
 		}
 
 		public bool GetTouch(EVRButtonId button) {
-			Update();
+			Poll();
 			return Has(touched, button);
 		}
 
@@ -64,7 +64,7 @@ public static class SteamVR_Controller {
 		}
 
 		// The state set since the last frame is taken once per frame, so a press is "down" for one frame.
-		void Update() {
+		void Poll() {
 			if (frame == Time.frameCount)
 				return;
 			frame = Time.frameCount;

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Cursor: keeps the lock state and visibility the game sets.
 namespace UnityEngine {
-	public enum CursorLockMode { None, Locked, Confined }
+	public enum CursorLockMode { None, Locked }
 
 	public static class Cursor {
 		public static CursorLockMode lockState { get; set; }

@@ -396,7 +396,7 @@ namespace UnityEngine {
 						Call(d.owner, d.message, null);
 					}
 				} else if (d.animator.isActiveAndEnabled) {
-					d.animator.gameObject.SendMessage(d.message);
+					d.animator.gameObject.SendMessage(d.message, null, SendMessageOptions.RequireReceiver);
 				}
 			}
 		}

@@ -14,13 +14,12 @@ namespace UnityEngine {
 
 		public GameObject() : this("New Game Object") { }
 
-		public GameObject(string name, params Type[] components) {
+		public GameObject(string name) {
 			m_template = Engine.PrefabDepth > 0;
 			base.SetName(name);
 			m_transform = new Transform();
 			Attach(m_transform);
 			Engine.Register(this);
-			foreach (Type t in components) AddComponent(t);
 		}
 
 		public Transform transform { get { return m_transform; } }
@@ -30,8 +29,6 @@ namespace UnityEngine {
 		public int layer { get; set; }
 
 		public string tag { get; set; } = "Untagged";
-
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		public bool activeSelf { get { return m_activeSelf; } }
 
@@ -70,25 +67,15 @@ namespace UnityEngine {
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-		public Component GetComponent(Type type) {
+		internal Component GetComponent(Type type) {
 			foreach (Component c in m_components) {
 				if (type.IsInstanceOfType(c)) return c;
 			}
 			return null;
 		}
 
-		public T[] GetComponents<T>() {
-			List<T> list = new List<T>();
-			foreach (Component c in m_components) {
-				if (c is T) list.Add((T)(object)c);
-			}
-			return list.ToArray();
-		}
-
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-
-		public T GetComponentInChildren<T>(bool includeInactive) {
-			T[] all = GetComponentsInChildren<T>(includeInactive);
+		public T GetComponentInChildren<T>() {
+			T[] all = GetComponentsInChildren<T>(false);
 			return all.Length > 0 ? all[0] : default(T);
 		}
 
@@ -118,22 +105,7 @@ namespace UnityEngine {
 			return default(T);
 		}
 
-		public T[] GetComponentsInParent<T>() {
-			List<T> list = new List<T>();
-			for (Transform t = m_transform; t != null; t = t.m_parent) {
-				if (!t.m_gameObject.activeInHierarchy) continue;
-				foreach (Component c in t.m_gameObject.m_components) {
-					if (c is T) list.Add((T)(object)c);
-				}
-			}
-			return list.ToArray();
-		}
-
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options) {
 			if (!activeInHierarchy || m_template) return;

@@ -2,8 +2,6 @@
 namespace UnityEngine {
 	public enum KeyCode {
 		None = 0,
-		Backspace = 8,
-		Tab = 9,
 		Return = 13,
 		Pause = 19,
 		Escape = 27,
@@ -14,7 +12,8 @@ namespace UnityEngine {
 		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
 		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
 		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift = 303, LeftShift, RightControl, LeftControl,
+		LeftShift = 304,
+		LeftControl = 306,
 		Mouse0 = 323, Mouse1, Mouse2
 	}
 }

@@ -17,8 +17,6 @@ namespace UnityEngine {
 		internal virtual string GetName() { return m_name; }
 		internal virtual void SetName(string value) { m_name = value ?? ""; }
 
-		public int GetInstanceID() { return m_id; }
-
 		internal static bool IsAlive(Object o) { return !ReferenceEquals(o, null) && !o.m_destroyed; }
 
 		public static bool operator ==(Object a, Object b) {
@@ -47,10 +45,6 @@ namespace UnityEngine {
 			if (IsAlive(obj)) Engine.QueueDestroy(obj, t);
 		}
 
-		public static void DestroyImmediate(Object obj) {
-			if (IsAlive(obj)) Engine.DestroyNow(obj);
-		}
-
 		public static void DontDestroyOnLoad(Object target) {
 			GameObject go = target as GameObject;
 			Component c = target as Component;
@@ -59,22 +53,14 @@ namespace UnityEngine {
 		}
 
 		public static T FindObjectOfType<T>() where T : Object {
-			return (T)FindObjectOfType(typeof(T));
+			foreach (Object o in Engine.FindLive(typeof(T))) return (T)o;
+			return null;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object {
 			List<T> found = new List<T>();
 			foreach (Object o in Engine.FindLive(typeof(T))) found.Add((T)o);
 			return found.ToArray();
-		}
-
-		public static Object FindObjectOfType(Type type) {
-			foreach (Object o in Engine.FindLive(type)) return o;
-			return null;
-		}
-
-		public static Object[] FindObjectsOfType(Type type) {
-			return new List<Object>(Engine.FindLive(type)).ToArray();
 		}
 
 		public static Object Instantiate(Object original) {

@@ -39,7 +39,7 @@ namespace UnityEngine {
 
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-		public Transform root {
+		internal Transform root {
 			get {
 				Transform t = this;
 				while (t.m_parent != null) t = t.m_parent;
@@ -55,7 +55,7 @@ namespace UnityEngine {
 
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
 
-		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value.normalized; } }
+		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
 
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
 
@@ -69,10 +69,7 @@ namespace UnityEngine {
 			set { localRotation = m_parent != null ? Quaternion.Inverse(m_parent.rotation) * value : value; }
 		}
 
-		public Vector3 eulerAngles {
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 
 		public Vector3 lossyScale {
 			get { return m_parent != null ? Vector3.Scale(m_parent.lossyScale, m_localScale) : m_localScale; }

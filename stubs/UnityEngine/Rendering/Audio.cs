@@ -2,7 +2,6 @@
 namespace UnityEngine {
 	public class AudioClip : Object {
 		public int samples;
-		public int channels = 1;
 		public int frequency = 44100;
 
 		public float length {
@@ -13,7 +12,6 @@ namespace UnityEngine {
 			AudioClip clip = new AudioClip();
 			clip.name = name;
 			clip.samples = lengthSamples;
-			clip.channels = channels;
 			clip.frequency = frequency;
 			return clip;
 		}
@@ -44,14 +42,14 @@ namespace UnityEngine {
 
 		public float Elapsed(float pitch) {
 			float now = paused ? pausedAt : Time.unscaledTime;
-			return Mathf.Max(0f, now - startTime) * Mathf.Abs(pitch);
+			return System.Math.Max(0f, now - startTime) * System.Math.Abs(pitch);
 		}
 
 		public int TimeSamples(AudioClip clip, float pitch, bool loop) {
 			if (clip == null || !playing)
 				return 0;
 			int position = (int)(Elapsed(pitch) * clip.frequency);
-			return loop && clip.samples > 0 ? position % clip.samples : Mathf.Min(position, Mathf.Max(0, clip.samples - 1));
+			return loop && clip.samples > 0 ? position % clip.samples : System.Math.Min(position, System.Math.Max(0, clip.samples - 1));
 		}
 
 		public void Play(float delay) {

@@ -14,7 +14,7 @@ namespace UnityEngine {
 		}
 
 		public Ray ScreenPointToRay(Vector3 position) {
-			float tan = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float tan = (float)System.Math.Tan(fieldOfView * System.Math.PI / 360.0);
 			float x = (position.x / Screen.width * 2f - 1f) * tan * Screen.width / Screen.height;
 			float y = (position.y / Screen.height * 2f - 1f) * tan;
 			return new Ray(transform.position, transform.TransformDirection(new Vector3(x, y, 1f)).normalized);

@@ -1,9 +1,8 @@
-// Stand-in for Unity's UnityEngine.Graphics and GL: draw calls that do nothing.
+// Stand-in for Unity's UnityEngine.Graphics, GL and Gizmos: draw calls that do nothing.
 using UnityEngine.Rendering;
 
 namespace UnityEngine {
 	public static class Graphics {
-		public static void Blit(Texture source, RenderTexture dest) { }
 		public static void Blit(Texture source, RenderTexture dest, Material mat) { }
 		public static void CopyTexture(Texture src, Texture dst) { }
 		public static void DrawTexture(Rect screenRect, Texture texture) { }

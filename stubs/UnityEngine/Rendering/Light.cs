@@ -1,9 +1,8 @@
-// Stand-in for Unity's UnityEngine.Light: keeps the values the game sets; lights nothing.
+// Stand-in for Unity's UnityEngine.Light: keeps the intensity, range, spot angle and shadows the game sets; lights nothing.
 namespace UnityEngine {
 	public enum LightShadows { None, Hard, Soft }
 
 	public class Light : Behaviour {
-		public Color color = Color.white;
 		public float intensity = 1f;
 		public float range = 10f;
 		public float spotAngle = 30f;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.LineRenderer and TrailRenderer: keeps the points and widths; draws nothing.
+// Stand-in for Unity's UnityEngine.LineRenderer and TrailRenderer: keeps the points and the trail time; draws nothing.
 namespace UnityEngine {
 	public class LineRenderer : Renderer {
 		Vector3[] points = new Vector3[0];

@@ -1,4 +1,4 @@
 // Stand-in for Unity's UnityEngine.Rendering.ShadowCastingMode.
 namespace UnityEngine.Rendering {
-	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+	public enum ShadowCastingMode { Off, On }
 }

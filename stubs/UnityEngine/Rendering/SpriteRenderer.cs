@@ -1,9 +1,6 @@
-// Stand-in for Unity's UnityEngine.SpriteRenderer and Sprite: fields only.
+// Stand-in for Unity's UnityEngine.SpriteRenderer and Sprite: a renderer that draws nothing and a blank sprite asset.
 namespace UnityEngine {
-	public class SpriteRenderer : Renderer {
-		public Sprite sprite;
-		public Color color = Color.white;
-	}
+	public class SpriteRenderer : Renderer { }
 
 	public class Sprite : Object { }
 }

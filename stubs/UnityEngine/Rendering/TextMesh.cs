@@ -1,7 +1,6 @@
-// Stand-in for Unity's UnityEngine.TextMesh: keeps the text and colour; draws nothing.
+// Stand-in for Unity's UnityEngine.TextMesh: keeps the text; draws nothing.
 namespace UnityEngine {
 	public class TextMesh : Component {
 		public string text = "";
-		public Color color = Color.white;
 	}
 }

@@ -1,10 +1,10 @@
 // Stand-in for Unity's UnityEngine.Texture, Texture2D and RenderTexture: size and pixels kept; no GPU.
 namespace UnityEngine {
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum FilterMode { Point, Bilinear }
 	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { ARGB32 = 5, RGBA32 = 4 }
-	public enum RenderTextureFormat { ARGB32 = 0, RGB565 = 4, RG16 = 25 }
-	public enum RenderTextureReadWrite { Default, Linear, sRGB }
+	public enum TextureFormat { ARGB32 = 5 }
+	public enum RenderTextureFormat { RGB565 = 4, RG16 = 25 }
+	public enum RenderTextureReadWrite { Default, Linear }
 
 	public class Texture : Object {
 		public int width;
@@ -16,16 +16,14 @@ namespace UnityEngine {
 	public class Texture2D : Texture {
 		Color[] pixels;
 
-		public Texture2D(int width, int height) {
+		public Texture2D(int width, int height, TextureFormat format, bool mipChain) {
 			this.width = width;
 			this.height = height;
 			pixels = new Color[width * height];
 		}
 
-		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-
 		public static Texture2D blackTexture {
-			get { return new Texture2D(4, 4); }
+			get { return new Texture2D(4, 4, TextureFormat.ARGB32, false); }
 		}
 
 		public void SetPixel(int x, int y, Color color) {
@@ -34,8 +32,8 @@ namespace UnityEngine {
 		}
 
 		public Color GetPixel(int x, int y) {
-			x = Mathf.Clamp(x, 0, width - 1);
-			y = Mathf.Clamp(y, 0, height - 1);
+			x = System.Math.Max(0, System.Math.Min(x, width - 1));
+			y = System.Math.Max(0, System.Math.Min(y, height - 1));
 			return pixels[y * width + x];
 		}
 
@@ -50,13 +48,11 @@ namespace UnityEngine {
 	public class RenderTexture : Texture {
 		public static RenderTexture active;
 
-		public RenderTexture(int width, int height, int depth) {
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) {
 			this.width = width;
 			this.height = height;
 		}
 
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
-
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth) { }
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth, format) { }
 	}
 }

@@ -5,7 +5,7 @@ namespace UnityEngine.UI {
 
 		public float value {
 			get { return current; }
-			set { current = Mathf.Clamp01(value); }
+			set { current = System.Math.Max(0f, System.Math.Min(1f, value)); }
 		}
 	}
 }
