@@ -74,8 +74,8 @@ public class WeaponBase : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Struck by another weapon: an enemy's arm is knocked back and weakened, and a blow from the
-	/// player on an attacking arm is a parry; the player's hand only feels the hit.
+	/// Struck by another weapon: an enemy's arm is knocked back and weakened; the player's hand only
+	/// feels the hit.
 	/// </summary>
 	public void RecoilArm(Vector3 force, Vector3 point, bool hitByPlayer, DamagerRigidbody hitBy) {
 		if (grabbedByHand == null)
@@ -87,11 +87,6 @@ public class WeaponBase : MonoBehaviour {
 		FisticuffFist fist = grabbedByHand.GetComponent<FisticuffFist>();
 		if (fist == null || fist.IsSevered)
 			return;
-		if (hitByPlayer && fist.IsAttacking && wieldedBy != null && !wieldedBy.IsDead) {
-			GameController.NotifyStyleAction(StyleAction.Parry, point);
-			wieldedBy.NotifyParried();
-			fist.FinishAttack();
-		}
 		fist.rigidbody.AddForceAtPosition(force, point, ForceMode.VelocityChange);
 		fist.TemporarilyWeaken(1f);
 	}

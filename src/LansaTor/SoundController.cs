@@ -24,11 +24,11 @@ namespace LansaTor {
 			"ArenaDoorOpen", "ArmorShatter", "ArmorShatterLeather", "ArmorShatterSmall", "ArmorShatterSpecial", "ArrowThrowAlert",
 			"BassDrop", "BloodDrop", "BloodGush", "BloodSquirt", "BloodSquirtSmall", "BluntBodyHit", "ButtonClick", "CellFloorOpen",
 			"ChainTingle", "ClawExtend", "ClawRetract", "CrabClawClick", "CrabDamage", "CrabDismember", "CrabShellCrack",
-			"CrossbowFire", "CrossbowLoad", "CutLimb", "DoorBreak", "DoorLockOpen", "ElevatorOut", "GateLowerFinish", "GongHard",
+			"CrossbowFire", "CrossbowLoad", "CutLimb", "DoorBreak", "DoorLockOpen", "ElevatorOut", "FootStep", "GateLowerFinish", "GongHard",
 			"GongMed", "GongSoft", "GrabRigid", "GrabWobbly", "GrappleClick", "GrappleLaunch", "HandCloseSqueeze",
 			"HandKnucklesCrack", "HandOpenRelease", "HeartBeat", "HelmetRipPop", "ImpaleSound", "LeverIn", "LimbStretch",
 			"PunchHard", "RipLimb", "RockImpact", "SeagullSpeak", "SeagullSplat", "SeverLimb", "ShieldChunkBreak",
-			"ShieldImpactHard", "ShieldImpactSoft", "ShootArrow", "SwordBodyHit", "UnImpaleSound", "WeaponDisappearPuff");
+			"ShieldImpactHard", "ShieldImpactSoft", "ShootArrow", "SwordBodyHit", "UnImpaleSound", "WeaponDisappearPuff", "WeaponImpact");
 		public static readonly SoundHolder CrowdSounds = new SoundHolder { name = "CrowdSounds" }.Add(
 			"Boo", "Cheer", "Laugh", "Mumble", "MumbleExcited", "Whisper");
 		// The emperor's lines are named by the cutscene parts; whoever writes a part adds its line here.

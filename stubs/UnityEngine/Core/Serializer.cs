@@ -127,13 +127,12 @@ namespace UnityEngine {
 		internal static Object Instantiate(Object original, Transform parent, bool worldStays, bool hasPose, Vector3 position, Quaternion rotation) {
 			if (!Object.IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-			ScriptableObject asset = original as ScriptableObject;
-			if (asset != null) {
-				ScriptableObject copy = (ScriptableObject)Activator.CreateInstance(asset.GetType(), true);
-				map[asset] = copy;
-				Serializer.CopyFields(asset, copy, map, 0);
+			if (!(original is GameObject) && !(original is Component)) {
+				Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
+				map[original] = copy;
+				Serializer.CopyFields(original, copy, map, 0);
 				Serializer.InitFields(copy);
-				copy.name = asset.name + "(Clone)";
+				copy.name = original.name + "(Clone)";
 				return copy;
 			}
 			GameObject source = original as GameObject ?? ((Component)original).gameObject;

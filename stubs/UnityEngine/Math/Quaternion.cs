@@ -13,17 +13,14 @@ namespace UnityEngine {
 
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-
 		public Vector3 eulerAngles {
 			get { return ToEuler(this); }
 			set { this = Euler(value); }
 		}
 
-
 		public Quaternion normalized { get { return Normalize(this); } }
 
 		public void Normalize() { this = Normalize(this); }
-
 
 		public static Quaternion Normalize(Quaternion q) {
 			float m = (float)Math.Sqrt(Dot(q, q));

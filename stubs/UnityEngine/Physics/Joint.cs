@@ -56,7 +56,7 @@ namespace UnityEngine {
 		// Host/test entry point: breaks the joint as Unity does: OnJointBreak(force) to its GameObject, then the joint is destroyed.
 		public void SimulateBreak() {
 			float force = m_CurrentForce.magnitude > 0f ? m_CurrentForce.magnitude : breakForce;
-			gameObject.SendMessage("OnJointBreak", force, SendMessageOptions.DontRequireReceiver);
+			Engine.SendToAll(gameObject, "OnJointBreak", force);
 			Destroy(this);
 		}
 

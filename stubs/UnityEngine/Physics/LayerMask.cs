@@ -1,11 +1,10 @@
-// Stand-in for Unity's UnityEngine.LayerMask: layer names from the game's layer table (Layers.txt) and bit masks.
+// Stand-in for Unity's UnityEngine.LayerMask: layer names from the game's layer table (ProjectSettings/Layers.txt) and bit masks.
 using System;
 using System.IO;
 
 namespace UnityEngine {
 	[Serializable]
 	public struct LayerMask {
-		public const string LayerTableResource = "Layers.txt";
 
 		static string[] names;
 
@@ -54,9 +53,7 @@ namespace UnityEngine {
 		static string[] ReadTable() {
 			string[] table = new string[32];
 			for (int i = 0; i < table.Length; i++) table[i] = "";
-			Stream stream = typeof(LayerMask).Assembly.GetManifestResourceStream(LayerTableResource);
-			if (stream == null) throw new InvalidOperationException("The layer table " + LayerTableResource + " is not embedded in " + typeof(LayerMask).Assembly.GetName().Name + ".");
-			using (StreamReader reader = new StreamReader(stream)) {
+			using (StreamReader reader = new StreamReader(Path.Combine(AppContext.BaseDirectory, "ProjectSettings", "Layers.txt"))) {
 				string line;
 				while ((line = reader.ReadLine()) != null) {
 					line = line.Trim();

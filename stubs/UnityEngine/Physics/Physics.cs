@@ -172,8 +172,8 @@ namespace UnityEngine {
 		static void Send(Collider receiver, string message, object argument) {
 			GameObject own = receiver.gameObject;
 			Rigidbody body = receiver.attachedRigidbody;
-			own.SendMessage(message, argument, SendMessageOptions.DontRequireReceiver);
-			if (body != null && body.gameObject != own) body.gameObject.SendMessage(message, argument, SendMessageOptions.DontRequireReceiver);
+			Engine.SendToAll(own, message, argument);
+			if (body != null && body.gameObject != own) Engine.SendToAll(body.gameObject, message, argument);
 		}
 
 		static List<Collider> ActiveColliders(int layerMask) {

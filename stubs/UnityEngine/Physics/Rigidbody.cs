@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Rigidbody: keeps the values the game sets; forces change velocity plainly; no integration.
+// Stand-in for Unity's UnityEngine.Rigidbody: keeps the values the game sets; impulses change velocity, continuous forces (integrated by a simulation this stand-in doesn't run) do not.
 namespace UnityEngine {
 	public class Rigidbody : Component {
 		public Vector3 velocity;
@@ -62,12 +62,10 @@ namespace UnityEngine {
 		}
 
 		Vector3 VelocityChange(Vector3 force, ForceMode mode) {
-			float m = mass > 0f ? mass : 1f;
 			switch (mode) {
-				case ForceMode.Acceleration: return force * Time.fixedDeltaTime;
-				case ForceMode.Impulse: return force / m;
+				case ForceMode.Impulse: return force / (mass > 0f ? mass : 1f);
 				case ForceMode.VelocityChange: return force;
-				default: return force / m * Time.fixedDeltaTime;
+				default: return Vector3.zero;
 			}
 		}
 	}

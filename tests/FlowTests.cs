@@ -1,0 +1,23 @@
+using UnityEngine;
+using Xunit;
+
+public class FlowTests
+{
+	[Fact]
+	public void TitleSweepsTheSpotlightThenLoadsTheCell()
+	{
+		using (Play play = new Play())
+		{
+			play.Load("Title");
+			Transform spotlight = Object.FindObjectOfType<TitleScreenController>().spotlight;
+			float start = spotlight.position.x;
+			play.Run(1.5f);
+			Assert.True(spotlight.position.x > start);
+			Assert.Equal("Title", Play.Scene);
+
+			Assert.True(play.RunUntil(() => Play.Scene == "CellScene JEM", 3f));
+			Assert.NotNull(Object.FindObjectOfType<CellController>());
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}
