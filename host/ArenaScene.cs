@@ -21,6 +21,7 @@ namespace GameHost {
 			floor.layer = LayerMask.NameToLayer("Ground");
 			GameHost.Build.Box(floor, new Vector3(ArenaRadius * 2.5f, 2f, ArenaRadius * 2.5f));
 			GameHost.Build.Visual(floor, "Sand");
+			BloodSurface(floor.transform);
 
 			Player player = PlayerRig.Create(null, Vector3.zero, true, prefabs);
 
@@ -68,6 +69,20 @@ namespace GameHost {
 			GameObject director = GameHost.Build.Object("DirectorCamera", null, new Vector3(0f, 30f, -40f));
 			director.AddComponent<Camera>();
 			director.AddComponent<CameraSmoothFollow>().transformToFollow = player.head;
+		}
+
+		/// <summary>
+		/// The sand's top skin that blood drops and spurts paint: a thin collider on the BloodSurface layer.
+		/// </summary>
+		static void BloodSurface(Transform floor) {
+			GameObject skin = GameHost.Build.Object("BloodSurface", floor, new Vector3(0f, 1f, 0f));
+			skin.layer = LayerMask.NameToLayer("BloodSurface");
+			GameHost.Build.Box(skin, new Vector3(ArenaRadius * 2.5f, 0.02f, ArenaRadius * 2.5f));
+			GameHost.Build.Visual(skin, "SandBlood");
+			BloodSprayableSurface surface = skin.AddComponent<BloodSprayableSurface>();
+			surface.horizontal = false;
+			surface.isFloor = true;
+			surface.FadeMaterial = GameHost.Build.Material("BloodFade");
 		}
 
 		static Transform Point(string name, Vector3 position, float yaw) {

@@ -35,6 +35,7 @@ namespace GameHost {
 			cell.elevatorControls = elevator.elevatorSwitch.gameObject;
 			cell.player = PlayerRig.Create(elevator.transform, Vector3.zero, false, null);
 			BuildCell(cell, elevator.transform);
+			SpectatorCamera(cell.player.head);
 
 			BuildTrialFloor(stops["Trials"]);
 			BuildChampionFloor(stops["Champions"], ChampionType.Berserker, "Champion1", -20f);
@@ -92,6 +93,18 @@ namespace GameHost {
 			return blocker;
 		}
 
+		/// <summary>
+		/// The flat screen's view of the cell: a camera (off until CellCamera switches it on) trailing the player's
+		/// head, with an overlay canvas that Z hides.
+		/// </summary>
+		static void SpectatorCamera(Transform playerHead) {
+			GameObject go = Make.Object("CellCamera", null, new Vector3(0f, 12f, -20f));
+			go.AddComponent<Camera>().enabled = false;
+			CellCamera follow = go.AddComponent<CellCamera>();
+			follow.playerHead = playerHead;
+			follow.hackHideCanvas = Make.Object("HackHideCanvas", go.transform).AddComponent<Canvas>();
+		}
+
 		static void BuildCell(CellController cell, Transform elevator) {
 			GameObject controller = cell.gameObject;
 			cell.startFightSwitch = Lever("StartFightLever", elevator, new Vector3(-15f, 10f, 15f), controller);
@@ -122,6 +135,20 @@ namespace GameHost {
 
 			BuildOptionsBoard(elevator);
 			BuildGloveSlabs(elevator);
+			BuildWalls(elevator);
+		}
+
+		/// <summary>
+		/// The cell's walls on the PlayerTerrain layer, which the player's movement cannot pass.
+		/// </summary>
+		static void BuildWalls(Transform elevator) {
+			int terrain = LayerMask.NameToLayer("PlayerTerrain");
+			Vector3[] positions = { new Vector3(0f, 15f, 26f), new Vector3(0f, 15f, -26f), new Vector3(26f, 15f, 0f), new Vector3(-26f, 15f, 0f) };
+			for (int i = 0; i < positions.Length; i++) {
+				GameObject wall = Make.Object("Wall" + i, elevator, positions[i]);
+				wall.layer = terrain;
+				Make.Box(wall, i < 2 ? new Vector3(54f, 30f, 2f) : new Vector3(2f, 30f, 54f));
+			}
 		}
 
 		static void BuildOptionsBoard(Transform elevator) {
@@ -228,10 +255,32 @@ namespace GameHost {
 			PointLabel(sign, door.trialRequirementText.gameObject);
 			GameObject torch = Make.Object("Torch", go.transform, new Vector3(8f, 20f, -1f));
 			door.trialCompleteTorch = torch.AddComponent<Torch>();
-			door.trialCompleteTorch.flame = Make.Object("Flame", torch.transform, new Vector3(0f, 2f, 0f));
-			door.trialCompleteTorch.flame.AddComponent<Light>();
+			door.trialCompleteTorch.flame = TorchFlame(torch.transform);
 			Lever("Lever", go.transform, new Vector3(8f, 10f, -5f), go);
 			return door;
+		}
+
+		/// <summary>
+		/// A torch's flame: an emitter of rising flame tongues and a flickering light.
+		/// </summary>
+		static GameObject TorchFlame(Transform torch) {
+			GameObject flame = Make.Object("Flame", torch, new Vector3(0f, 2f, 0f));
+			TorchFlameEmitter emitter = flame.AddComponent<TorchFlameEmitter>();
+			emitter.flameEffectPrefab = Engine.Prefab("FlameRise", root => {
+				root.AddComponent<FlameRiseEffect>();
+				Make.Visual(root, "Flame");
+			}).GetComponent<FlameRiseEffect>();
+			Light light = flame.AddComponent<Light>();
+			light.range = 15f;
+			light.intensity = 1.5f;
+			LightFlicker flicker = flame.AddComponent<LightFlicker>();
+			flicker.rangeVariance = 2f;
+			flicker.intensityVariance = 0.3f;
+			flicker.rangeSpeed = 7f;
+			flicker.intensitySpeed = 11f;
+			flicker.movementRange = 0.1f;
+			flicker.movementSpeed = 5f;
+			return flame;
 		}
 
 		static void PointLabel(GameObject target, GameObject label) {

@@ -114,6 +114,7 @@ namespace GameHost {
 				w.grabbable.isBackHandGrip = true;
 				GameObject front = Build.Object("FrontGrip", w.transform, new Vector3(0, 0, length * 0.35f));
 				Rigidbody rb = Build.Body(front, 0.5f);
+				Build.Sphere(front, 0.6f);
 				ConfigurableJoint joint = front.AddComponent<ConfigurableJoint>();
 				joint.connectedBody = w.GetComponent<Rigidbody>();
 				joint.xMotion = joint.yMotion = joint.zMotion = ConfigurableJointMotion.Locked;

@@ -302,7 +302,7 @@ public class EnemyAI : MonoBehaviour {
         {
             if(_selectionHighlightRenderer == null)
             {
-                _selectionHighlightRenderer = selectedHighlight.GetComponentInChildren<Renderer>();
+                _selectionHighlightRenderer = selectedHighlight.GetComponentInChildren<Renderer>(true);
             }
             return _selectionHighlightRenderer;
         }
@@ -348,7 +348,7 @@ public class EnemyAI : MonoBehaviour {
                         SelectionHighlightRenderer.enabled = true;
                     }
                     SelectionHighlightRenderer.material.color = controlledBy.color;
-                    crosshair.GetComponentInChildren<Renderer>().material.color = controlledBy.color;
+                    crosshair.GetComponentInChildren<Renderer>(true).material.color = controlledBy.color;
                 }
             }
         }

@@ -24,7 +24,7 @@ public class FistDamageRelay : DamageRelay
 		{
 			bool blockedWithWeapon = sender.GetComponent<DamagerRigidbody>() != null && sender.GetComponent<DamagerRigidbody>().weaponBase != null && sender.GetComponent<DamagerRigidbody>().weaponBase.wieldedByPlayer;
 			
-			if(blockedWithWeapon && fist.IsAttacking)
+			if(blockedWithWeapon && fist.RecentlyAttacked)
 			{
 				GameController.NotifyStyleAction(StyleAction.Parry, transform.position);
 				fist.owner.NotifyParried();

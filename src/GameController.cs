@@ -2002,6 +2002,8 @@ public class GameController : MonoBehaviour
 			return;
 
 		instance.styleActions.Add(action);
+		if (!Options.Instance.hideStylePopups)
+			BloodController.ShowStyleActionBubble(position, action.ToString());
 		float moodNerf = 0;
 
 		for (int i = 0; i < instance.styleActions.Count; i++)

@@ -74,8 +74,8 @@ namespace UnityEngine {
 			return null;
 		}
 
-		public T GetComponentInChildren<T>() {
-			T[] all = GetComponentsInChildren<T>(false);
+		public T GetComponentInChildren<T>(bool includeInactive = false) {
+			T[] all = GetComponentsInChildren<T>(includeInactive);
 			return all.Length > 0 ? all[0] : default(T);
 		}
 

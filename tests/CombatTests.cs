@@ -1,0 +1,354 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Valve.VR;
+using Xunit;
+
+public class CombatTests
+{
+	static LevelSetupInfo Trial(Play play, string name)
+	{
+		play.Load("Title");
+		LevelSetupInfo trial = MetagameController.GetTrial(name);
+		GameController.currentLevelSetup = trial;
+		return trial;
+	}
+
+	static WeaponBase EnterArena(Play play)
+	{
+		play.Load("TestVR");
+		play.Run(0.2f);
+		WeaponBase weapon = Object.FindObjectsOfType<WeaponBase>().First(w => w.wieldedBy == null && w.grabbable.isCurrentlyGrabbale);
+		Assert.True(Grip(play, GameController.Player.handRight, weapon.grabbable, GameHost.PlayerRig.RightDevice));
+		Assert.True(play.RunUntil(() => GameController.GetEnemies().Count > 0 && GameController.GetEnemies().All(e => e.AI.state == EnemyAI.State.Fighting), 30f));
+		return weapon;
+	}
+
+	static WeaponBase ArmPlayer(Play play, string trial)
+	{
+		Trial(play, trial);
+		return EnterArena(play);
+	}
+
+	static bool Grip(Play play, Controller hand, Grabbable grabbable, int device)
+	{
+		hand.transform.position += grabbable.transform.position - hand.fist.grabPointTransform.position;
+		SteamVR_Controller.Input(device).SetAxis(EVRButtonId.k_EButton_Axis1, new Vector2(1f, 0f));
+		return play.RunUntil(() => grabbable.grabbedBy != null && grabbable.grabbedBy.isPlayer, 1f);
+	}
+
+	static void Swing(Play play, Component weapon, Vector3 velocity)
+	{
+		foreach (Rigidbody body in weapon.GetComponentsInChildren<Rigidbody>())
+			body.velocity = velocity;
+		play.Run(0.1f);
+	}
+
+	static bool Hit(Component part, Component weapon, Vector3 velocity)
+	{
+		Collider partCollider = part.GetComponent<Collider>();
+		return Physics.SimulateCollision(partCollider, weapon.GetComponent<Collider>(), velocity, partCollider.bounds.center);
+	}
+
+	static void SwingAndHit(Play play, Component part, Component weapon, Vector3 velocity)
+	{
+		Swing(play, weapon, velocity);
+		Assert.True(Hit(part, weapon, velocity));
+		play.Run(0.2f);
+	}
+
+	static int Counted(StyleAction action)
+	{
+		FieldInfo field = typeof(GameController).GetField("styleActions", BindingFlags.NonPublic | BindingFlags.Instance);
+		List<StyleAction> actions = (List<StyleAction>)field.GetValue(Object.FindObjectOfType<GameController>());
+		return actions.Count(a => a == action);
+	}
+
+	static bool Sounded(string name)
+	{
+		return Object.FindObjectsOfType<GvrAudioSource>().Any(s => s.name == "Sound " + name && s.clip != null);
+	}
+
+	static readonly Vector3 Across = new Vector3(200f, 0f, 0f);
+
+	[Fact]
+	public void SwordCutToTheChestHurtsBleedsAndKnocksButDoesNotStun()
+	{
+		using (Play play = new Play())
+		{
+			WeaponBase sword = ArmPlayer(play, "Trial1");
+			Enemy enemy = GameController.GetEnemies()[0];
+
+			SwingAndHit(play, enemy.chest, sword, Across);
+
+			Assert.True(enemy.health < 75f);
+			Assert.False(enemy.IsStunned);
+			Assert.True(enemy.chest.rigidbody.velocity.x > 0f);
+			Assert.NotEmpty(Object.FindObjectsOfType<BloodDrop>());
+			Assert.True(Sounded("SwordBodyHit"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void MaceBlowStunsWhileASlowSwingDoesNothing()
+	{
+		using (Play play = new Play())
+		{
+			Trial(play, "Trial1").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Mace };
+			WeaponBase mace = EnterArena(play);
+			Enemy enemy = GameController.GetEnemies()[0];
+
+			SwingAndHit(play, enemy.chest, mace, Across * 0.05f);
+			Assert.Equal(75f, enemy.health);
+			Assert.False(enemy.IsStunned);
+
+			SwingAndHit(play, enemy.chest, mace, Across);
+			Assert.True(enemy.health < 75f);
+			Assert.True(enemy.IsStunned);
+			Assert.True(Sounded("BluntBodyHit"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void BlowToTheFaceKnocksOutTeeth()
+	{
+		using (Play play = new Play())
+		{
+			Trial(play, "Trial1").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Mace };
+			WeaponBase mace = EnterArena(play);
+			Enemy enemy = GameController.GetEnemies()[0];
+			int teeth = enemy.head.teeth.Count;
+
+			SwingAndHit(play, enemy.head, mace, Across * 0.5f);
+
+			Assert.True(enemy.head.teeth.Count < teeth);
+			Assert.Contains(Object.FindObjectsOfType<Rigidbody>(), body => body.name == "KnockedOutTooth(Clone)");
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void CuttingOffAnArmSeversItOpensTheStumpAndCounts()
+	{
+		using (Play play = new Play())
+		{
+			WeaponBase sword = ArmPlayer(play, "Trial1");
+			Enemy enemy = GameController.GetEnemies()[0];
+
+			SwingAndHit(play, enemy.leftUpperArm, sword, Across);
+
+			Assert.True(enemy.leftUpperArm.IsSevered);
+			Assert.True(enemy.leftFist.IsSevered);
+			Assert.Null(enemy.leftUpperArm.transform.parent);
+			Assert.True(enemy.leftUpperArm.GetComponent<Choppable>().parentSpurter.gameObject.activeSelf);
+			Assert.Equal(1, Counted(StyleAction.LimbSevered));
+			Assert.True(Sounded("CutLimb"));
+			Assert.False(enemy.IsDead);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void CutOffArmBleedsTheEnemyOnceLeftAlone()
+	{
+		using (Play play = new Play())
+		{
+			WeaponBase sword = ArmPlayer(play, "Trial1");
+			Enemy enemy = GameController.GetEnemies()[0];
+			SwingAndHit(play, enemy.leftUpperArm, sword, Across);
+			float health = enemy.health;
+
+			play.Run(6f);
+			Assert.Equal(health, enemy.health);
+			Assert.True(play.RunUntil(() => enemy.health < health, 6f));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void DecapitationWithTheSwordKillsAndCountsTheKill()
+	{
+		using (Play play = new Play())
+		{
+			WeaponBase sword = ArmPlayer(play, "Trial1");
+			Enemy enemy = GameController.GetEnemies()[0];
+
+			SwingAndHit(play, enemy.head, sword, Across);
+
+			Assert.True(enemy.head.IsSevered);
+			Assert.True(enemy.IsDead);
+			Assert.Equal(1, Counted(StyleAction.SwordKill));
+			Assert.Equal(1, Counted(StyleAction.KillEnemy));
+			Assert.DoesNotContain(enemy, GameController.GetEnemies());
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void MaceBlowsBurstTheHead()
+	{
+		using (Play play = new Play())
+		{
+			Trial(play, "Trial1").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Mace };
+			WeaponBase mace = EnterArena(play);
+			Enemy enemy = GameController.GetEnemies()[0];
+			Head head = enemy.head;
+
+			for (int i = 0; i < 6 && head != null; i++)
+				SwingAndHit(play, head, mace, Across);
+
+			Assert.True(head == null);
+			Assert.True(enemy.IsDead);
+			Assert.Equal(1, Counted(StyleAction.MaceKill));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TwoKillsInQuickSuccessionAreADoubleKillAndExciteTheCrowd()
+	{
+		using (Play play = new Play())
+		{
+			WeaponBase sword = ArmPlayer(play, "Trial1");
+			Enemy first = GameController.GetEnemies()[0];
+			Enemy second = GameController.GetEnemies()[1];
+
+			SwingAndHit(play, first.head, sword, Across);
+			SwingAndHit(play, second.head, sword, Across);
+
+			Assert.True(first.IsDead && second.IsDead);
+			Assert.Equal(1, Counted(StyleAction.DoubleKill));
+			Assert.Equal(CrowdController.MoodState.Excited, CrowdController.GetCurrentMood());
+			Assert.Equal(1, Counted(StyleAction.CrowdPleaser));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ArmourTakesTheCutAndComesOffTheHelmetIsRippedOff()
+	{
+		using (Play play = new Play())
+		{
+			WeaponBase sword = ArmPlayer(play, "Trial3");
+			Enemy enemy = GameController.GetEnemies()[0];
+			ArmorPiece plate = enemy.chest.armorPiece;
+			ArmorPiece helmet = enemy.head.armorPiece;
+			Assert.NotNull(plate);
+			Assert.NotNull(helmet);
+
+			for (int i = 0; i < 6 && !plate.detached; i++)
+				SwingAndHit(play, plate, sword, Across);
+			Assert.True(plate.detached);
+			Assert.Null(enemy.chest.armorPiece);
+			Assert.Equal(75f, enemy.health);
+			Assert.Equal(1, Counted(StyleAction.UndressOpponent));
+			Assert.True(Sounded("ArmorShatterLeather"));
+
+			Assert.True(Grip(play, GameController.Player.handLeft, helmet.GetComponent<Grabbable>(), GameHost.PlayerRig.LeftDevice));
+			helmet.GetComponent<Grabbable>().grabbedBy.GrabJoint.SimulateLoad(new Vector3(0f, 0f, -40000f), Vector3.zero);
+			play.Run(0.1f);
+			Assert.True(helmet.detached);
+			Assert.Null(enemy.head.armorPiece);
+			Assert.True(Sounded("HelmetRipPop"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ShieldChunkBreaksOffUnderBlows()
+	{
+		using (Play play = new Play())
+		{
+			Trial(play, "Trial1").enemies[0].leftHandWeapon = EnemyWeaponType.Shield;
+			WeaponBase sword = EnterArena(play);
+			Enemy enemy = GameController.GetEnemies().First(e => e.leftFist.GetComponent<GrabHand>().GrabbedObject != null);
+			DamageableShieldChunk chunk = enemy.leftFist.GetComponent<GrabHand>().GrabbedObject.GetComponentInChildren<DamageableShieldChunk>();
+
+			for (int i = 0; i < 6 && !chunk.detached; i++)
+				SwingAndHit(play, chunk, sword, Across);
+
+			Assert.True(chunk.detached);
+			Assert.NotNull(chunk.GetComponent<Rigidbody>());
+			Assert.True(Sounded("ShieldChunkBreak"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void SpearThrustImpalesAThighAndPullingItOutReleases()
+	{
+		using (Play play = new Play())
+		{
+			Trial(play, "Trial1").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Spear };
+			WeaponBase spear = EnterArena(play);
+			Enemy enemy = GameController.GetEnemies()[0];
+			Vector3 thrust = spear.transform.forward * 200f;
+
+			Swing(play, spear, thrust);
+			Collider thigh = enemy.leftThigh.collider;
+			Assert.True(Physics.SimulateCollision(thigh, spear.GetComponent<Collider>(), thrust, thigh.bounds.center, spear.transform.forward));
+			play.Run(0.05f);
+			ConfigurableJoint impale = spear.GetComponentsInChildren<ConfigurableJoint>().FirstOrDefault(j => j.gameObject == spear.gameObject && j.zMotion == ConfigurableJointMotion.Limited);
+			Assert.NotNull(impale);
+			Assert.Equal(enemy.leftThigh.rigidbody, impale.connectedBody);
+			Assert.True(enemy.IsStunned);
+			Assert.True(Sounded("ImpaleSound"));
+
+			impale.SimulateLoad(new Vector3(0f, 0f, -9000f), Vector3.zero);
+			play.Run(0.1f);
+			Assert.True(impale == null);
+			Assert.True(Sounded("UnImpaleSound"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void EnemyIsNotHurtBySwordItsCutOffHandStillGrips()
+	{
+		using (Play play = new Play())
+		{
+			WeaponBase sword = ArmPlayer(play, "Trial1");
+			Enemy enemy = GameController.GetEnemies()[0];
+			WeaponBase own = enemy.rightFist.GetComponent<GrabHand>().GrabbedObject.GetComponent<WeaponHandle>().weaponBase;
+			SwingAndHit(play, enemy.rightLowerArm, sword, Across);
+			Assert.True(enemy.rightFist.IsSevered);
+			Assert.Equal(own, enemy.rightFist.GetComponent<GrabHand>().GrabbedObject.GetComponent<WeaponHandle>().weaponBase);
+			play.Run(3.5f);
+			float health = enemy.health;
+
+			SwingAndHit(play, enemy.pelvis, own, Across);
+
+			Assert.Equal(health, enemy.health);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void KillSoonAfterParryingAGiantsAttackingFistIsAParryKill()
+	{
+		using (Play play = new Play())
+		{
+			Trial(play, "Trial1").enemies[0].type = SpecialEnemyType.Giant;
+			WeaponBase sword = EnterArena(play);
+			Enemy giant = GameController.GetEnemies().First(e => e.type == SpecialEnemyType.Giant);
+			GameController.Player.transform.position = giant.pelvis.transform.position + giant.transform.forward * 12f * giant.HalfScale - Vector3.up * giant.pelvis.transform.position.y;
+			Assert.True(play.RunUntil(() => giant.rightFist.IsAttacking || giant.leftFist.IsAttacking, 20f));
+			FisticuffFist fist = giant.rightFist.IsAttacking ? giant.rightFist : giant.leftFist;
+			Vector3 block = Across.normalized * 2f * 11.5f * giant.HalfScale / GameController.ForceToDamageMultiplier;
+
+			Swing(play, sword, block);
+			Assert.True(Hit(fist, sword, block));
+			Assert.Equal(1, Counted(StyleAction.Parry));
+			play.Run(0.1f);
+			for (int i = 0; i < 8 && !giant.IsDead; i++)
+				SwingAndHit(play, giant.head, sword, Across * 3f);
+
+			Assert.True(giant.IsDead);
+			Assert.Equal(1, Counted(StyleAction.ParryKill));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}
