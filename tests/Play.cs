@@ -14,10 +14,19 @@ public class Play : System.IDisposable
 	public Play()
 	{
 		Directory.CreateDirectory(SaveFolder);
+		Restart();
+	}
+
+	/// <summary>
+	/// A new run of the game on the same save folder: the world and everything the game keeps statically start over.
+	/// </summary>
+	public void Restart()
+	{
 		Engine.EchoLog = false;
 		Engine.Reset(SaveFolder);
 		SteamVR_Controller.ResetDevices();
 		SetStatic(typeof(Options), "options", null);
+		SetStatic(typeof(CellController), "lastElevatorHeight", 0f);
 		MetagameController.haveLoadedProgress = false;
 		MetagameController.LastPlayedTrial = null;
 		MetagameController.LastCompletedTrial = null;
