@@ -50,7 +50,7 @@ namespace UnityEngine {
 			scenes[name] = build;
 		}
 
-		/// <summary>A fresh world: every object destroyed (OnDisable/OnDestroy sent), time, input and Random reset; scene registrations kept.</summary>
+		/// <summary>A fresh world: every object destroyed (OnDisable/OnDestroy sent), time, input, gravity and Random reset; scene registrations kept.</summary>
 		public static void Reset(string persistentDataPath, int randomSeed = 0) {
 			foreach (GameObject go in objects.ToArray()) {
 				if (!go.m_destroyed && go.transform.m_parent == null) DestroyNow(go);
@@ -68,6 +68,7 @@ namespace UnityEngine {
 			Time.Reset();
 			Input.Reset();
 			Random.InitState(randomSeed);
+			Physics.gravity = new Vector3(0f, -9.81f, 0f);
 			Application.persistentDataPath = persistentDataPath;
 			IsQuitting = false;
 			LogLines.Clear();

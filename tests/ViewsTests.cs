@@ -1,0 +1,621 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ViewsTests
+{
+	static void StartTrialRound(Play play)
+	{
+		play.Load("Title");
+		GameController.currentLevelSetup = MetagameController.GetTrial("Trial1");
+		play.Load("TestVR");
+		play.Run(0.1f);
+	}
+
+	static void Hold(KeyCode key, float seconds)
+	{
+		Input.SetKey(key, true);
+		Engine.RunSeconds(seconds);
+		Input.SetKey(key, false);
+		Engine.Step();
+	}
+
+	static void Tap(KeyCode key)
+	{
+		Input.TapKey(key);
+		Engine.Run(2);
+	}
+
+	static bool Shows(Camera camera, string layer)
+	{
+		return (camera.cullingMask & (1 << LayerMask.NameToLayer(layer))) != 0;
+	}
+
+	[Fact]
+	public void SpaceTurnsOnTheSpectatorCameraAndCyclesItsModes()
+	{
+		using (Play play = new Play())
+		{
+			StartTrialRound(play);
+			Camera camera = Object.FindObjectOfType<GameController>().thirdpersonCamera;
+			ThirdpersonCamera spectator = camera.GetComponent<ThirdpersonCamera>();
+			Text text = camera.gameObject.GetComponentsInChildren<ThirdPersonCameraUI>(true)[0].mainText;
+			Assert.False(spectator.gameObject.activeSelf);
+
+			Tap(KeyCode.Space);
+			Assert.True(spectator.gameObject.activeSelf);
+			Assert.Equal("Press Space To Toggle Camera Mode", text.text);
+			Assert.Equal(ThirdpersonCamera.Mode.FirstPerson, spectator.mode);
+			Assert.False(Shows(camera, "Player"));
+			Assert.True(Shows(camera, "OnlyFPCamera"));
+			play.Run(2f);
+			Assert.True(Vector3.Distance(camera.transform.position, GameController.PlayerHead.position) < 1f);
+
+			Tap(KeyCode.Space);
+			Assert.Equal(ThirdpersonCamera.Mode.ThirdPerson, spectator.mode);
+			Assert.Equal(71f, camera.fieldOfView);
+			Assert.True(Shows(camera, "Player"));
+			Assert.False(Shows(camera, "OnlyFPCamera"));
+			Assert.StartsWith("Camera: Third Person", text.text);
+			play.Run(2f);
+			float behind = Vector3.Distance(camera.transform.position, GameController.PlayerHead.position);
+			Assert.True(behind > 20f, "third person camera at " + behind);
+			Hold(KeyCode.X, 1f);
+			Assert.InRange(camera.fieldOfView, 80f, 82f);
+
+			Tap(KeyCode.Space);
+			Assert.Equal(ThirdpersonCamera.Mode.FreeFocused, spectator.mode);
+			Vector3 start = camera.transform.position;
+			Hold(KeyCode.W, 1f);
+			Assert.InRange(Vector3.Distance(start, camera.transform.position), 19f, 21.5f);
+
+			Tap(KeyCode.Space);
+			Assert.Equal(ThirdpersonCamera.Mode.FreeMouseLook, spectator.mode);
+			Assert.StartsWith("Camera: Free with Mouselook", text.text);
+			play.Run(3.6f);
+			Assert.Equal("", text.text);
+
+			Tap(KeyCode.Space);
+			Assert.Equal(ThirdpersonCamera.Mode.FirstPerson, spectator.mode);
+			Assert.False(Shows(camera, "Player"));
+			Assert.True(Shows(camera, "OnlyFPCamera"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void DirectorCameraFollowsThePlayerOrFliesFreeAndF11SavesItsSettings()
+	{
+		using (Play play = new Play())
+		{
+			StartTrialRound(play);
+			Transform director = Object.FindObjectOfType<CameraSmoothFollow>().transform;
+			string optionsFile = Path.Combine(play.SaveFolder, "Options.xml");
+
+			Tap(KeyCode.F11);
+			Assert.True(File.Exists(optionsFile));
+			Options.Instance.directorCamFollowSpeed = 5f;
+			File.Delete(optionsFile);
+			Tap(KeyCode.F11);
+			Assert.True(File.Exists(optionsFile));
+			Assert.Equal(CursorLockMode.None, Cursor.lockState);
+
+			play.Run(3f);
+			Vector3 above = GameController.PlayerHead.position + Vector3.up * 10f;
+			Assert.True(Vector3.Distance(above, director.position) < 0.5f, "director at " + director.position);
+			Assert.True(Vector3.Dot(director.forward, Vector3.down) > 0.99f);
+
+			Options.Instance.directorCamFreeMode = true;
+			Vector3 start = director.position;
+			Hold(KeyCode.W, 0.5f);
+			Assert.Equal(start, director.position);
+			Input.SetKey(KeyCode.LeftControl, true);
+			Hold(KeyCode.W, 1f);
+			Input.SetKey(KeyCode.LeftControl, false);
+			Assert.InRange(Vector3.Distance(start, director.position), 19f, 21.5f);
+
+			Quaternion facing = director.rotation;
+			Input.SetAxis("Mouse X", 2f);
+			Input.SetMouseButton(1, true);
+			play.Run(0.5f);
+			Input.SetMouseButton(1, false);
+			Input.SetAxis("Mouse X", 0f);
+			Assert.InRange(Quaternion.Angle(facing, director.rotation), 50f, 70f);
+
+			Tap(KeyCode.F11);
+			Tap(KeyCode.F11);
+			Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void GamepadPlayersDroppingInTakeOverTheSpectatorCamerasModes()
+	{
+		using (Play play = new Play())
+		{
+			play.Load("CellScene JEM");
+			play.Run(0.5f);
+			CellController.StartCustomBattle();
+			Assert.True(play.RunUntil(() => Object.FindObjectOfType<GameController>() != null, 1f));
+			play.Run(0.5f);
+			Camera camera = Object.FindObjectOfType<GameController>().thirdpersonCamera;
+			ThirdpersonCamera spectator = camera.GetComponent<ThirdpersonCamera>();
+
+			Input.SetJoystickNames("Pad 1", "Pad 2");
+			Input.SetButton("Joy1 Start", true);
+			Assert.True(play.RunUntil(() => GamepadPlayerController.ActivePlayerCount == 1, 6f));
+			Input.SetButton("Joy1 Start", false);
+			play.Run(0.1f);
+			Assert.True(spectator.gameObject.activeSelf);
+
+			Tap(KeyCode.Space);
+			Assert.Equal(ThirdpersonCamera.Mode.ThirdPerson, spectator.mode);
+			Tap(KeyCode.Space);
+			Assert.Equal(ThirdpersonCamera.Mode.ThirdPerson, spectator.mode);
+
+			Input.SetButton("Joy2 Start", true);
+			Assert.True(play.RunUntil(() => GamepadPlayerController.ActivePlayerCount == 2, 6f));
+			Tap(KeyCode.Space);
+			Assert.Equal(ThirdpersonCamera.Mode.FreeFocused, spectator.mode);
+			Assert.True(Shows(camera, "Player"));
+			Assert.StartsWith("Camera: Focused Free", camera.gameObject.GetComponentsInChildren<ThirdPersonCameraUI>(true)[0].mainText.text);
+			play.Run(2f);
+			Vector3 toHead = GameController.PlayerHead.position - camera.transform.position;
+			Assert.True(Vector3.Angle(camera.transform.forward, toHead) < 5f);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TrialRoundOpensWithTheTrialsOwnCutscene()
+	{
+		using (Play play = new Play())
+		{
+			StartTrialRound(play);
+			Text emperorText = Object.FindObjectOfType<TutorialController>().text;
+			Assert.Contains("Defeat two swordsmen.", emperorText.text);
+			Assert.DoesNotContain(Engine.LogLines, l => l.Contains("cutscene"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void CutscenesAreFoundByTrialNameInAnyCaseElseAGenericOneIsUsed()
+	{
+		using (Play play = new Play())
+		{
+			play.Load("CellScene JEM");
+			play.Run(0.5f);
+			CellController.StartCustomBattle();
+			Assert.True(play.RunUntil(() => Object.FindObjectOfType<TutorialController>() != null, 1f));
+			play.Run(0.1f);
+			Assert.Contains("Fight for the Emperor!", Object.FindObjectOfType<TutorialController>().text.text);
+			Assert.DoesNotContain(Engine.LogLines, l => l.Contains("cutscene"));
+
+			CutsceneDirectory directory = Object.FindObjectOfType<CutsceneDirectory>();
+			Cutscene generic = directory.genericCutscenes[0].victoryCutscene;
+			Cutscene trial2 = directory.campaignCutscenes.First(c => c.name == "Cutscene_Trial2").victoryCutscene;
+			Assert.Same(trial2, directory.GetVictoryCutscene("TRIAL2"));
+			Assert.Same(generic, directory.GetVictoryCutscene(""));
+			Assert.DoesNotContain(Engine.LogLines, l => l.Contains("cutscene"));
+
+			Assert.Same(directory.genericCutscenes[0].startCutscene, directory.GetIntroCutscene("Trial9"));
+			Assert.Contains("Error: Could not find intro cutscene for Trial9", Engine.LogLines);
+
+			trial2.parts = new CutscenePart[0];
+			Assert.Same(generic, directory.GetVictoryCutscene("Trial2"));
+			Assert.Contains("Error: Could not find victory cutscene for Trial2", Engine.LogLines);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void OculusPlatformIsNotSignedInWithoutSettings()
+	{
+		Assert.Null(Oculus.Platform.Parties.GetCurrent());
+
+		Oculus.Platform.StandalonePlatform platform = new Oculus.Platform.StandalonePlatform();
+		UnityException noAppId = Assert.Throws<UnityException>(() => platform.InitializeInEditor());
+		Assert.Contains("App ID", noAppId.Message);
+		Oculus.Platform.PlatformSettings.AppID = "1234";
+		try
+		{
+			UnityException noToken = Assert.Throws<UnityException>(() => platform.InitializeInEditor());
+			Assert.Contains("standalone credentials", noToken.Message);
+		}
+		finally
+		{
+			Oculus.Platform.PlatformSettings.AppID = "";
+		}
+	}
+
+	[Fact]
+	public void CompletedTrialsTorchBurnsWithRisingFlamesAndAFlickeringLight()
+	{
+		using (Play play = new Play())
+		{
+			play.Load("Title");
+			MetagameController.RegisterTrialCompleted("Trial1");
+			play.Load("CellScene JEM");
+			play.Run(1f);
+			TrialDoor[] doors = Object.FindObjectsOfType<TrialDoor>();
+			GameObject lit = doors.First(d => d.trialName == "Trial1").trialCompleteTorch.flame;
+			GameObject unlit = doors.First(d => d.trialName == "Trial2").trialCompleteTorch.flame;
+			Assert.True(lit.activeInHierarchy);
+			Assert.False(unlit.activeSelf);
+			Assert.Empty(unlit.GetComponentsInChildren<FlameRiseEffect>(true));
+
+			FlameRiseEffect[] flames = lit.GetComponentsInChildren<FlameRiseEffect>();
+			Assert.InRange(flames.Length, 4, 12);
+			FlameRiseEffect newest = flames.Last();
+			float height = newest.transform.position.y;
+			play.Run(0.2f);
+			Assert.True(newest.transform.position.y > height + 0.3f);
+			play.Run(0.4f);
+			Assert.True(newest == null);
+
+			Light light = lit.GetComponent<Light>();
+			float[] intensities = new float[30];
+			for (int i = 0; i < intensities.Length; i++)
+			{
+				Engine.Step();
+				intensities[i] = light.intensity;
+			}
+			Assert.True(light.enabled);
+			Assert.True(intensities.Max() - intensities.Min() > 0.2f);
+			Assert.InRange(intensities.Min(), 0.9f, 1.8f);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	static bool SoundPlayed(string name)
+	{
+		return Object.FindObjectsOfType<GvrAudioSource>().Any(s => s.name == "Sound " + name);
+	}
+
+	[Fact]
+	public void BloodDropsSplashOnTheArenaSandAndVanish()
+	{
+		using (Play play = new Play())
+		{
+			StartTrialRound(play);
+			BloodSprayableSurface sand = Object.FindObjectOfType<BloodSprayableSurface>();
+			Assert.NotNull(sand);
+
+			BloodController.SpawnBlood(new Vector3(0f, 3f, 5f), Vector3.down, 4f, 0.3f, 12, 1f, Vector3.zero);
+			Assert.Equal(12, BloodController.BloodDropCount);
+			Assert.True(play.RunUntil(() => SoundPlayed("BloodDrop"), 2f));
+			Assert.True(play.RunUntil(() => BloodController.BloodDropCount == 0, 2f));
+			Assert.DoesNotContain(Engine.LogLines, l => l.Contains("has no blood surface"));
+			Assert.Empty(Engine.Exceptions);
+
+			Options.Instance.persistentBlood = false;
+			StartTrialRound(play);
+			Assert.Null(Object.FindObjectOfType<BloodSprayableSurface>());
+			BloodController.SpawnBlood(new Vector3(0f, 3f, 5f), Vector3.down, 4f, 0.3f, 12, 1f, Vector3.zero);
+			Assert.True(play.RunUntil(() => BloodController.BloodDropCount == 0, 2f));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	static Bird[] Seagulls(Vector3 at, int count)
+	{
+		GameObject root = new GameObject("Flock");
+		root.SetActive(false);
+		root.transform.position = at;
+		Bird[] birds = new Bird[count];
+		for (int i = 0; i < count; i++)
+		{
+			GameObject go = GameHost.Build.Object("Seagull" + i, root.transform, new Vector3(i * 2f, 0f, 0f));
+			go.AddComponent<Rigidbody>();
+			GameHost.Build.Sphere(go, 0.3f);
+			GameHost.Build.Sphere(GameHost.Build.Object("StartleZone", go.transform), 2f).isTrigger = true;
+			GameHost.Build.Visual(go, "Seagull");
+			birds[i] = go.AddComponent<Bird>();
+			birds[i].animator = go.AddComponent<Animator>();
+		}
+		Flock flock = root.AddComponent<Flock>();
+		flock.obstacleLayerMask = LayerMask.GetMask("Ground");
+		flock.followTarget = GameHost.Build.Object("Sky", root.transform, new Vector3(0f, 30f, -30f)).transform;
+		root.SetActive(true);
+		return birds;
+	}
+
+	static Collider Thrown(string name, Vector3 at, Vector3 velocity)
+	{
+		GameObject go = GameHost.Build.Object(name, null, at);
+		GameHost.Build.Body(go, 1f).velocity = velocity;
+		return GameHost.Build.Sphere(go, 0.2f);
+	}
+
+	[Fact]
+	public void SeagullsStartledByAFastThrowFlyOffAndSettleBackButAWeaponKillsThem()
+	{
+		using (Play play = new Play())
+		{
+			StartTrialRound(play);
+			Bird[] birds = Seagulls(new Vector3(-10f, 20f, 40f), 3);
+			play.Run(0.5f);
+			Vector3 perch = birds[0].transform.position;
+			Collider zone = birds[0].GetComponentsInChildren<Collider>()[1];
+
+			Physics.SimulateTrigger(zone, Thrown("Pebble", perch, Vector3.right * 2f));
+			play.Run(0.5f);
+			Assert.Equal(BirdState.Resting, birds[0].currentstate);
+
+			Physics.SimulateTrigger(zone, Thrown("Rock", perch, Vector3.right * 10f));
+			Assert.Equal(BirdState.Flocking, birds[0].currentstate);
+			Assert.True(SoundPlayed("SeagullSpeak"));
+			play.Run(2f);
+			Assert.True(Vector3.Distance(perch, birds[0].transform.position) > 5f, "bird at " + birds[0].transform.position + " v " + birds[0].flockingVelocity + " " + birds[0].currentstate);
+			Assert.True(play.RunUntil(() => birds[0].currentstate == BirdState.Resting, 25f), "bird never settled: " + birds[0].currentstate);
+			play.Run(1f);
+			Assert.True(Vector3.Distance(perch, birds[0].transform.position) < 0.1f);
+
+			Collider sword = Object.Instantiate(Object.FindObjectOfType<PrefabHolder>().swordPrefab, birds[1].transform.position + Vector3.left, Quaternion.identity).GetComponent<Collider>();
+			sword.attachedRigidbody.velocity = Vector3.right * 12f;
+			Physics.SimulateCollision(birds[1].GetComponent<Collider>(), sword, Vector3.right * 12f, birds[1].transform.position);
+			Engine.Step();
+			Assert.False(birds[1].enabled);
+			Assert.All(birds[1].GetComponentsInChildren<Renderer>(), r => Assert.False(r.enabled));
+			Assert.All(birds[1].GetComponentsInChildren<Collider>(), c => Assert.False(c.enabled));
+			Assert.True(SoundPlayed("SeagullSplat"));
+			Assert.True(birds[2].enabled);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	static Collider Weapon(System.Func<PrefabHolder, WeaponBase> pick, Vector3 at)
+	{
+		return Object.Instantiate(pick(Object.FindObjectOfType<PrefabHolder>()), at, Quaternion.identity).GetComponent<Collider>();
+	}
+
+	[Fact]
+	public void CratesBreakUnderHardHitsAndBouldersYieldOnlyToHeavyWeapons()
+	{
+		using (Play play = new Play())
+		{
+			StartTrialRound(play);
+			GameObject crateObject = GameHost.Build.Object("Crate", null, new Vector3(5f, 1f, 5f));
+			Collider crate = GameHost.Build.Box(crateObject, Vector3.one * 2f);
+			BreakableProp prop = crateObject.AddComponent<BreakableProp>();
+			prop.health = 3f;
+			prop.soundEffectName = "DoorBreak";
+			prop.brokenPrefab = Engine.Prefab("BrokenCrate", root => {
+				for (int i = 0; i < 3; i++)
+				{
+					GameObject plank = GameHost.Build.Object("Plank" + i, root.transform, new Vector3(0f, i * 0.6f - 0.6f, 0f));
+					GameHost.Build.Box(plank, new Vector3(2f, 0.5f, 2f));
+					GameHost.Build.Body(plank, 1f);
+				}
+			});
+
+			Collider rock = Thrown("Rock", new Vector3(5f, 1f, 3f), Vector3.forward * 10f);
+			Physics.SimulateCollision(crate, rock, Vector3.forward * 10f, new Vector3(5f, 1f, 4f));
+			Engine.Step();
+			Assert.True(crateObject != null);
+			Assert.True(SoundPlayed("DoorBreak"));
+
+			Physics.SimulateCollision(crate, rock, Vector3.forward * 20f, new Vector3(5f, 1f, 4f));
+			Engine.Step();
+			Assert.True(crateObject == null);
+			GameObject broken = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == "BrokenCrate(Clone)");
+			Assert.NotNull(broken);
+			Assert.Equal(new Vector3(5f, 1f, 5f), broken.transform.position);
+			Assert.Contains(broken.GetComponentsInChildren<Rigidbody>(), r => r.velocity.magnitude > 0.1f);
+
+			Rigidbody boulder = Object.Instantiate(Object.FindObjectOfType<PrefabHolder>().boulderPrefab, new Vector3(-5f, 2f, 5f), Quaternion.identity).GetComponent<Rigidbody>();
+			Collider sword = Weapon(h => h.swordPrefab, new Vector3(-7f, 2f, 5f));
+			Physics.SimulateCollision(boulder.GetComponent<Collider>(), sword, Vector3.right * 30f, new Vector3(-6f, 2f, 5f));
+			Engine.Step();
+			Assert.Equal(Vector3.zero, boulder.velocity);
+
+			Collider armorBreaker = Weapon(h => h.armorBreakerPrefab, new Vector3(-7f, 2f, 5f));
+			Physics.SimulateCollision(boulder.GetComponent<Collider>(), armorBreaker, Vector3.right * 15f, new Vector3(-6f, 2f, 5f));
+			Engine.Step();
+			Assert.True(boulder.velocity.x > 1f);
+			Assert.False(SoundPlayed("RockImpact"));
+			Physics.SimulateCollision(boulder.GetComponent<Collider>(), armorBreaker, Vector3.right * 40f, new Vector3(-6f, 2f, 5f));
+			Engine.Step();
+			Assert.True(SoundPlayed("RockImpact"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void SpringboardFiresOnceFromItsPadThenResetsAndTheOutOfBoundsPitKillsAFighter()
+	{
+		using (Play play = new Play())
+		{
+			StartTrialRound(play);
+			GameObject board = GameHost.Build.Object("Springboard", null, new Vector3(20f, 0f, 0f));
+			board.SetActive(false);
+			GameHost.Build.Body(board, 10f);
+			ConfigurableJoint joint = board.AddComponent<ConfigurableJoint>();
+			Collider pad = GameHost.Build.Box(GameHost.Build.Object("Pad", board.transform, new Vector3(0f, 1f, 0f)), new Vector3(4f, 0.3f, 4f));
+			Collider frame = GameHost.Build.Box(GameHost.Build.Object("Frame", board.transform), new Vector3(5f, 1f, 5f));
+			SpringBoard spring = board.AddComponent<SpringBoard>();
+			spring.joint = joint;
+			spring.triggerCollider = pad;
+			board.SetActive(true);
+			play.Run(0.1f);
+
+			Collider crate = Thrown("Crate", new Vector3(20f, 2f, 0f), Vector3.down * 3f);
+			Physics.SimulateCollision(frame, crate, Vector3.down * 3f, new Vector3(20f, 0.5f, 0f));
+			crate.attachedRigidbody.isKinematic = true;
+			Physics.SimulateCollision(pad, crate, Vector3.down * 3f, new Vector3(20f, 1f, 0f));
+			Engine.Step();
+			Assert.Equal(Vector3.zero, joint.targetPosition);
+
+			crate.attachedRigidbody.isKinematic = false;
+			Physics.SimulateCollision(pad, crate, Vector3.down * 3f, new Vector3(20f, 1f, 0f));
+			Engine.Step();
+			Assert.Equal(new Vector3(0f, 0f, -10f), joint.targetPosition);
+
+			Enemy fighter = GameController.instance.GetComponent<EnemySpawner>().SpawnEnemy(new EnemySetupInfo { rightHandWeapon = EnemyWeaponType.Sword, leftHandWeapon = EnemyWeaponType.None, difficulty = 1 }, new Vector3(20f, 0f, 6f), Quaternion.identity, null);
+			play.Run(0.5f);
+			Collider foot = fighter.GetComponentsInChildren<SeverableLimb>().First().GetComponent<Collider>();
+			Physics.SimulateCollision(pad, foot, Vector3.down * 3f, new Vector3(20f, 1f, 0f));
+			Engine.Step();
+			Assert.True(fighter.IsStunned);
+
+			play.Run(2f);
+			Assert.NotEqual(new Vector3(0f, 0f, -10f), joint.targetPosition);
+			Assert.True(play.RunUntil(() => joint.targetPosition == Vector3.zero, 1.2f));
+			Physics.SimulateCollision(pad, crate, Vector3.down * 3f, new Vector3(20f, 1f, 0f));
+			Engine.Step();
+			Assert.Equal(new Vector3(0f, 0f, -10f), joint.targetPosition);
+
+			GameObject pit = GameHost.Build.Object("OutOfBounds", null, new Vector3(0f, -20f, 0f));
+			Collider pitFloor = GameHost.Build.Box(pit, new Vector3(300f, 1f, 300f));
+			pit.AddComponent<OutOfBoundsGladiatorKiller>();
+			play.Run(3f);
+			Physics.SimulateCollision(pitFloor, foot, Vector3.down * 10f, foot.transform.position);
+			Engine.Step();
+			Assert.True(fighter.dead);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void LeftoversDespawnInAPuffOnlyWhenFarFromThePlayer()
+	{
+		using (Play play = new Play())
+		{
+			StartTrialRound(play);
+			GameObject near = Thrown("NearBolt", GameController.PlayerHead.position + Vector3.forward * 5f, Vector3.zero).gameObject;
+			GameObject far = Thrown("FarBolt", GameController.PlayerHead.position + Vector3.forward * 40f, Vector3.zero).gameObject;
+			near.AddComponent<DespawnTracker>().despawnDelay = 1f;
+			far.AddComponent<DespawnTracker>().despawnDelay = 1f;
+			play.Run(0.9f);
+			Assert.True(far != null);
+			play.Run(0.2f);
+			Assert.True(far == null);
+			Assert.True(SoundPlayed("WeaponDisappearPuff"));
+			play.Run(3f);
+			Assert.True(near != null);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void CellCameraSwitchesOnFollowsTheHeadAndZHidesItsOverlay()
+	{
+		using (Play play = new Play())
+		{
+			play.Load("CellScene JEM");
+			CellCamera follow = Object.FindObjectOfType<CellCamera>();
+			Camera camera = follow.GetComponent<Camera>();
+			play.Run(0.2f);
+			Assert.False(camera.enabled);
+			play.Run(0.2f);
+			Assert.True(camera.enabled);
+			Assert.True(follow.enabled);
+			play.Run(2f);
+			Assert.True(Vector3.Distance(follow.transform.position, follow.playerHead.position) < 0.5f);
+
+			Tap(KeyCode.Z);
+			Assert.False(follow.hackHideCanvas.gameObject.activeSelf);
+			Tap(KeyCode.Z);
+			Assert.True(follow.hackHideCanvas.gameObject.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void DebugFlyCameraMovesWithKeysPushesWhatIsUnderTheCursorAndFires()
+	{
+		using (Play play = new Play())
+		{
+			StartTrialRound(play);
+			PrefabHolder prefabs = Object.FindObjectOfType<PrefabHolder>();
+			GameObject go = GameHost.Build.Object("FlyCamera", null, new Vector3(0f, 5f, -10f));
+			go.AddComponent<Camera>();
+			SimpleCameraMoveAndPush fly = go.AddComponent<SimpleCameraMoveAndPush>();
+			fly.pushForce = 50f;
+			fly.impulseForce = 5f;
+			fly.fireVelocity = 30f;
+			fly.firePrefab = prefabs.spikedRockPrefab.gameObject;
+			Engine.Step();
+
+			Hold(KeyCode.W, 1f);
+			Assert.InRange(go.transform.position.z, -4.2f, -3.8f);
+
+			Rigidbody crate = GameHost.Build.Body(GameHost.Build.Object("Crate", null, new Vector3(0f, 5f, 10f)), 1f);
+			GameHost.Build.Box(crate.gameObject, Vector3.one * 2f);
+			Input.SetMousePosition(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
+			Input.SetMouseButton(0, true);
+			play.Run(0.5f);
+			Input.SetMouseButton(0, false);
+			Engine.Step();
+			Assert.InRange(crate.velocity.z, 20f, 30f);
+			crate.velocity = Vector3.zero;
+			Tap(KeyCode.Mouse1);
+			Assert.Equal(5f, crate.velocity.z, 3);
+
+			Tap(KeyCode.Space);
+			WeaponBase fired = Object.FindObjectsOfType<WeaponBase>().Single(w => w.type == WeaponType.SpikedRock);
+			Assert.Equal(30f, fired.GetComponent<Rigidbody>().velocity.z, 3);
+			Assert.Equal(1f, fired.transform.position.z, 3);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void LowriderShowcaseMountsTheRiderCyclesSpotlightsAndAnswersItsKeys()
+	{
+		using (Play play = new Play())
+		{
+			StartTrialRound(play);
+			PrefabHolder prefabs = Object.FindObjectOfType<PrefabHolder>();
+			EnemySpawner spawner = GameController.instance.GetComponent<EnemySpawner>();
+			EnemySetupInfo esi = new EnemySetupInfo { rightHandWeapon = EnemyWeaponType.None, leftHandWeapon = EnemyWeaponType.None, difficulty = 1 };
+			GameObject stage = GameHost.Build.Object("Lowrider", null);
+			stage.SetActive(false);
+			LowriderScene show = stage.AddComponent<LowriderScene>();
+			show.crab = Object.Instantiate(prefabs.crabPrefab, new Vector3(10f, 0f, 10f), Quaternion.identity);
+			show.rider = spawner.SpawnEnemy(esi, new Vector3(10f, 0f, 10f), Quaternion.identity, null);
+			show.rapper = spawner.SpawnEnemy(esi, new Vector3(-10f, 0f, 10f), Quaternion.identity, null);
+			show.rapBounceSpeed = 4f;
+			show.rapBounceHeight = 0.5f;
+			show.lightSpeed = 0.5f;
+			show.spotlights = new Light[3];
+			for (int i = 0; i < show.spotlights.Length; i++)
+			{
+				show.spotlights[i] = GameHost.Build.Object("Spotlight" + i, stage.transform, new Vector3(i * 4f, 10f, 0f)).AddComponent<Light>();
+				show.spotlights[i].enabled = false;
+			}
+			stage.SetActive(true);
+			play.Run(0.1f);
+
+			Assert.Same(show.crab, show.rider.MountedToCrab);
+			Assert.Same(show.rider, show.crab.jockey);
+			Assert.True(show.spotlights[0].enabled);
+			play.Run(0.5f);
+			Assert.Equal(new[] { false, true, false }, show.spotlights.Select(l => l.enabled).ToArray());
+
+			CharacterMaintainHeight bounce = show.rapper.pelvis.GetComponent<CharacterMaintainHeight>();
+			float[] heights = new float[20];
+			for (int i = 0; i < heights.Length; i++)
+			{
+				Engine.Step();
+				heights[i] = bounce.bonusHeight;
+			}
+			Assert.InRange(heights.Min(), 1.5f, 2.5f);
+			Assert.InRange(heights.Max(), 1.5f, 2.5f);
+			Assert.True(heights.Max() - heights.Min() > 0.2f);
+
+			bool bouncing = show.crab.bouncing;
+			Tap(KeyCode.Space);
+			Assert.NotEqual(bouncing, show.crab.bouncing);
+			Tap(KeyCode.F1);
+			Assert.Equal(0.5f, Time.timeScale);
+			Tap(KeyCode.F1);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}
