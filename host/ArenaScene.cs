@@ -217,7 +217,8 @@ namespace GameHost {
 
 		/// <summary>
 		/// The emperor in his box across the arena, his sign (the player's look target) and the cutscenes he speaks:
-		/// a generic intro and victory, and one of each per trial ("Cutscene_" + trial name).
+		/// a generic intro and victory, and one of each per trial ("Cutscene_" + trial name). Achilles' intro ends with the
+		/// salute: his side salutes the emperor, who waits for the player's raised hand.
 		/// </summary>
 		static void Emperor(MetagameConfiguration config, PrefabHolder prefabs) {
 			GameObject box = GameHost.Build.Object("EmperorBox", null, new Vector3(0f, 0f, 75f));
@@ -253,6 +254,8 @@ namespace GameHost {
 			foreach (TrialLevelScriptable trial in config.trialLevels) {
 				directory.campaignCutscenes.Add(CutscenePair("Cutscene_" + trial.name, trial.trialDescription, "Well fought! Raise your arms for the crowd!"));
 			}
+			Cutscene achillesIntro = directory.campaignCutscenes.Find(c => c.name == "Cutscene_Champion2").startCutscene;
+			achillesIntro.parts = new[] { achillesIntro.parts[0], new CutscenePart { startText = "Salute your Emperor!", criteria = CutscenePart.CompletionCriteria.Salute, headAction = CutscenePart.HeadAction.Talk, audioClipName = "" } };
 			TutorialController tutorial = tutorialObject.AddComponent<TutorialController>();
 			tutorial.naziHead = emperor;
 			tutorial.cutsceneDirectory = directory;

@@ -4,7 +4,8 @@ using UnityEngine;
 namespace GameHost {
 	/// <summary>
 	/// The gladiator ragdoll template: a jointed body about 18 units tall facing +z, its muscle
-	/// chains and follow rigs, the AI with its action clips, head, voice, eyes, jaw and heart.
+	/// chains and follow rigs, the AI with its action clips, head (and the gibs it bursts into), voice,
+	/// eyes, jaw and heart.
 	/// </summary>
 	public static class EnemyPrefab {
 		static int character;
@@ -181,6 +182,8 @@ namespace GameHost {
 			relay.vomitOnDamage = true;
 			relay.canGib = true;
 			relay.gibHealthCutoff = -40f;
+			relay.gibHolderPrefab = Gibs("HeadGibs", "Gib");
+			relay.gibHolderPinata = Gibs("HeadGibsPinata", "GibPinata");
 			Transform t = head.transform;
 			GameObject skull = Build.Object("Skull", t);
 			head.skull = skull;
@@ -243,6 +246,23 @@ namespace GameHost {
 			Build.Visual(heart.meshPinata, "HeartPinata");
 			heart.meshPinata.SetActive(false);
 			heart.spurtPoints = new[] { Build.Object("Spurt", go.transform, new Vector3(0, 0.6f, 0)).transform };
+			heart.removalBloodSpurtParticles = Build.Object("RemovalBloodSpurt", go.transform).AddComponent<ParticleSystem>();
+			heart.removalCandySpurtParticles = Build.Object("RemovalCandySpurt", go.transform).AddComponent<ParticleSystem>();
+		}
+
+		/// <summary>
+		/// The pieces a burst head flies apart into: a few loose bodies that its GibHolder throws.
+		/// </summary>
+		static GibHolder Gibs(string name, string material) {
+			return Engine.Prefab(name, root => {
+				root.AddComponent<GibHolder>();
+				for (int i = 0; i < 4; i++) {
+					GameObject piece = Build.Object("Gib" + i, root.transform, new Vector3((i % 2 - 0.5f) * 1.2f, (i / 2 - 0.5f) * 1.2f, 0));
+					Build.Sphere(piece, 0.5f);
+					Build.Visual(piece, material);
+					piece.AddComponent<Gib>().rigidbody = Build.Body(piece, 0.3f);
+				}
+			}).GetComponent<GibHolder>();
 		}
 
 		/// <summary>

@@ -19,7 +19,6 @@ namespace GameHost {
 		public static Player Create(Transform parent, Vector3 localPos, bool inCombatScene, PrefabHolder prefabHolder) {
 			int playerLayer = LayerMask.NameToLayer("Player");
 			GameObject root = Build.Object("Player", parent, localPos);
-			root.transform.localScale = Vector3.one * 11f;
 			Player player = root.AddComponent<Player>();
 			InputReader input = root.AddComponent<InputReader>();
 
@@ -87,6 +86,8 @@ namespace GameHost {
 			player.handRight = Hand("Controller (right)", root.transform, new Vector3(0.25f, 1.2f, 0.3f), SteamVR_TrackedObject.EIndex.Device2);
 			input.leftController = player.handLeft.GetComponent<SteamVR_TrackedObject>();
 			input.rightController = player.handRight.GetComponent<SteamVR_TrackedObject>();
+			// Scaled last: a child parented to a scaled rig keeps its world size, and the parts are sized in metres.
+			root.transform.localScale = Vector3.one * 11f;
 			return player;
 		}
 

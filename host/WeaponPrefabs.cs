@@ -4,8 +4,8 @@ using UnityEngine;
 namespace GameHost {
 	/// <summary>
 	/// Weapon templates. A weapon's pivot is its grip: the root holds the WeaponBase, the grip
-	/// (WeaponHandle), the body, collider and damager; flails and nunchucks add a jointed head, two-
-	/// handed weapons a jointed front grip.
+	/// (WeaponHandle), the body, collider and damager; stabbing weapons a heart stab point 2 units behind
+	/// the tip; flails and nunchucks add a jointed head, two-handed weapons a jointed front grip.
 	/// </summary>
 	public static class WeaponPrefabs {
 		public static void Fill(PrefabHolder h) {
@@ -70,7 +70,9 @@ namespace GameHost {
 				handle.setRotationOnGrab = handle.setPositionOnGrab = true;
 				handle.grabOrientTransform = Build.Object("Grip", root.transform).transform;
 				weapon.grabbable = handle;
-				Damager(root, damage);
+				DamagerRigidbody damager = Damager(root, damage);
+				if (damage == DamageType.Stab)
+					damager.heartStabPoint = Build.Object("HeartStabPoint", root.transform, new Vector3(0, 0, length * 0.9f - 2f)).transform;
 				root.AddComponent<WeaponImpactSound>();
 				if (damage == DamageType.Cut || damage == DamageType.Stab)
 					root.AddComponent<WeaponBlood>();

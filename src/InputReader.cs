@@ -424,11 +424,11 @@ public class InputReader : MonoBehaviour
                 {
                     if (Options.Instance.movementMode == MovementMode.GornTouchpadPress)
                     {
-                        return (SteamVR_Controller.Input((int)instance.leftController.index).GetPressDown(EVRButtonId.k_EButton_Grip));
+                        return (SteamVR_Controller.Input((int)instance.leftController.index).GetPressDown(EVRButtonId.k_EButton_Axis0));
                     }
                     else
                     {
-                        if (SteamVR_Controller.Input((int)instance.leftController.index).GetPressDown(EVRButtonId.k_EButton_Axis0))
+                        if (SteamVR_Controller.Input((int)instance.leftController.index).GetPressDown(EVRButtonId.k_EButton_Grip))
                         {
                             return true;
                         }
@@ -475,11 +475,11 @@ public class InputReader : MonoBehaviour
                 {
                     if (Options.Instance.movementMode == MovementMode.GornTouchpadPress)
                     {
-                        return (SteamVR_Controller.Input((int)instance.rightController.index).GetPressDown(EVRButtonId.k_EButton_Grip));
+                        return (SteamVR_Controller.Input((int)instance.rightController.index).GetPressDown(EVRButtonId.k_EButton_Axis0));
                     }
                     else
                     {
-                        if (SteamVR_Controller.Input((int)instance.rightController.index).GetPressDown(EVRButtonId.k_EButton_Axis0))
+                        if (SteamVR_Controller.Input((int)instance.rightController.index).GetPressDown(EVRButtonId.k_EButton_Grip))
                         {
                             return true;
                         }

@@ -643,7 +643,7 @@ public class MetagameController : MonoBehaviour
 			esi.type = SpecialEnemyType.BadgerMancer;
 			esi.helmet = esi.belt = esi.leftHandArmor = esi.rightHandArmor = esi.leftLowerBracer =
 				esi.rightLowerBracer = esi.leftKneepad = esi.rightKneepad = esi.belt = true;
-			esi.rightHandWeapon = esi.leftHandWeapon = EnemyWeaponType.Gladius;
+			esi.rightHandWeapon = esi.leftHandWeapon = EnemyWeaponType.Badger;
 			if (isForEndless)
 				esi.leftHandWeapon = EnemyWeaponType.None;
 			break;

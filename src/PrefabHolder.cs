@@ -212,6 +212,8 @@ public class PrefabHolder : MonoBehaviour
 				return GetWeaponPrefab(WeaponType.Morningstar).gameObject;
 			case PlayerInventoryItem.Shield:
 				return GetWeaponPrefab(WeaponType.Shield).gameObject;
+			case PlayerInventoryItem.ThrowingShield:
+				return GetWeaponPrefab(WeaponType.ThrowingShield).gameObject;
 			// Tower shield is only reachable through the enemy lookup, since the WeaponType switch
 			// has no case for it.
 			case PlayerInventoryItem.TowerShield:
