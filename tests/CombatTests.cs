@@ -72,6 +72,22 @@ public class CombatTests
 
 	static readonly Vector3 Across = new Vector3(200f, 0f, 0f);
 
+	static WeaponBase EnterAchillesIntro(Play play)
+	{
+		Trial(play, "Champion2");
+		play.Load("TestVR");
+		play.Run(0.2f);
+		WeaponBase sword = Object.FindObjectsOfType<WeaponBase>().First(w => w.wieldedBy == null && w.grabbable.isCurrentlyGrabbale);
+		Assert.True(Grip(play, GameController.Player.handRight, sword.grabbable, GameHost.PlayerRig.RightDevice));
+		Assert.True(play.RunUntil(() => GameController.GetEnemies().All(e => e.AI.state == EnemyAI.State.Saluting), 10f));
+		return sword;
+	}
+
+	static int Rocks()
+	{
+		return Object.FindObjectsOfType<WeaponBase>().Count(w => w.type == WeaponType.SpikedRock);
+	}
+
 	[Fact]
 	public void SwordCutToTheChestHurtsBleedsAndKnocksButDoesNotStun()
 	{
@@ -188,7 +204,7 @@ public class CombatTests
 	}
 
 	[Fact]
-	public void MaceBlowsBurstTheHead()
+	public void MaceBlowsBurstTheHeadIntoGibs()
 	{
 		using (Play play = new Play())
 		{
@@ -203,6 +219,9 @@ public class CombatTests
 			Assert.True(head == null);
 			Assert.True(enemy.IsDead);
 			Assert.Equal(1, Counted(StyleAction.MaceKill));
+			Gib[] gibs = Object.FindObjectsOfType<Gib>();
+			Assert.NotEmpty(gibs);
+			Assert.All(gibs, gib => Assert.NotEqual(Vector3.zero, gib.rigidbody.velocity));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -306,6 +325,46 @@ public class CombatTests
 	}
 
 	[Fact]
+	public void SpearDrivenIntoTheHeartRipsItOutWhenPulledBack()
+	{
+		using (Play play = new Play())
+		{
+			Trial(play, "Trial1").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Spear };
+			WeaponBase spear = EnterArena(play);
+			Enemy enemy = GameController.GetEnemies()[0];
+			Heart heart = enemy.chest.GetComponentInChildren<Heart>();
+			Vector3 inward = -enemy.chest.transform.forward;
+			Vector3 entry = heart.transform.position - inward;
+			BoxCollider shaft = spear.GetComponent<BoxCollider>();
+			spear.transform.rotation = Quaternion.LookRotation(inward);
+			spear.transform.position = entry - inward * (shaft.center.z + shaft.size.z / 2f);
+			play.Run(0.1f);
+			Vector3 thrust = inward * 60f;
+
+			Swing(play, spear, thrust);
+			Assert.True(Physics.SimulateCollision(enemy.chest.collider, shaft, thrust, entry, inward));
+			ConfigurableJoint impale = spear.GetComponentsInChildren<ConfigurableJoint>().Single(j => j.gameObject == spear.gameObject && j.zMotion == ConfigurableJointMotion.Limited);
+			spear.transform.position += impale.connectedBody.transform.TransformPoint(impale.connectedAnchor) - spear.transform.TransformPoint(impale.anchor);
+			play.Run(0.1f);
+			Assert.Equal(spear.transform, heart.transform.parent);
+			Assert.Equal(1, Counted(StyleAction.HeartRemoval));
+			Assert.False(enemy.IsDead);
+
+			spear.transform.position -= inward * 3f;
+			play.Run(0.3f);
+			Assert.True(impale == null);
+			Assert.True(heart.hasBeenRemoved);
+			Assert.True(heart.removalBloodSpurtParticles.isPlaying);
+			Assert.True(enemy.IsDead);
+			Assert.Equal(1, Counted(StyleAction.SpearKill));
+			Assert.True(play.RunUntil(() => heart.transform.parent == null, 1f));
+			Assert.Equal(spear.GetComponent<Rigidbody>(), heart.GetComponent<FixedJoint>().connectedBody);
+			Assert.True(heart.GetComponent<Grabbable>().isCurrentlyGrabbale);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void EnemyIsNotHurtBySwordItsCutOffHandStillGrips()
 	{
 		using (Play play = new Play())
@@ -348,6 +407,46 @@ public class CombatTests
 
 			Assert.True(giant.IsDead);
 			Assert.Equal(1, Counted(StyleAction.ParryKill));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void InAchillesIntroHisSideSalutesAndTheFightStartsOnlyOnThePlayersSalute()
+	{
+		using (Play play = new Play())
+		{
+			EnterAchillesIntro(play);
+			Assert.Contains("Salute your Emperor!", Object.FindObjectOfType<TutorialController>().text.text);
+			play.Run(5f);
+			Assert.Equal(GameController.State.Tutorial, GameController.GameState);
+			Assert.All(GameController.GetEnemies(), e => Assert.Equal(EnemyAI.State.Saluting, e.AI.state));
+
+			Player player = GameController.Player;
+			player.handLeft.transform.position = player.head.position + new Vector3(-3f, 4f, 0f);
+			Assert.True(play.RunUntil(() => GameController.GameState == GameController.State.Fighting, 3f));
+			Assert.True(play.RunUntil(() => GameController.GetEnemies().All(e => e.AI.state == EnemyAI.State.Fighting), 10f));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void SwordThrownAtASalutingEnemyInTheIntroIsBooedAndPunishedWithRocks()
+	{
+		using (Play play = new Play())
+		{
+			WeaponBase sword = EnterAchillesIntro(play);
+			Enemy achilles = GameController.GetEnemies()[0];
+			int rocks = Rocks();
+			SteamVR_Controller.Input(GameHost.PlayerRig.RightDevice).SetAxis(EVRButtonId.k_EButton_Axis1, Vector2.zero);
+			Assert.True(play.RunUntil(() => sword.grabbable.grabbedBy == null, 1f));
+
+			SwingAndHit(play, achilles.chest, sword, new Vector3(0f, 0f, 120f));
+
+			Assert.Equal(GameController.State.Fighting, GameController.GameState);
+			Assert.Equal(rocks + 2, Rocks());
+			Assert.True(play.RunUntil(() => Object.FindObjectsOfType<NaziTalkingHead>().Any(h => !h.isMainHead && h.GetComponent<GvrAudioSource>().clip != null && h.GetComponent<GvrAudioSource>().clip.name == "Boo"), 3f));
+			Assert.Equal(EnemyAI.State.Fighting, achilles.AI.state);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -61,9 +61,5 @@ namespace LansaTor {
 		public static void RumbleController(Device device, float strength) {
 			rumble[(int)device] = Mathf.Clamp01(strength);
 		}
-
-		public static float GetRumble(Device device) {
-			return rumble[(int)device];
-		}
 	}
 }
