@@ -20,4 +20,26 @@ public class FlowTests
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
+
+	[Theory]
+	[InlineData("Title")]
+	[InlineData("CellScene JEM")]
+	[InlineData("CellScene_PartyModeLobby")]
+	[InlineData("TestVR")]
+	[InlineData("TestVR_Night")]
+	[InlineData("TestVR Enviro 02")]
+	[InlineData("Test DeathPit")]
+	public void EverySceneLoadsAndRunsWithoutAnErrorLine(string scene)
+	{
+		using (Play play = new Play())
+		{
+			FileIO.SaveOptions();
+			play.Restart();
+			play.Load(scene);
+			play.Run(1f);
+			Assert.Equal(scene, Play.Scene);
+			Assert.DoesNotContain(Engine.LogLines, l => l.StartsWith("Error"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
 }
