@@ -88,6 +88,57 @@ public class CombatTests
 		return Object.FindObjectsOfType<WeaponBase>().Count(w => w.type == WeaponType.SpikedRock);
 	}
 
+	static IEnumerable<NaziTalkingHead> Crowd
+	{
+		get { return Object.FindObjectsOfType<NaziTalkingHead>().Where(h => !h.isMainHead); }
+	}
+
+	static bool CrowdSounds(params string[] clips)
+	{
+		return Crowd.Any(h => h.GetComponent<GvrAudioSource>().clip != null && clips.Contains(h.GetComponent<GvrAudioSource>().clip.name));
+	}
+
+	static bool Says(Enemy enemy, string line)
+	{
+		AudioClip clip = enemy.head.GetComponent<GvrAudioSource>().clip;
+		return clip != null && clip.name == line;
+	}
+
+	/// <summary>
+	/// Counts the coins in the arena at the end of each frame, before a scene load of that frame takes them away.
+	/// </summary>
+	class CoinCounter : MonoBehaviour
+	{
+		public int most;
+
+		void LateUpdate()
+		{
+			most = Mathf.Max(most, Object.FindObjectsOfType<Rigidbody>().Count(b => b.name == "Coin(Clone)"));
+		}
+	}
+
+	static string ObjectiveText
+	{
+		get { return GameController.instance.text.text.Trim(); }
+	}
+
+	static LevelSetupInfo TrialWithObjective(Play play, ObjectiveInfo objective)
+	{
+		LevelSetupInfo trial = Trial(play, "Trial1");
+		trial.objectives = new List<ObjectiveInfo> { objective };
+		return trial;
+	}
+
+	static void KillTheRest(Play play, WeaponBase sword)
+	{
+		for (int i = 0; i < 8 && !GameController.IsFinished; i++)
+		{
+			foreach (Enemy enemy in GameController.GetEnemies().ToList())
+				SwingAndHit(play, enemy.head, sword, Across);
+			play.Run(0.5f);
+		}
+	}
+
 	[Fact]
 	public void SwordCutToTheChestHurtsBleedsAndKnocksButDoesNotStun()
 	{
@@ -447,6 +498,182 @@ public class CombatTests
 			Assert.Equal(rocks + 2, Rocks());
 			Assert.True(play.RunUntil(() => Object.FindObjectsOfType<NaziTalkingHead>().Any(h => !h.isMainHead && h.GetComponent<GvrAudioSource>().clip != null && h.GetComponent<GvrAudioSource>().clip.name == "Boo"), 3f));
 			Assert.Equal(EnemyAI.State.Fighting, achilles.AI.state);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ASeveredArmPopsUpItsStyleBubbleThereUnlessPopupsAreHidden()
+	{
+		using (Play play = new Play())
+		{
+			WeaponBase sword = ArmPlayer(play, "Trial1");
+			Enemy enemy = GameController.GetEnemies()[0];
+
+			Swing(play, sword, Across);
+			Vector3 at = enemy.leftUpperArm.transform.position;
+			Assert.True(Hit(enemy.leftUpperArm, sword, Across));
+			StyleActionBubble bubble = Object.FindObjectsOfType<StyleActionBubble>().Single();
+			Assert.Equal("LimbSevered", bubble.text.text);
+			Assert.True(Vector3.Distance(at, bubble.transform.position) < 0.5f);
+
+			play.Run(0.1f);
+			Options.Instance.hideStylePopups = true;
+			SwingAndHit(play, enemy.rightUpperArm, sword, Across);
+			Assert.Equal(2, Counted(StyleAction.LimbSevered));
+			Assert.Equal(new[] { bubble }, Object.FindObjectsOfType<StyleActionBubble>());
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void KillSoonAfterParryingAnOrdinaryEnemysAttackingFistIsAParryKill()
+	{
+		using (Play play = new Play())
+		{
+			WeaponBase sword = ArmPlayer(play, "Trial1");
+			Enemy enemy = GameController.GetEnemies()[0];
+			GameController.Player.transform.position = enemy.pelvis.transform.position + enemy.transform.forward * 12f * enemy.HalfScale - Vector3.up * enemy.pelvis.transform.position.y;
+			Assert.True(play.RunUntil(() => enemy.rightFist.IsAttacking || enemy.leftFist.IsAttacking, 20f));
+			FisticuffFist fist = enemy.rightFist.IsAttacking ? enemy.rightFist : enemy.leftFist;
+			Vector3 block = Across.normalized * 2f * 11.5f / GameController.ForceToDamageMultiplier;
+
+			Swing(play, sword, block);
+			Assert.True(Hit(fist, sword, block));
+			Assert.Equal(1, Counted(StyleAction.Parry));
+			play.Run(0.1f);
+			SwingAndHit(play, enemy.head, sword, Across);
+
+			Assert.True(enemy.IsDead);
+			Assert.Equal(1, Counted(StyleAction.ParryKill));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheCrowdMumblesLaughsAtAKillAndTwelveAndAHalfSecondsLaterAnEnemyInsultsThePlayer()
+	{
+		using (Play play = new Play())
+		{
+			WeaponBase sword = ArmPlayer(play, "Trial1");
+			Enemy first = GameController.GetEnemies()[0];
+			Enemy second = GameController.GetEnemies()[1];
+			Assert.True(play.RunUntil(() => CrowdSounds("Mumble", "Whisper"), 5f));
+			Assert.False(CrowdSounds("Laugh"));
+
+			Swing(play, sword, Across);
+			Assert.True(Hit(first.head, sword, Across));
+			float laughedAt = Time.time;
+			Assert.True(play.RunUntil(() => CrowdSounds("Laugh"), 1.5f));
+			Assert.True(play.RunUntil(() => Says(second, "Insult"), 20f));
+			Assert.InRange(Time.time - laughedAt, 12.5f, 13f);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ZappingTheEmperorMakesTheCrowdThrowRocksButZappingTheSkyDoesNot()
+	{
+		using (Play play = new Play())
+		{
+			Trial(play, "Trial1");
+			play.Load("TestVR");
+			play.Run(0.2f);
+			Controller hand = GameController.Player.handRight;
+			int rocks = Rocks();
+
+			hand.transform.rotation = Quaternion.Euler(-90f, 0f, 0f);
+			SteamVR_Controller.Input(GameHost.PlayerRig.RightDevice).SetPress(EVRButtonId.k_EButton_Grip, true);
+			play.Run(3f);
+			Assert.True(hand.fist.IsZapping);
+			Assert.Equal(rocks, Rocks());
+
+			Transform emperor = Object.FindObjectOfType<TutorialController>().naziHead.transform;
+			hand.transform.rotation = Quaternion.LookRotation(emperor.position - hand.fist.handModelGameobject.transform.position);
+			Assert.True(play.RunUntil(() => Rocks() > rocks, 2f));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void WinningTheLastRoundMakesTheCrowdShowerThePlayerWithCoins()
+	{
+		using (Play play = new Play())
+		{
+			WeaponBase sword = ArmPlayer(play, "Champion1");
+			Enemy champion = GameController.GetEnemies().Single();
+			for (int i = 0; i < 3 && !champion.IsDead; i++)
+				SwingAndHit(play, champion.head, sword, Across);
+			Assert.True(play.RunUntil(() => GameController.IsFinished, 10f));
+			CoinCounter coins = new GameObject("CoinCounter").AddComponent<CoinCounter>();
+			Object.DontDestroyOnLoad(coins);
+			Assert.True(play.RunUntil(() => Object.FindObjectOfType<TutorialController>().text.text == "Well fought! Raise your arms for the crowd!<color=#00000000></color>", 20f));
+			Player player = GameController.Player;
+			player.handLeft.transform.position = player.head.position + new Vector3(-3f, 4f, 0f);
+			player.handRight.transform.position = player.head.position + new Vector3(3f, 4f, 0f);
+			Assert.Equal(0, coins.most);
+
+			Assert.True(play.RunUntil(() => Play.Scene == "CellScene JEM", 5f));
+			Assert.True(coins.most > 0);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void AComboLostToItsTimeOutStartsOverAndOnceDoneTheRestMustBeKilled()
+	{
+		using (Play play = new Play())
+		{
+			TrialWithObjective(play, new ObjectiveInfo { type = ObjectiveInfo.Type.Combo, styleAction = StyleAction.LimbSevered, amount = 2, timeOut = 3f });
+			WeaponBase sword = EnterArena(play);
+			Enemy first = GameController.GetEnemies()[0];
+			Enemy second = GameController.GetEnemies()[1];
+			Assert.True(play.RunUntil(() => GameController.GateIsDown, 20f));
+			Engine.Step();
+			Assert.StartsWith("Combo: (LimbSevered) \n 0/2", ObjectiveText);
+
+			Swing(play, sword, Across);
+			Assert.True(Hit(first.leftUpperArm, sword, Across));
+			float cutAt = Time.time;
+			Assert.StartsWith("Combo: (LimbSevered) \n 1/2", ObjectiveText);
+			Assert.True(play.RunUntil(() => ObjectiveText.Contains(" 0/2"), 5f));
+			Assert.InRange(Time.time - cutAt, 3f, 3.1f);
+
+			SwingAndHit(play, first.rightUpperArm, sword, Across);
+			SwingAndHit(play, second.leftUpperArm, sword, Across);
+			Assert.Equal("Defeat all enemies", ObjectiveText);
+			play.Run(1f);
+			Assert.False(GameController.IsFinished);
+			KillTheRest(play, sword);
+			Assert.True(GameController.IsFinished);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ASurviveObjectiveCountsDownAndTheRoundIsNotWonBeforeItRunsOut()
+	{
+		using (Play play = new Play())
+		{
+			TrialWithObjective(play, new ObjectiveInfo { type = ObjectiveInfo.Type.Survive, amount = 12 });
+			WeaponBase sword = EnterArena(play);
+			Assert.True(play.RunUntil(() => GameController.GateIsDown, 20f));
+			Engine.Step();
+			Assert.StartsWith("Survive: ", ObjectiveText);
+			int left = int.Parse(ObjectiveText.Substring("Survive: ".Length));
+			float shownAt = Time.time;
+
+			List<Enemy> first = GameController.GetEnemies().ToList();
+			foreach (Enemy enemy in first)
+				SwingAndHit(play, enemy.head, sword, Across);
+			Assert.All(first, enemy => Assert.True(enemy.IsDead));
+			play.Run(0.5f);
+			Assert.False(GameController.IsFinished);
+			Assert.True(play.RunUntil(() => ObjectiveText == "Defeat all enemies", 15f));
+			Assert.InRange(Time.time - shownAt, left - 0.5f, left + 0.5f);
+
+			KillTheRest(play, sword);
+			Assert.True(GameController.IsFinished);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

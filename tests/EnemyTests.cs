@@ -108,6 +108,37 @@ public class EnemyTests
 		return Engine.RunUntil(() => LastLine(enemy) == line, seconds);
 	}
 
+	static void Kick(Enemy enemy, Collider thing)
+	{
+		foreach (SeverableFoot foot in new[] { enemy.leftFoot, enemy.rightFoot })
+			Assert.True(Physics.SimulateCollision(foot.collider, thing, enemy.chest.transform.forward * -3f, foot.transform.position));
+	}
+
+	/// <summary>
+	/// The physics engine's part of standing, leaving the ground and landing: both feet touch or leave the floor.
+	/// </summary>
+	static void StandOnTheGround(Enemy enemy, string message)
+	{
+		Collider floor = Object.FindObjectsOfType<Collider>().First(c => c.gameObject.layer == LayerMask.NameToLayer("Ground"));
+		foreach (SeverableFoot foot in new[] { enemy.leftFoot, enemy.rightFoot })
+			Assert.True(Physics.SimulateCollision(foot.collider, floor, Vector3.down * 5f, foot.transform.position, Vector3.up, null, message));
+	}
+
+	static void FaceFrom(Enemy enemy, float distance)
+	{
+		Vector3 forward = enemy.chest.transform.forward;
+		forward.y = 0f;
+		GameController.Player.head.position = enemy.chest.transform.position + forward.normalized * distance;
+	}
+
+	/// <summary>
+	/// The physics engine's part of an aimed shot: the bow arm reaches the point its muscle chain pulls it to.
+	/// </summary>
+	static void ReachWithTheBowArm(Enemy bowman)
+	{
+		bowman.rightFist.transform.position = bowman.rightArmMuscle.targetTransform.position;
+	}
+
 	// Job 28: the AI picks and runs clips.
 
 	[Fact]
@@ -206,6 +237,87 @@ public class EnemyTests
 			Assert.True(play.RunUntil(() => !knifeThrow.IsBusy, 3f));
 			Assert.Null(thrower.rightFist.grabHand.GrabbedObject);
 			Assert.Null(knife.holsteredTo);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void AnEnemyWhoLostALegRollsOffHisBackThenCrawlsOnAlternateArms()
+	{
+		using (Play play = new Play())
+		{
+			StartTrial(play, "Trial1");
+			WaitForTheFight(play);
+			Enemy crippled = Enemies[0];
+			Enemy other = Enemies[1];
+			FaceFrom(crippled, 150f);
+			ActionClipHolder clips = crippled.AI.clipHolder;
+
+			Assert.True(Swing(WeaponOf(other), crippled.leftShin, 200f));
+			play.Run(0.1f);
+			Assert.True(crippled.leftFoot.IsSevered);
+			Assert.True(crippled.hasLostLeg);
+			ComeToRest(crippled);
+
+			crippled.chest.transform.rotation = Quaternion.LookRotation(Vector3.up, Vector3.back);
+			Assert.True(play.RunUntil(() => crippled.AI.currentClip == clips.rollOverClip, 3f));
+
+			crippled.chest.transform.rotation = Quaternion.LookRotation(Vector3.down, Vector3.forward);
+			Assert.True(play.RunUntil(() => crippled.AI.currentClip == clips.crawlClip, 3f));
+			bool firstArm = clips.crawlClip.leftArm;
+			Assert.True(play.RunUntil(() => !clips.crawlClip.IsBusy, 3f));
+			Assert.True(play.RunUntil(() => clips.crawlClip.IsBusy, 1f));
+			Assert.NotEqual(firstArm, clips.crawlClip.leftArm);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void AStuckStepAgainstABodyBecomesASweepButNotAgainstALivingFriend()
+	{
+		using (Play play = new Play())
+		{
+			StartTrial(play, "Trial1");
+			WaitForTheFight(play);
+			Enemy stepper = Enemies[0];
+			Enemy friend = Enemies[1];
+			ActionClipHolder clips = stepper.AI.clipHolder;
+			FaceFrom(stepper, 150f);
+			Assert.True(play.RunUntil(() => stepper.AI.currentClip == clips.takeStepClip, 2f));
+
+			Kick(stepper, friend.leftShin.collider);
+			Assert.False(play.RunUntil(() => stepper.AI.currentClip == clips.rightArmSweepClip, 2f));
+
+			Assert.True(Swing(WeaponOf(stepper), friend.head, 200f));
+			Assert.True(friend.dead);
+			Kick(stepper, friend.leftShin.collider);
+			Assert.True(play.RunUntil(() => stepper.AI.currentClip == clips.rightArmSweepClip, 2f));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ABowmanNocksAnArrowAndShootsItAtThePlayer()
+	{
+		using (Play play = new Play())
+		{
+			StartTrial(play, "Trial1", lsi => {
+				lsi.enemies.RemoveAt(1);
+				lsi.enemies[0].rightHandWeapon = EnemyWeaponType.Bow;
+			});
+			WaitForTheFight(play);
+			Enemy bowman = Enemies[0];
+			CharacterActionClip fire = bowman.AI.clipHolder.fireBowClip;
+			Assert.True(play.RunUntil(() => bowman.AI.currentClip == fire, 5f));
+			Assert.True(Says(bowman, "RangedWarningBow", 3f));
+			Assert.True(play.RunUntil(() => {
+				ReachWithTheBowArm(bowman);
+				return !fire.IsBusy;
+			}, 5f));
+			play.Run(0.1f);
+			Vector3 toPlayer = GameController.Player.head.position - bowman.chest.transform.position;
+			Arrow arrow = Object.FindObjectsOfType<Arrow>().Single(a => a.GetComponent<Rigidbody>().velocity.magnitude > 10f);
+			Assert.True(Vector3.Angle(arrow.GetComponent<Rigidbody>().velocity, toPlayer) < 30f);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -391,6 +503,152 @@ public class EnemyTests
 			Assert.NotNull(mancer.rightFist.grabHand.GrabbedObject.GetComponent<BadgerBody>());
 			Assert.NotNull(mancer.leftFist.grabHand.GrabbedObject.GetComponent<BadgerBody>());
 			play.Run(3f);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheMountainLeapsFromAfarStaysAirborneUntilHisFeetLandThenIsStunned()
+	{
+		using (Play play = new Play())
+		{
+			StartChampionBattle(play, ChampionType.Mountain);
+			WaitForTheFight(play);
+			Enemy mountain = Enemies.Single(e => e.type == SpecialEnemyType.Mountain);
+			CharacterActionClip leap = mountain.AI.clipHolder.twoHandedOverheadLeap;
+			StandOnTheGround(mountain, "OnCollisionEnter");
+			FaceFrom(mountain, mountain.AI.attackRange * 2.5f);
+
+			Assert.True(play.RunUntil(() => mountain.AI.currentClip == leap, 3f));
+			Assert.True(Says(mountain, "GOLIATH_LEAP", 1f));
+			play.Run(1f);
+			StandOnTheGround(mountain, "OnCollisionExit");
+			play.Run(3f);
+			Assert.True(leap.IsBusy);
+			Assert.False(mountain.IsStunned);
+
+			StandOnTheGround(mountain, "OnCollisionEnter");
+			play.Run(0.05f);
+			Assert.False(leap.IsBusy);
+			Assert.True(mountain.IsStunned);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheMountainsSpinAttackLeavesHisArmsDazed()
+	{
+		using (Play play = new Play())
+		{
+			StartChampionBattle(play, ChampionType.Mountain);
+			WaitForTheFight(play);
+			Enemy mountain = Enemies.Single(e => e.type == SpecialEnemyType.Mountain);
+			CharacterActionClip spin = mountain.AI.clipHolder.twoHandedSpin;
+			FaceFrom(mountain, mountain.AI.attackRange * 0.5f);
+
+			Assert.True(play.RunUntil(() => mountain.AI.currentClip == spin, 20f));
+			Assert.False(mountain.IsDazed);
+			Assert.True(Says(mountain, "GOLIATH_SPIN", 3f));
+			Assert.True(play.RunUntil(() => !spin.IsBusy, 5f));
+			Assert.True(mountain.IsDazed);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheDefenderDodgesAPlayerRushingAtHimAndGetsUpAfter()
+	{
+		using (Play play = new Play())
+		{
+			StartChampionBattle(play, ChampionType.Defender);
+			WaitForTheFight(play);
+			Enemy defender = Enemies.Single(e => e.type == SpecialEnemyType.Defender);
+			ActionClipHolder clips = defender.AI.clipHolder;
+			FaceFrom(defender, 60f);
+			play.Run(1f);
+
+			Transform head = GameController.Player.head;
+			Assert.True(play.RunUntil(() => {
+				Vector3 toward = defender.chest.transform.position - head.position;
+				toward.y = 0f;
+				if (toward.magnitude > 12f)
+					head.position += toward.normalized * 40f / 60f;
+				return defender.AI.currentClip == clips.dodgeClip;
+			}, 5f));
+			Assert.True(Says(defender, "Effort", 0.5f));
+			Assert.True(play.RunUntil(() => defender.AI.currentClip == clips.getUpClip, 3f));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheGiantShrugsOffADazingBlowAndAStunningOneOnlyDazesHimBriefly()
+	{
+		using (Play play = new Play())
+		{
+			StartTrial(play, "Trial2", lsi => lsi.enemies[0].type = SpecialEnemyType.Giant);
+			WaitForTheFight(play);
+			Enemy giant = Enemies.Single(e => e.type == SpecialEnemyType.Giant);
+			Enemy maceman = Enemies.First(e => e.rightFist.WieldedWeaponType == WeaponType.Mace);
+			Assert.True(Swing(WeaponOf(maceman), giant.chest, 30f));
+			play.Run(0.05f);
+			Assert.False(giant.IsDazed);
+
+			play.Run(0.5f);
+			Assert.True(Swing(WeaponOf(maceman), giant.chest, 80f));
+			play.Run(0.05f);
+			Assert.True(giant.IsDazed);
+			Assert.False(giant.IsStunned);
+			play.Run(0.7f);
+			Assert.False(giant.IsDazed);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Theory]
+	[InlineData(ChampionType.Achilles, 600f, "ArmorGold")]
+	[InlineData(ChampionType.Mountain, 135f, null)]
+	[InlineData(ChampionType.Defender, 100f, "ArmorBronze")]
+	public void ChampionsArmourIsToughenedAndCoatedByType(ChampionType champion, float helmetHealth, string coat)
+	{
+		using (Play play = new Play())
+		{
+			StartChampionBattle(play, champion);
+			play.Run(1f);
+			Enemy enemy = Enemies[0];
+			ArmorPiece helmet = enemy.head.armorPiece;
+			Assert.Equal(helmetHealth, helmet.health, 3);
+			if (coat != null)
+				Assert.All(enemy.GetComponentsInChildren<ArmorPiece>(), piece => Assert.Equal(coat, piece.GetComponentInChildren<Renderer>().sharedMaterial.name));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ACutMakesTheEnemyCryOutWithAShockedFaceAndTheKillingBlowClosesHisEyes()
+	{
+		using (Play play = new Play())
+		{
+			StartTrial(play, "Trial1");
+			WaitForTheFight(play);
+			Enemy victim = Enemies[0];
+			Collider sword = WeaponOf(Enemies[1]);
+			SkinnedMeshRenderer face = victim.meshRenderer;
+
+			Assert.True(Swing(sword, victim.chest, 120f));
+			Assert.True(Says(victim, "Pain", 0.2f));
+			play.Run(0.3f);
+			Assert.False(victim.IsDazed);
+			Assert.True(face.GetBlendShapeWeight(4) > 75f);
+
+			play.Run(1f);
+			Assert.True(Swing(sword, victim.head, 200f));
+			play.Run(0.1f);
+			Assert.True(victim.dead);
+			Assert.Equal("Death", LastLine(victim));
+			Assert.Equal(100f, face.GetBlendShapeWeight(7));
+			Assert.Equal(100f, face.GetBlendShapeWeight(8));
+			Assert.Equal(0f, face.GetBlendShapeWeight(4));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
