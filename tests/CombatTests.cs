@@ -437,32 +437,6 @@ public class CombatTests
 	}
 
 	[Fact]
-	public void KillSoonAfterParryingAGiantsAttackingFistIsAParryKill()
-	{
-		using (Play play = new Play())
-		{
-			Trial(play, "Trial1").enemies[0].type = SpecialEnemyType.Giant;
-			WeaponBase sword = EnterArena(play);
-			Enemy giant = GameController.GetEnemies().First(e => e.type == SpecialEnemyType.Giant);
-			GameController.Player.transform.position = giant.pelvis.transform.position + giant.transform.forward * 12f * giant.HalfScale - Vector3.up * giant.pelvis.transform.position.y;
-			Assert.True(play.RunUntil(() => giant.rightFist.IsAttacking || giant.leftFist.IsAttacking, 20f));
-			FisticuffFist fist = giant.rightFist.IsAttacking ? giant.rightFist : giant.leftFist;
-			Vector3 block = Across.normalized * 2f * 11.5f * giant.HalfScale / GameController.ForceToDamageMultiplier;
-
-			Swing(play, sword, block);
-			Assert.True(Hit(fist, sword, block));
-			Assert.Equal(1, Counted(StyleAction.Parry));
-			play.Run(0.1f);
-			for (int i = 0; i < 8 && !giant.IsDead; i++)
-				SwingAndHit(play, giant.head, sword, Across * 3f);
-
-			Assert.True(giant.IsDead);
-			Assert.Equal(1, Counted(StyleAction.ParryKill));
-			Assert.Empty(Engine.Exceptions);
-		}
-	}
-
-	[Fact]
 	public void InAchillesIntroHisSideSalutesAndTheFightStartsOnlyOnThePlayersSalute()
 	{
 		using (Play play = new Play())

@@ -416,6 +416,7 @@ public class EnemyTests
 			Assert.True(play.RunUntil(() => Enemies.Count(e => e.AI.isLackeyFor == defender) == 2, 20f));
 			play.Run(1f);
 			Assert.All(Enemies.Where(e => e.AI.isLackeyFor == defender), e => Assert.Same(defender.AI.target, e.AI.target));
+			Assert.All(Enemies.Where(e => e.AI.isLackeyFor == defender), e => Assert.Equal(WeaponType.Bow, e.rightFist.WieldedWeaponType));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

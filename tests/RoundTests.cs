@@ -375,22 +375,6 @@ public class RoundTests
 		}
 	}
 
-	[Fact]
-	public void TheDefenderCallsInBowmen()
-	{
-		using (Play play = new Play())
-		{
-			StartFromCell(play, () => CellController.StartChampionBattle(ChampionType.Defender), "TestVR_Night");
-			Enemy defender = GameController.GetEnemies().Single();
-			Assert.Equal(SpecialEnemyType.Defender, defender.type);
-			WaitForTheFight(play);
-			Assert.True(play.RunUntil(() => GameController.GetEnemies().Any(e => e.AI.isLackeyFor == defender), 5f));
-			Enemy lackey = GameController.GetEnemies().First(e => e.AI.isLackeyFor == defender);
-			Assert.Equal(WeaponType.Bow, lackey.rightFist.WieldedWeaponType);
-			Assert.Empty(Engine.Exceptions);
-		}
-	}
-
 	// Job 15: win
 
 	[Fact]

@@ -16,10 +16,7 @@ namespace Oculus.Platform {
 	}
 
 	public class Request<T> {
-		public ulong RequestID;
-
 		public Request(ulong requestID) {
-			RequestID = requestID;
 		}
 	}
 

@@ -17,7 +17,6 @@ public static class SteamVR_Controller {
 
 	public class Device {
 		public readonly int index;
-		public ushort lastHapticPulse;
 		public int hapticPulseCount;
 		ulong pressed, touched, lastPressed, pendingPressed, pendingTouched;
 		Vector2[] axes = new Vector2[3];
@@ -59,7 +58,6 @@ public static class SteamVR_Controller {
 		}
 
 		public void TriggerHapticPulse(ushort durationMicroSec, EVRButtonId buttonId) {
-			lastHapticPulse = durationMicroSec;
 			hapticPulseCount++;
 		}
 

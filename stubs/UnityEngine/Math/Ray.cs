@@ -14,6 +14,5 @@ namespace UnityEngine {
 			set { m_Direction = value.normalized; }
 		}
 
-		public Vector3 GetPoint(float distance) { return origin + m_Direction * distance; }
 	}
 }

@@ -30,10 +30,6 @@ namespace UnityEngine {
 			return -1;
 		}
 
-		public static string LayerToName(int layer) {
-			return layer >= 0 && layer < 32 ? Names[layer] : "";
-		}
-
 		public static int GetMask(params string[] layerNames) {
 			int mask = 0;
 			foreach (string layerName in layerNames) {
