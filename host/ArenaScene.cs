@@ -48,6 +48,7 @@ namespace GameHost {
 			game.gate = SpikeGate();
 			game.abandonGameFlippySwitch = Lever(new Vector3(-14f, 10f, -6f), controllerObject);
 			game.partyModeESIs = PartyModeSetups();
+			game.levels = GameData.ArcadeLevels();
 			game.text = Label("ObjectivesText", CanvasObject("ObjectivesCanvas", null, new Vector3(0f, 40f, 72f)).transform, "");
 			// No objectiveDisplayCamera yet: with it, UpdateObjectivesText reads objectives[0], which endless, custom and
 			// party rounds do not have; the objectives are written to game.text instead.
@@ -218,7 +219,8 @@ namespace GameHost {
 		/// <summary>
 		/// The emperor in his box across the arena, his sign (the player's look target) and the cutscenes he speaks:
 		/// a generic intro and victory, and one of each per trial ("Cutscene_" + trial name). Achilles' intro ends with the
-		/// salute: his side salutes the emperor, who waits for the player's raised hand.
+		/// salute: his side salutes the emperor, who waits for the player's raised hand. The first trial's intro is the
+		/// tutorial: a fist, a weapon taken up, an arrow at the emperor's head.
 		/// </summary>
 		static void Emperor(MetagameConfiguration config, PrefabHolder prefabs) {
 			GameObject box = GameHost.Build.Object("EmperorBox", null, new Vector3(0f, 0f, 75f));
@@ -255,7 +257,12 @@ namespace GameHost {
 				directory.campaignCutscenes.Add(CutscenePair("Cutscene_" + trial.name, trial.trialDescription, "Well fought! Raise your arms for the crowd!"));
 			}
 			Cutscene achillesIntro = directory.campaignCutscenes.Find(c => c.name == "Cutscene_Champion2").startCutscene;
-			achillesIntro.parts = new[] { achillesIntro.parts[0], new CutscenePart { startText = "Salute your Emperor!", criteria = CutscenePart.CompletionCriteria.Salute, headAction = CutscenePart.HeadAction.Talk, audioClipName = "" } };
+			achillesIntro.parts = new[] { achillesIntro.parts[0], TutorialPart("Salute your Emperor!", CutscenePart.CompletionCriteria.Salute) };
+			Cutscene firstTrialIntro = directory.campaignCutscenes.Find(c => c.name == "Cutscene_Trial1").startCutscene;
+			firstTrialIntro.parts = new[] { firstTrialIntro.parts[0],
+				TutorialPart("Make a fist: hold the trigger!", CutscenePart.CompletionCriteria.HoldTrigger),
+				TutorialPart("Now take up a weapon!", CutscenePart.CompletionCriteria.HoldWeapon),
+				TutorialPart("Shoot an arrow at my head, if you dare!", CutscenePart.CompletionCriteria.HitHead) };
 			TutorialController tutorial = tutorialObject.AddComponent<TutorialController>();
 			tutorial.naziHead = emperor;
 			tutorial.cutsceneDirectory = directory;
@@ -263,6 +270,10 @@ namespace GameHost {
 			tutorial.canvas = canvas.GetComponent<Canvas>();
 			tutorial.text = Label("EmperorText", canvas.transform, "");
 			tutorial.emperorScroll = Scroll("EmperorScroll", tutorialObject.transform);
+		}
+
+		static CutscenePart TutorialPart(string text, CutscenePart.CompletionCriteria criteria) {
+			return new CutscenePart { startText = text, criteria = criteria, headAction = CutscenePart.HeadAction.Talk, audioClipName = "" };
 		}
 
 		static CutsceneScriptable CutscenePair(string name, string introText, string victoryText) {

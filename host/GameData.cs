@@ -27,11 +27,31 @@ namespace GameHost {
 				Trial("Champion1", "Defeat the Berserker.", "", GameMode.Champion, ChampionType.Berserker, Enemy(EnemyWeaponType.Axe)),
 				Trial("Champion2", "Defeat Achilles.", "", GameMode.Champion, ChampionType.Achilles, Enemy(EnemyWeaponType.Spear))
 			};
+			config.trialLevels[0].levelSetupInfo.playerWeapons.Add(PlayerInventoryItem.Bow);
 			config.trialLevels[2].levelSetupInfo.enemies.ForEach(e => e.helmet = e.breastPlate = true);
 			config.trialLevels[3].levelSetupInfo.enemies[0].type = SpecialEnemyType.Berserker;
 			config.trialLevels[4].levelSetupInfo.enemies[0].type = SpecialEnemyType.Achilles;
 			metagame.configuration = config;
 			return metagame;
+		}
+
+		/// <summary>
+		/// The arenas' authored rounds, played in order before random ones (the Arcade button's first rounds).
+		/// </summary>
+		public static LevelSetupInfo[] ArcadeLevels() {
+			LevelSetupInfo first = new LevelSetupInfo();
+			first.enemies.Add(Enemy(EnemyWeaponType.Sword));
+			first.enemies.Add(Enemy(EnemyWeaponType.Mace));
+			first.enemies[0].leftHandWeapon = EnemyWeaponType.Shield;
+			first.enemies[0].helmet = true;
+			first.playerWeapons.Add(PlayerInventoryItem.Sword);
+			LevelSetupInfo second = new LevelSetupInfo();
+			second.enemies.Add(Enemy(EnemyWeaponType.Axe));
+			second.enemies.Add(Enemy(EnemyWeaponType.Spear));
+			second.enemies.Add(Enemy(EnemyWeaponType.Sword));
+			second.enemies.ForEach(e => e.helmet = e.breastPlate = true);
+			second.playerWeapons.Add(PlayerInventoryItem.Mace);
+			return new[] { first, second };
 		}
 
 		static Sprite Blank(string name) {

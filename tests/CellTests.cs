@@ -78,7 +78,7 @@ public class CellTests
 		Trigger(false);
 	}
 
-	static void Press(DiageticButton button)
+	internal static void Press(DiageticButton button)
 	{
 		Transform cap = button.joint.transform;
 		cap.localPosition = new Vector3(0f, 0f, CellScene.ButtonTravel * 1.5f);

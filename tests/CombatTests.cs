@@ -124,7 +124,7 @@ public class CombatTests
 
 	static LevelSetupInfo TrialWithObjective(Play play, ObjectiveInfo objective)
 	{
-		LevelSetupInfo trial = Trial(play, "Trial1");
+		LevelSetupInfo trial = Trial(play, "Trial2");
 		trial.objectives = new List<ObjectiveInfo> { objective };
 		return trial;
 	}
@@ -144,7 +144,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			WeaponBase sword = ArmPlayer(play, "Trial1");
+			WeaponBase sword = ArmPlayer(play, "Trial2");
 			Enemy enemy = GameController.GetEnemies()[0];
 
 			SwingAndHit(play, enemy.chest, sword, Across);
@@ -163,7 +163,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			Trial(play, "Trial1").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Mace };
+			Trial(play, "Trial2").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Mace };
 			WeaponBase mace = EnterArena(play);
 			Enemy enemy = GameController.GetEnemies()[0];
 
@@ -184,7 +184,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			Trial(play, "Trial1").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Mace };
+			Trial(play, "Trial2").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Mace };
 			WeaponBase mace = EnterArena(play);
 			Enemy enemy = GameController.GetEnemies()[0];
 			int teeth = enemy.head.teeth.Count;
@@ -202,7 +202,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			WeaponBase sword = ArmPlayer(play, "Trial1");
+			WeaponBase sword = ArmPlayer(play, "Trial2");
 			Enemy enemy = GameController.GetEnemies()[0];
 
 			SwingAndHit(play, enemy.leftUpperArm, sword, Across);
@@ -223,7 +223,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			WeaponBase sword = ArmPlayer(play, "Trial1");
+			WeaponBase sword = ArmPlayer(play, "Trial2");
 			Enemy enemy = GameController.GetEnemies()[0];
 			SwingAndHit(play, enemy.leftUpperArm, sword, Across);
 			float health = enemy.health;
@@ -240,7 +240,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			WeaponBase sword = ArmPlayer(play, "Trial1");
+			WeaponBase sword = ArmPlayer(play, "Trial2");
 			Enemy enemy = GameController.GetEnemies()[0];
 
 			SwingAndHit(play, enemy.head, sword, Across);
@@ -259,7 +259,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			Trial(play, "Trial1").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Mace };
+			Trial(play, "Trial2").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Mace };
 			WeaponBase mace = EnterArena(play);
 			Enemy enemy = GameController.GetEnemies()[0];
 			Head head = enemy.head;
@@ -282,7 +282,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			WeaponBase sword = ArmPlayer(play, "Trial1");
+			WeaponBase sword = ArmPlayer(play, "Trial2");
 			Enemy first = GameController.GetEnemies()[0];
 			Enemy second = GameController.GetEnemies()[1];
 
@@ -332,7 +332,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			Trial(play, "Trial1").enemies[0].leftHandWeapon = EnemyWeaponType.Shield;
+			Trial(play, "Trial2").enemies[0].leftHandWeapon = EnemyWeaponType.Shield;
 			WeaponBase sword = EnterArena(play);
 			Enemy enemy = GameController.GetEnemies().First(e => e.leftFist.GetComponent<GrabHand>().GrabbedObject != null);
 			DamageableShieldChunk chunk = enemy.leftFist.GetComponent<GrabHand>().GrabbedObject.GetComponentInChildren<DamageableShieldChunk>();
@@ -352,7 +352,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			Trial(play, "Trial1").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Spear };
+			Trial(play, "Trial2").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Spear };
 			WeaponBase spear = EnterArena(play);
 			Enemy enemy = GameController.GetEnemies()[0];
 			Vector3 thrust = spear.transform.forward * 200f;
@@ -380,7 +380,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			Trial(play, "Trial1").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Spear };
+			Trial(play, "Trial2").playerWeapons = new List<PlayerInventoryItem> { PlayerInventoryItem.Spear };
 			WeaponBase spear = EnterArena(play);
 			Enemy enemy = GameController.GetEnemies()[0];
 			Heart heart = enemy.chest.GetComponentInChildren<Heart>();
@@ -420,7 +420,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			WeaponBase sword = ArmPlayer(play, "Trial1");
+			WeaponBase sword = ArmPlayer(play, "Trial2");
 			Enemy enemy = GameController.GetEnemies()[0];
 			WeaponBase own = enemy.rightFist.GetComponent<GrabHand>().GrabbedObject.GetComponent<WeaponHandle>().weaponBase;
 			SwingAndHit(play, enemy.rightLowerArm, sword, Across);
@@ -481,7 +481,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			WeaponBase sword = ArmPlayer(play, "Trial1");
+			WeaponBase sword = ArmPlayer(play, "Trial2");
 			Enemy enemy = GameController.GetEnemies()[0];
 
 			Swing(play, sword, Across);
@@ -505,7 +505,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			WeaponBase sword = ArmPlayer(play, "Trial1");
+			WeaponBase sword = ArmPlayer(play, "Trial2");
 			Enemy enemy = GameController.GetEnemies()[0];
 			GameController.Player.transform.position = enemy.pelvis.transform.position + enemy.transform.forward * 12f * enemy.HalfScale - Vector3.up * enemy.pelvis.transform.position.y;
 			Assert.True(play.RunUntil(() => enemy.rightFist.IsAttacking || enemy.leftFist.IsAttacking, 20f));
@@ -529,7 +529,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			WeaponBase sword = ArmPlayer(play, "Trial1");
+			WeaponBase sword = ArmPlayer(play, "Trial2");
 			Enemy first = GameController.GetEnemies()[0];
 			Enemy second = GameController.GetEnemies()[1];
 			Assert.True(play.RunUntil(() => CrowdSounds("Mumble", "Whisper"), 5f));
@@ -550,7 +550,7 @@ public class CombatTests
 	{
 		using (Play play = new Play())
 		{
-			Trial(play, "Trial1");
+			Trial(play, "Trial2");
 			play.Load("TestVR");
 			play.Run(0.2f);
 			Controller hand = GameController.Player.handRight;

@@ -146,7 +146,7 @@ public class EnemyTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			play.Run(3f);
 			Enemy enemy = Enemies[0];
 			ActionClipHolder clips = enemy.AI.clipHolder;
@@ -217,7 +217,7 @@ public class EnemyTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1", lsi => {
+			StartTrial(play, "Trial2", lsi => {
 				lsi.enemies.RemoveAt(1);
 				lsi.enemies[0].rightHandWeapon = EnemyWeaponType.None;
 				lsi.enemies[0].leftHandWeapon = EnemyWeaponType.ThrowingKnife;
@@ -246,7 +246,7 @@ public class EnemyTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			WaitForTheFight(play);
 			Enemy crippled = Enemies[0];
 			Enemy other = Enemies[1];
@@ -277,7 +277,7 @@ public class EnemyTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			WaitForTheFight(play);
 			Enemy stepper = Enemies[0];
 			Enemy friend = Enemies[1];
@@ -301,7 +301,7 @@ public class EnemyTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1", lsi => {
+			StartTrial(play, "Trial2", lsi => {
 				lsi.enemies.RemoveAt(1);
 				lsi.enemies[0].rightHandWeapon = EnemyWeaponType.Bow;
 			});
@@ -371,7 +371,7 @@ public class EnemyTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1", lsi => lsi.royalRumble = true);
+			StartTrial(play, "Trial2", lsi => lsi.royalRumble = true);
 			WaitForTheFight(play);
 			play.Run(1f);
 			Enemy[] enemies = Enemies;
@@ -630,7 +630,7 @@ public class EnemyTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			WaitForTheFight(play);
 			Enemy victim = Enemies[0];
 			Collider sword = WeaponOf(Enemies[1]);

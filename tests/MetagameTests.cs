@@ -130,6 +130,7 @@ public class MetagameTests
 			saved.inventory.AddRange(new[] { PlayerInventoryItem.Bow, PlayerInventoryItem.Shield, PlayerInventoryItem.Gladius });
 			saved.unlockedButUnseenWeapons.AddRange(new[] { PlayerInventoryItem.Gladius, PlayerInventoryItem.Bow });
 			FileIO.SaveProgress(saved);
+			GameController.roundNumber = 2;
 
 			play.Load(MetagameController.STANDARD_ARENA);
 			play.Run(0.2f);

@@ -11,7 +11,7 @@ public class PlayerTests
 	static Player Arena(Play play, System.Action<LevelSetupInfo> setup)
 	{
 		play.Load("Title");
-		GameController.currentLevelSetup = MetagameController.GetTrial("Trial1");
+		GameController.currentLevelSetup = MetagameController.GetTrial("Trial2");
 		if (setup != null)
 			setup(GameController.currentLevelSetup);
 		play.Load("TestVR");

@@ -88,6 +88,27 @@ public class RoundTests
 		}
 	}
 
+	static void PressArcade(Play play)
+	{
+		play.Load("CellScene JEM");
+		play.Run(1.1f);
+		CellTests.Press(Object.FindObjectOfType<DiageticOptionsController>().demoButton);
+		Assert.True(play.RunUntil(() => Play.Scene == "TestVR" && GameController.instance != null, 2f));
+		play.Run(0.1f);
+	}
+
+	static void WinTheRound(Play play)
+	{
+		GameController round = GameController.instance;
+		WaitForTheFight(play);
+		KillEveryone(play);
+		Assert.True(GameController.IsFinished);
+		Assert.True(play.RunUntil(() => EmperorText == "The crowd loves you! Raise your arms!<color=#00000000></color>", 12f));
+		RaiseBothHands();
+		Assert.True(play.RunUntil(() => GameController.instance != round && GameController.instance != null, 6f));
+		play.Run(0.1f);
+	}
+
 	static void RaiseBothHands()
 	{
 		Player player = GameController.Player;
@@ -123,7 +144,7 @@ public class RoundTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			Input.TapKey(KeyCode.Escape);
 			Assert.True(play.RunUntil(() => Play.Scene == "CellScene JEM", 1f));
 			Assert.Empty(Engine.Exceptions);
@@ -135,7 +156,7 @@ public class RoundTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			FlippySwitch lever = GameController.instance.abandonGameFlippySwitch;
 			lever.transform.localRotation = Quaternion.Euler(-20f, 0f, 0f);
 			play.Run(1f);
@@ -154,7 +175,7 @@ public class RoundTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			SteamVR_Controller.Device device = SteamVR_Controller.Input(GameHost.PlayerRig.LeftDevice);
 			for (int i = 0; i < 2; i++)
 			{
@@ -176,7 +197,7 @@ public class RoundTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			GameController.roundNumber = 2;
 			Input.TapKey(KeyCode.F7);
 			Assert.True(play.RunUntil(() => Play.Scene == "Title", 1f));
@@ -206,7 +227,7 @@ public class RoundTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			Camera camera = GameController.instance.thirdpersonCamera;
 			Assert.False(camera.gameObject.activeSelf);
 			Input.TapKey(KeyCode.Space);
@@ -253,17 +274,38 @@ public class RoundTests
 	}
 
 	[Fact]
-	public void WithNoRoundChosenTheArenaMakesARandomOne()
+	public void TheArcadeButtonsFirstTwoRoundsAreTheAuthoredLevels()
 	{
 		using (Play play = new Play())
 		{
-			play.Load("TestVR");
-			play.Run(0.2f);
+			PressArcade(play);
+			Assert.Same(GameController.instance.levels[0], GameController.currentLevelSetup);
+			Assert.Equal(new[] { WeaponType.Sword, WeaponType.Mace }, GameController.GetEnemies().Select(e => e.rightFist.WieldedWeaponType));
+			WinTheRound(play);
+			Assert.Equal("TestVR", Play.Scene);
+			Assert.Equal(new[] { WeaponType.Axe, WeaponType.Spear, WeaponType.Sword }, GameController.GetEnemies().Select(e => e.rightFist.WieldedWeaponType));
+			Assert.Empty(GameController.instance.queuedEnemies);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ARandomRoundIsAnOrdinaryRoundAndWinningItRecordsNoChampion()
+	{
+		using (Play play = new Play())
+		{
+			PressArcade(play);
+			WinTheRound(play);
+			WinTheRound(play);
 			LevelSetupInfo level = GameController.currentLevelSetup;
-			Assert.NotNull(level);
-			Assert.InRange(level.enemies.Count, 1, 5);
+			Assert.DoesNotContain(level, GameController.instance.levels);
 			Assert.Equal(System.Math.Min(level.enemies.Count, 3), GameController.GetEnemies().Count);
-			Assert.Equal(level.enemies.Count - GameController.GetEnemies().Count, GameController.instance.queuedEnemies.Count);
+			WaitForTheFight(play);
+			Assert.Equal(1, GroupAIController.MaxEngagements);
+			WinTheRound(play);
+			Assert.True(GameController.lastRoundResult.victory);
+			Assert.DoesNotContain(StyleAction.DefeatChampion, GameController.lastRoundResult.styleActions);
+			Assert.Empty(MetagameController.PlayerProgress.defeatedChampions);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -295,11 +337,11 @@ public class RoundTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			Transform head = GameController.Player.head;
 			head.rotation = Quaternion.Euler(0f, 180f, 0f);
 			play.Run(10f);
-			Assert.Equal("Defeat two swordsmen.", EmperorText.Replace("<color=#00000000></color>", ""));
+			Assert.Equal("Defeat an axeman and a maceman.", EmperorText.Replace("<color=#00000000></color>", ""));
 			Assert.Equal(GameController.State.Tutorial, GameController.GameState);
 			Assert.Equal(0, GongImp.TimesTriggered("HitGong"));
 
@@ -315,11 +357,42 @@ public class RoundTests
 	}
 
 	[Fact]
-	public void StrikingTheGongCutsTheEmperorShort()
+	public void TheFirstTrialsIntroWaitsForAFistAGrabAndAnArrowInTheEmperorsHead()
 	{
 		using (Play play = new Play())
 		{
 			StartTrial(play, "Trial1");
+			Player player = GameController.Player;
+			Assert.True(play.RunUntil(() => EmperorText == "Make a fist: hold the trigger!<color=#00000000></color>", 15f));
+			play.Run(3f);
+			Assert.StartsWith("Make a fist", EmperorText);
+			SetTrigger(RightController, true);
+			Assert.True(play.RunUntil(() => EmperorText == "Now take up a weapon!<color=#00000000></color>", 15f));
+			SetTrigger(RightController, false);
+			play.Run(3f);
+			Assert.StartsWith("Now take up", EmperorText);
+
+			Bow bow = Object.FindObjectOfType<Bow>();
+			player.handLeft.transform.position += bow.transform.position - player.handLeft.fist.grabPointTransform.position;
+			SetTrigger(SteamVR_Controller.Input(GameHost.PlayerRig.LeftDevice), true);
+			Assert.True(play.RunUntil(() => EmperorText == "Shoot an arrow at my head, if you dare!<color=#00000000></color>", 15f));
+			play.Run(3f);
+			Assert.Equal(GameController.State.Tutorial, GameController.GameState);
+
+			Collider emperor = Object.FindObjectOfType<NaziTalkingHead>().GetComponent<Collider>();
+			Physics.SimulateCollision(emperor, bow.heldArrows[0].GetComponent<Collider>(), new Vector3(0f, 10f, 150f), emperor.transform.position);
+			Assert.True(play.RunUntil(() => GameController.GameState == GameController.State.Fighting, 3f));
+			Assert.Same(bow, player.handLeft.fist.grabHand.GrabbedObject);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void StrikingTheGongCutsTheEmperorShort()
+	{
+		using (Play play = new Play())
+		{
+			StartTrial(play, "Trial2");
 			WeaponBase sword = Object.FindObjectsOfType<WeaponBase>().First(w => w.type == WeaponType.Sword && w.wieldedBy == null);
 			Collider gong = Object.FindObjectOfType<Gong>().GetComponent<Collider>();
 			Physics.SimulateCollision(gong, sword.GetComponentInChildren<Collider>(), new Vector3(20f, 0f, 0f), gong.transform.position);
@@ -337,7 +410,7 @@ public class RoundTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			WaitForTheFight(play);
 			Assert.True(play.RunUntil(() => GameController.instance.text.text.Trim() == "KillEnemy 0/2", 5f));
 			Kill(GameController.GetEnemies()[0], new Vector3(0f, 0f, 10f));
@@ -382,7 +455,7 @@ public class RoundTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			UnlockProgressDisplayController fanfare = GameController.instance.unlockProgressDisplay;
 			WaitForTheFight(play);
 			KillEveryone(play);
@@ -391,7 +464,7 @@ public class RoundTests
 			Assert.Equal(1, GameController.roundNumber);
 			Assert.True(GameController.lastRoundResult.victory);
 			PlayerProgress saved = FileIO.LoadProgress();
-			Assert.Contains("Trial1", saved.completedTrials);
+			Assert.Contains("Trial2", saved.completedTrials);
 			Assert.Equal(1, saved.levelsBeaten);
 
 			Assert.True(play.RunUntil(() => fanfare.GetComponentInChildren<FanfareVictory>() != null, 5f));
@@ -404,7 +477,7 @@ public class RoundTests
 			RaiseBothHands();
 			Assert.True(play.RunUntil(() => GameController.GameState == GameController.State.Tutorial, 4f));
 			Assert.Equal("TestVR", Play.Scene);
-			Assert.Equal("Trial2", GameController.currentLevelSetup.trialName);
+			Assert.Equal("Trial3", GameController.currentLevelSetup.trialName);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -434,7 +507,7 @@ public class RoundTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			UnlockProgressDisplayController fanfare = GameController.instance.unlockProgressDisplay;
 			EndOfRoundFanfareDisplayInfo info = new EndOfRoundFanfareDisplayInfo();
 			info.playerVictory = true;
@@ -485,13 +558,13 @@ public class RoundTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			WaitForTheFight(play);
 			TakeAPunch(play, GameController.GetEnemies()[0]);
 			GameController first = GameController.instance;
 			Assert.True(play.RunUntil(() => GameController.instance != first && GameController.instance != null, 12f));
 			Assert.Equal("TestVR", Play.Scene);
-			Assert.Equal("Trial1", GameController.currentLevelSetup.trialName);
+			Assert.Equal("Trial2", GameController.currentLevelSetup.trialName);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -503,7 +576,7 @@ public class RoundTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			WaitForTheFight(play);
 			AudioLowPassFilter filter = GameController.Player.head.GetComponent<AudioLowPassFilter>();
 			Camera killCam = GameController.instance.killCam.GetComponent<Camera>();
@@ -529,7 +602,7 @@ public class RoundTests
 		using (Play play = new Play())
 		{
 			Options.Instance.difficulty = GameDifficulty.Nightmare;
-			StartTrial(play, "Trial1");
+			StartTrial(play, "Trial2");
 			WaitForTheFight(play);
 			Kill(GameController.GetEnemies()[0], new Vector3(0f, 0f, 10f));
 			Assert.False(GameController.TimeBumpActive);

@@ -9,7 +9,7 @@ public class ViewsTests
 	static void StartTrialRound(Play play)
 	{
 		play.Load("Title");
-		GameController.currentLevelSetup = MetagameController.GetTrial("Trial1");
+		GameController.currentLevelSetup = MetagameController.GetTrial("Trial2");
 		play.Load("TestVR");
 		play.Run(0.1f);
 	}
@@ -176,7 +176,7 @@ public class ViewsTests
 		{
 			StartTrialRound(play);
 			Text emperorText = Object.FindObjectOfType<TutorialController>().text;
-			Assert.Contains("Defeat two swordsmen.", emperorText.text);
+			Assert.Contains("Defeat an axeman and a maceman.", emperorText.text);
 			Assert.DoesNotContain(Engine.LogLines, l => l.Contains("cutscene"));
 			Assert.Empty(Engine.Exceptions);
 		}

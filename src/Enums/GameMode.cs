@@ -1,3 +1,3 @@
 public enum GameMode {
-	Champion, Endless, Party, Trial
+	Standard, Champion, Endless, Party, Trial
 }
