@@ -125,7 +125,6 @@ namespace GameHost {
 			relay.chopThreshhold = snap > 0f ? 40f : 0f;
 			Choppable choppable = go.AddComponent<Choppable>();
 			choppable.canBeChopped = choppable.canBeChoppedByHeavy = true;
-			choppable.bones = new[] { go.transform };
 			choppable.parentBoneTransform = parent;
 			if (parentLimb != null)
 				choppable.parentSpurter = Spurter(parentLimb.transform);

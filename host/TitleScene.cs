@@ -10,7 +10,6 @@ namespace GameHost {
 			GameObject title = GameHost.Build.Object("TitleScreen", null);
 			TitleScreenController controller = title.AddComponent<TitleScreenController>();
 			controller.spotlight = GameHost.Build.Object("Spotlight", title.transform, new Vector3(-10f, 10f, 0f)).transform;
-			controller.spotlight.gameObject.AddComponent<Light>();
 			controller.lightStartPos = GameHost.Build.Object("LightStart", title.transform, new Vector3(-10f, 10f, 0f)).transform;
 			controller.lightEndPos = GameHost.Build.Object("LightEnd", title.transform, new Vector3(10f, 10f, 0f)).transform;
 		}

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public class Animator : Behaviour {
-		readonly Dictionary<int, float> floats = new Dictionary<int, float>();
 		readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
 		readonly Dictionary<string, int> triggerCounts = new Dictionary<string, int>();
 		readonly Dictionary<string, KeyValuePair<string, float>> events = new Dictionary<string, KeyValuePair<string, float>>();
 
 		public string playedState { get; private set; }
-
-		public float playedNormalizedTime { get; private set; }
 
 		public float speed { get; set; } = 1f;
 
@@ -26,7 +23,6 @@ namespace UnityEngine {
 
 		public void Play(string stateName, int layer, float normalizedTime) {
 			playedState = stateName;
-			playedNormalizedTime = normalizedTime;
 			Fire(stateName);
 		}
 
@@ -37,16 +33,11 @@ namespace UnityEngine {
 			Fire(name);
 		}
 
-		public void SetFloat(int id, float value) { floats[id] = value; }
+		public void SetFloat(int id, float value) { }
 
 		public void SetBool(string name, bool value) { bools[StringToHash(name)] = value; }
 
 		// Scene/test entry points.
-		public float GetFloat(string name) {
-			float v;
-			return floats.TryGetValue(StringToHash(name), out v) ? v : 0f;
-		}
-
 		public bool GetBool(string name) {
 			bool v;
 			return bools.TryGetValue(StringToHash(name), out v) && v;

@@ -30,9 +30,6 @@ namespace UnityEngine {
 		internal static int building, PrefabDepth;
 		internal static Scene ActiveScene;
 
-		// Called after each fixed step's FixedUpdate, before WaitForFixedUpdate coroutines resume (the physics stand-in's hook).
-		internal static event Action FixedStepDone;
-
 		/// <summary>Every line Debug.Log* wrote since the last Reset.</summary>
 		public static readonly List<string> LogLines = new List<string>();
 
@@ -126,7 +123,6 @@ namespace UnityEngine {
 				try {
 					RunStarts();
 					SendToBehaviours("FixedUpdate");
-					if (FixedStepDone != null) FixedStepDone();
 					ResumeCoroutines(true);
 				} finally {
 					Time.inFixedStep = false;

@@ -5,7 +5,6 @@ namespace UnityEngine {
 	public class SkinnedMeshRenderer : Renderer {
 		public Mesh sharedMesh;
 		public Transform[] bones = new Transform[0];
-		public Transform rootBone;
 		Dictionary<int, float> blendShapeWeights = new Dictionary<int, float>();
 
 		public void BakeMesh(Mesh mesh) {
