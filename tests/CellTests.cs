@@ -41,24 +41,10 @@ public class CellTests
 		LoadCell(play);
 	}
 
-	static void Trigger(bool down)
-	{
-		SteamVR_Controller.Device device = SteamVR_Controller.Input(PlayerRig.RightDevice);
-		device.SetPress(EVRButtonId.k_EButton_Axis1, down);
-		device.SetAxis(EVRButtonId.k_EButton_Axis1, new Vector2(down ? 1f : 0f, 0f));
-		Engine.Run(3);
-	}
-
-	static void MoveHandTo(Vector3 grabPoint)
-	{
-		Controller hand = RightHand;
-		hand.transform.position += grabPoint - hand.fist.grabPointTransform.position;
-	}
-
 	static void Grab(Transform handle)
 	{
-		MoveHandTo(handle.position);
-		Trigger(true);
+		Play.MoveHandTo(handle.position);
+		Play.Trigger(true);
 	}
 
 	/// <summary>
@@ -75,7 +61,7 @@ public class CellTests
 	static void PullLever(FlippySwitch lever)
 	{
 		Tilt(lever.gameObject, -30f);
-		Trigger(false);
+		Play.Trigger(false);
 	}
 
 	static void Press(DiageticButton button)
@@ -102,14 +88,9 @@ public class CellTests
 	static void Slide(DiageticSlider slider, float value)
 	{
 		Grab(slider.handle.transform);
-		MoveHandTo(Vector3.Lerp(slider.minEnd.position, slider.maxEnd.position, value));
+		Play.MoveHandTo(Vector3.Lerp(slider.minEnd.position, slider.maxEnd.position, value));
 		Engine.Run(2);
-		Trigger(false);
-	}
-
-	static bool Playing(string sound)
-	{
-		return Object.FindObjectsOfType<GvrAudioSource>().Any(s => s.name == "Sound " + sound && s.isPlaying);
+		Play.Trigger(false);
 	}
 
 	static void Type(string letters)
@@ -390,7 +371,7 @@ public class CellTests
 			play.Run(0.1f);
 
 			Assert.Equal(1, door.locks[2].GetComponent<Animator>().TimesTriggered("Open"));
-			Assert.True(Playing("DoorLockOpen"));
+			Assert.True(Play.Sounded("DoorLockOpen"));
 			Assert.False(door.lockUnlockTrigger.GetComponent<Collider>().enabled);
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -492,7 +473,7 @@ public class CellTests
 
 			Tilt(lever, -90f);
 			Assert.True(play.RunUntil(() => elevator.transform.position.y > 30f, 3f));
-			Trigger(false);
+			Play.Trigger(false);
 			lever.transform.localRotation = Quaternion.Euler(-45f, 0f, 0f);
 			Assert.True(play.RunUntil(() => elevator.transform.position.y == 60f, 3f));
 			play.Run(0.5f);
@@ -502,7 +483,7 @@ public class CellTests
 			play.Run(1f);
 			Assert.Equal(60f, elevator.transform.position.y);
 			Assert.True(Object.FindObjectOfType<Player>().head.position.y > 60f);
-			Trigger(false);
+			Play.Trigger(false);
 			lever.transform.localRotation = Quaternion.Euler(-45f, 0f, 0f);
 
 			Press(Named<ChampionHelmetDisplay>("BerserkerHelmet").GetComponentInChildren<DiageticButton>());
@@ -759,7 +740,7 @@ public class CellTests
 			DiageticShittyOptionsController rules = Object.FindObjectOfType<DiageticShittyOptionsController>();
 
 			Tilt(rules.customGameToggleSwitch.gameObject, -45f);
-			Trigger(false);
+			Play.Trigger(false);
 
 			Assert.Equal(-1, rules.customGameToggleSwitch.toggledPosition);
 			Assert.All(rules.customOptionPanels, p => Assert.False(p.activeSelf));
@@ -785,7 +766,7 @@ public class CellTests
 
 			Assert.Contains("UNLOCK EVERYTHING", Engine.LogLines);
 			Assert.Contains("Error: This cheat currently broken soz", Engine.LogLines);
-			Assert.True(Playing("GongHard"));
+			Assert.True(Play.Sounded("GongHard"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -65,11 +65,6 @@ public class CombatTests
 		return actions.Count(a => a == action);
 	}
 
-	static bool Sounded(string name)
-	{
-		return Object.FindObjectsOfType<GvrAudioSource>().Any(s => s.name == "Sound " + name && s.clip != null);
-	}
-
 	static readonly Vector3 Across = new Vector3(200f, 0f, 0f);
 
 	static WeaponBase EnterAchillesIntro(Play play)
@@ -153,7 +148,7 @@ public class CombatTests
 			Assert.False(enemy.IsStunned);
 			Assert.True(enemy.chest.rigidbody.velocity.x > 0f);
 			Assert.NotEmpty(Object.FindObjectsOfType<BloodDrop>());
-			Assert.True(Sounded("SwordBodyHit"));
+			Assert.True(Play.Sounded("SwordBodyHit"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -174,7 +169,7 @@ public class CombatTests
 			SwingAndHit(play, enemy.chest, mace, Across);
 			Assert.True(enemy.health < 75f);
 			Assert.True(enemy.IsStunned);
-			Assert.True(Sounded("BluntBodyHit"));
+			Assert.True(Play.Sounded("BluntBodyHit"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -212,7 +207,7 @@ public class CombatTests
 			Assert.Null(enemy.leftUpperArm.transform.parent);
 			Assert.True(enemy.leftUpperArm.GetComponent<Choppable>().parentSpurter.gameObject.activeSelf);
 			Assert.Equal(1, Counted(StyleAction.LimbSevered));
-			Assert.True(Sounded("CutLimb"));
+			Assert.True(Play.Sounded("CutLimb"));
 			Assert.False(enemy.IsDead);
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -315,14 +310,14 @@ public class CombatTests
 			Assert.Null(enemy.chest.armorPiece);
 			Assert.Equal(75f, enemy.health);
 			Assert.Equal(1, Counted(StyleAction.UndressOpponent));
-			Assert.True(Sounded("ArmorShatterLeather"));
+			Assert.True(Play.Sounded("ArmorShatterLeather"));
 
 			Assert.True(Grip(play, GameController.Player.handLeft, helmet.GetComponent<Grabbable>(), GameHost.PlayerRig.LeftDevice));
 			helmet.GetComponent<Grabbable>().grabbedBy.GrabJoint.SimulateLoad(new Vector3(0f, 0f, -40000f), Vector3.zero);
 			play.Run(0.1f);
 			Assert.True(helmet.detached);
 			Assert.Null(enemy.head.armorPiece);
-			Assert.True(Sounded("HelmetRipPop"));
+			Assert.True(Play.Sounded("HelmetRipPop"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -342,7 +337,7 @@ public class CombatTests
 
 			Assert.True(chunk.detached);
 			Assert.NotNull(chunk.GetComponent<Rigidbody>());
-			Assert.True(Sounded("ShieldChunkBreak"));
+			Assert.True(Play.Sounded("ShieldChunkBreak"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -365,12 +360,12 @@ public class CombatTests
 			Assert.NotNull(impale);
 			Assert.Equal(enemy.leftThigh.rigidbody, impale.connectedBody);
 			Assert.True(enemy.IsStunned);
-			Assert.True(Sounded("ImpaleSound"));
+			Assert.True(Play.Sounded("ImpaleSound"));
 
 			impale.SimulateLoad(new Vector3(0f, 0f, -9000f), Vector3.zero);
 			play.Run(0.1f);
 			Assert.True(impale == null);
-			Assert.True(Sounded("UnImpaleSound"));
+			Assert.True(Play.Sounded("UnImpaleSound"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -66,8 +66,8 @@ public class EnemyTests
 
 	static Collider Punch(Vector3 from)
 	{
-		MoveHandTo(from);
-		Trigger(true);
+		Play.MoveHandTo(from);
+		Play.Trigger(true);
 		Engine.RunSeconds(0.3f);
 		return RightHand.fist.punchFist.GetComponent<Collider>();
 	}
@@ -81,20 +81,6 @@ public class EnemyTests
 	static Controller RightHand
 	{
 		get { return Object.FindObjectOfType<Player>().handRight; }
-	}
-
-	static void Trigger(bool down)
-	{
-		SteamVR_Controller.Device device = SteamVR_Controller.Input(PlayerRig.RightDevice);
-		device.SetPress(EVRButtonId.k_EButton_Axis1, down);
-		device.SetAxis(EVRButtonId.k_EButton_Axis1, new Vector2(down ? 1f : 0f, 0f));
-		Engine.Run(3);
-	}
-
-	static void MoveHandTo(Vector3 point)
-	{
-		Controller hand = RightHand;
-		hand.transform.position += point - hand.fist.grabPointTransform.position;
 	}
 
 	static string LastLine(Enemy enemy)
@@ -439,10 +425,10 @@ public class EnemyTests
 			Assert.True(rider.IsStunned);
 			Assert.Null(rider.MountedTo);
 			Assert.Null(giant.ShoulderLackey);
-			Trigger(false);
+			Play.Trigger(false);
 
-			MoveHandTo(rider.pelvis.transform.position);
-			Trigger(true);
+			Play.MoveHandTo(rider.pelvis.transform.position);
+			Play.Trigger(true);
 			Assert.Same(rider.pelvis.GetComponent<Grabbable>(), RightHand.fist.grabHand.GrabbedObject);
 			ComeToRest(rider);
 			Assert.True(play.RunUntil(() => !rider.IsStunned, 5f));
@@ -454,7 +440,7 @@ public class EnemyTests
 				rider.pelvis.rigidbody.velocity = throwVelocity;
 				Engine.Step();
 			}
-			Trigger(false);
+			Play.Trigger(false);
 			Assert.Null(RightHand.fist.grabHand.GrabbedObject);
 			Assert.True(Says(rider, "MITCH_THROWN", 4f));
 			Assert.True(Says(giant, "GIANT_MITCHTHROWN", 2f));
@@ -477,7 +463,7 @@ public class EnemyTests
 			Collider shell = crab.body.GetComponent<Collider>();
 			for (int i = 0; i < 20 && !crab.dead; i++)
 			{
-				Trigger(false);
+				Play.Trigger(false);
 				Collider punch = Punch(crab.body.position + Vector3.back * 20f);
 				Swing(RightHand.transform, punch, shell, 100f);
 				play.Run(0.2f);

@@ -19,21 +19,6 @@ public class PartyTests
 		LansaTor.InputReader.CheckControllers();
 	}
 
-	static void GrabAndPull(FlippySwitch lever)
-	{
-		Player player = Object.FindObjectOfType<Player>();
-		Transform grabPoint = player.handLeft.fist.grabPointTransform;
-		Transform handle = lever.GetComponentInChildren<BoxCollider>().transform;
-		player.handLeft.transform.position += handle.position - grabPoint.position;
-		SteamVR_Controller.Device device = SteamVR_Controller.Input(GameHost.PlayerRig.LeftDevice);
-		device.SetAxis(EVRButtonId.k_EButton_Axis1, new Vector2(1f, 0f));
-		device.SetPress(EVRButtonId.k_EButton_Axis1, true);
-		Engine.Run(3);
-		// The physics engine's part: the held lever turns on its hinge past upright.
-		lever.transform.localRotation = Quaternion.Euler(-20f, 0f, 0f);
-		Engine.Run(3);
-	}
-
 	[Fact]
 	public void GamepadsJoinWithStartMoveTheirLabelsAndTheLeverStartsThePartyRound()
 	{
@@ -61,7 +46,7 @@ public class PartyTests
 			Assert.Equal(new Vector3(20f, -10f, 0f), ui.playerUIs[1].text.rectTransform.localPosition);
 			Assert.Equal(Vector3.zero, ui.playerUIs[0].text.rectTransform.localPosition);
 
-			GrabAndPull(lobby.startSwitch);
+			Play.GrabAndPull(lobby.startSwitch);
 			Assert.True(play.RunUntil(() => Play.Scene == "TestVR", 2f));
 			Assert.True(GameController.IsPartyMode);
 			Assert.Empty(Engine.Exceptions);
@@ -133,7 +118,7 @@ public class PartyTests
 			PartyModeLobbyCellController lobby = Object.FindObjectOfType<PartyModeLobbyCellController>();
 			PressStart(2);
 			Assert.Equal(0, GamepadPlayerController.ActivePlayerCount);
-			GrabAndPull(lobby.startSwitch);
+			Play.GrabAndPull(lobby.startSwitch);
 			play.Run(1f);
 			Assert.Equal("CellScene_PartyModeLobby", Play.Scene);
 			Assert.Equal("Waiting on gamepads to join", lobby.switchText.text);

@@ -95,17 +95,6 @@ public class RoundTests
 		player.handRight.transform.position = player.head.position + new Vector3(3f, 4f, 0f);
 	}
 
-	static void GrabAndPull(FlippySwitch lever)
-	{
-		Player player = GameController.Player;
-		Transform grabPoint = player.handLeft.fist.grabPointTransform;
-		player.handLeft.transform.position += lever.transform.position - grabPoint.position;
-		SetTrigger(SteamVR_Controller.Input(GameHost.PlayerRig.LeftDevice), true);
-		Engine.Run(3);
-		lever.transform.localRotation = Quaternion.Euler(-20f, 0f, 0f);
-		Engine.Run(3);
-	}
-
 	static string EmperorText
 	{
 		get { return Object.FindObjectOfType<TutorialController>().text.text; }
@@ -143,7 +132,7 @@ public class RoundTests
 
 			lever.transform.localRotation = Quaternion.identity;
 			play.Run(0.1f);
-			GrabAndPull(lever);
+			Play.GrabAndPull(lever);
 			Assert.True(play.RunUntil(() => Play.Scene == "CellScene JEM", 1f));
 			Assert.Empty(Engine.Exceptions);
 		}

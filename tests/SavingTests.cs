@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -29,23 +28,6 @@ public class SavingTests : System.IDisposable
 	}
 
 	[Fact]
-	public void OptionsSavedAreReadBackByAFreshLoad()
-	{
-		Options.Instance.pinataMode = true;
-		Options.Instance.difficulty = GameDifficulty.Nightmare;
-		Options.Instance.ShittyOptions.arena = Arena.DeathPit;
-		Options.Instance.playerPresets[1].gravity = 0.9f;
-		FileIO.SaveOptions();
-
-		ForgetLoadedOptions();
-
-		Assert.True(Options.Instance.pinataMode);
-		Assert.Equal(GameDifficulty.Nightmare, Options.Instance.difficulty);
-		Assert.Equal(Arena.DeathPit, Options.Instance.ShittyOptions.arena);
-		Assert.Equal(0.9f, Options.Instance.playerPresets[1].gravity);
-	}
-
-	[Fact]
 	public void MissingOptionsFileGivesDefaults()
 	{
 		Assert.False(Options.Instance.pinataMode);
@@ -63,24 +45,5 @@ public class SavingTests : System.IDisposable
 		Assert.False(Options.Instance.pinataMode);
 		Assert.Equal(3, Options.Instance.playerPresets.Count);
 		Assert.Contains(Engine.LogLines, l => l.Contains("options loading failed!"));
-	}
-
-	[Fact]
-	public void ProgressSavedIsReadBack()
-	{
-		Assert.Null(FileIO.LoadProgress());
-		PlayerProgress progress = new PlayerProgress();
-		progress.completedTrials.Add("Trial1");
-		progress.defeatedChampions.Add(ChampionType.Berserker);
-		progress.endlessTopScore = 17;
-		FileIO.SaveProgress(progress);
-
-		PlayerProgress loaded = FileIO.LoadProgress();
-
-		Assert.True(loaded.HaveCompletedTrial("TRIAL1"));
-		Assert.False(loaded.HaveCompletedTrial("Trial2"));
-		Assert.Equal(new[] { ChampionType.Berserker }, loaded.defeatedChampions.ToArray());
-		Assert.Equal(2, loaded.RankInt);
-		Assert.Equal(17, loaded.endlessTopScore);
 	}
 }

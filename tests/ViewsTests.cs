@@ -271,11 +271,6 @@ public class ViewsTests
 		}
 	}
 
-	static bool SoundPlayed(string name)
-	{
-		return Object.FindObjectsOfType<GvrAudioSource>().Any(s => s.name == "Sound " + name);
-	}
-
 	[Fact]
 	public void BloodDropsSplashOnTheArenaSandAndVanish()
 	{
@@ -287,7 +282,7 @@ public class ViewsTests
 
 			BloodController.SpawnBlood(new Vector3(0f, 3f, 5f), Vector3.down, 4f, 0.3f, 12, 1f, Vector3.zero);
 			Assert.Equal(12, BloodController.BloodDropCount);
-			Assert.True(play.RunUntil(() => SoundPlayed("BloodDrop"), 2f));
+			Assert.True(play.RunUntil(() => Play.Sounded("BloodDrop"), 2f));
 			Assert.True(play.RunUntil(() => BloodController.BloodDropCount == 0, 2f));
 			Assert.DoesNotContain(Engine.LogLines, l => l.Contains("has no blood surface"));
 			Assert.Empty(Engine.Exceptions);
@@ -348,7 +343,7 @@ public class ViewsTests
 
 			Physics.SimulateTrigger(zone, Thrown("Rock", perch, Vector3.right * 10f));
 			Assert.Equal(BirdState.Flocking, birds[0].currentstate);
-			Assert.True(SoundPlayed("SeagullSpeak"));
+			Assert.True(Play.Sounded("SeagullSpeak"));
 			play.Run(2f);
 			Assert.True(Vector3.Distance(perch, birds[0].transform.position) > 5f, "bird at " + birds[0].transform.position + " v " + birds[0].flockingVelocity + " " + birds[0].currentstate);
 			Assert.True(play.RunUntil(() => birds[0].currentstate == BirdState.Resting, 25f), "bird never settled: " + birds[0].currentstate);
@@ -362,7 +357,7 @@ public class ViewsTests
 			Assert.False(birds[1].enabled);
 			Assert.All(birds[1].GetComponentsInChildren<Renderer>(), r => Assert.False(r.enabled));
 			Assert.All(birds[1].GetComponentsInChildren<Collider>(), c => Assert.False(c.enabled));
-			Assert.True(SoundPlayed("SeagullSplat"));
+			Assert.True(Play.Sounded("SeagullSplat"));
 			Assert.True(birds[2].enabled);
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -397,7 +392,7 @@ public class ViewsTests
 			Physics.SimulateCollision(crate, rock, Vector3.forward * 10f, new Vector3(5f, 1f, 4f));
 			Engine.Step();
 			Assert.True(crateObject != null);
-			Assert.True(SoundPlayed("DoorBreak"));
+			Assert.True(Play.Sounded("DoorBreak"));
 
 			Physics.SimulateCollision(crate, rock, Vector3.forward * 20f, new Vector3(5f, 1f, 4f));
 			Engine.Step();
@@ -417,10 +412,10 @@ public class ViewsTests
 			Physics.SimulateCollision(boulder.GetComponent<Collider>(), armorBreaker, Vector3.right * 15f, new Vector3(-6f, 2f, 5f));
 			Engine.Step();
 			Assert.True(boulder.velocity.x > 1f);
-			Assert.False(SoundPlayed("RockImpact"));
+			Assert.False(Play.Sounded("RockImpact"));
 			Physics.SimulateCollision(boulder.GetComponent<Collider>(), armorBreaker, Vector3.right * 40f, new Vector3(-6f, 2f, 5f));
 			Engine.Step();
-			Assert.True(SoundPlayed("RockImpact"));
+			Assert.True(Play.Sounded("RockImpact"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -494,7 +489,7 @@ public class ViewsTests
 			Assert.True(far != null);
 			play.Run(0.2f);
 			Assert.True(far == null);
-			Assert.True(SoundPlayed("WeaponDisappearPuff"));
+			Assert.True(Play.Sounded("WeaponDisappearPuff"));
 			play.Run(3f);
 			Assert.True(near != null);
 			Assert.Empty(Engine.Exceptions);
