@@ -1027,7 +1027,7 @@ public class Enemy : MonoBehaviour, AITargetable {
             } else { 
                 if (sender != null && sender.GetComponent<SeverableLimb>() != null) {
                     GameController.NotifyStyleAction(StyleAction.LimbKill, head.transform.position);
-                } else if (sender != null && sender.GetComponent<Fist>() != null) {
+                } else if (sender != null && sender.GetComponentInParent<Fist>() != null) {
                     GameController.NotifyStyleAction(StyleAction.PunchKill, head.transform.position);
                 } else if (damageType == DamageType.Bleed) {
                     GameController.NotifyStyleAction(StyleAction.BleedOut, head.transform.position);

@@ -764,6 +764,7 @@ public class PlayerTests
 
 			PunchToDeath(enemy);
 			Assert.True(enemy.dead);
+			Assert.Equal(1, StyleActions(StyleAction.PunchKill));
 			play.Run(0.1f);
 			Assert.False(relay.inDamageRecovery);
 			Assert.False(player.eyeCamera.GetComponent<GornColorTint>().enabled);
