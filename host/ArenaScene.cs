@@ -30,7 +30,7 @@ namespace GameHost {
 			EnemySpawner spawner = controllerObject.AddComponent<EnemySpawner>();
 			spawner.prefabHolder = prefabs;
 			spawner.shoulderLackeyESIHolder = Holder("ShoulderLackeys",
-				Rider(EnemyWeaponType.ThrowingKnife, 0.6f), Rider(EnemyWeaponType.Spear, 1f));
+				Rider(EnemyWeaponType.None, EnemyWeaponType.ThrowingKnife, 0.6f), Rider(EnemyWeaponType.Spear, EnemyWeaponType.None, 1f));
 			game.arenaSize = ArenaRadius;
 			game.player = player;
 			game.prefabHolder = prefabs;
@@ -107,8 +107,8 @@ namespace GameHost {
 			return AudioClip.Create(name, 44100, 1, 44100, false);
 		}
 
-		static EnemySetupInfo Rider(EnemyWeaponType weapon, float scale) {
-			return new EnemySetupInfo { type = SpecialEnemyType.ShoulderLackey, rightHandWeapon = weapon, leftHandWeapon = EnemyWeaponType.None, helmet = true, armorType = ArmorType.Leather, scale = scale, difficulty = 1 };
+		static EnemySetupInfo Rider(EnemyWeaponType right, EnemyWeaponType left, float scale) {
+			return new EnemySetupInfo { type = SpecialEnemyType.ShoulderLackey, rightHandWeapon = right, leftHandWeapon = left, helmet = true, armorType = ArmorType.Leather, scale = scale, difficulty = 1 };
 		}
 
 		static EnemySetupInfoHolder Holder(string name, params EnemySetupInfo[] esis) {

@@ -1052,6 +1052,10 @@ public class EnemyAI : MonoBehaviour {
                     }
                 }
             }
+            else if (!guy.leftFist.IsSevered && guy.rightFist.grabHand.GrabbedObject == null && guy.leftFist.grabHand.GrabbedObject != null && guy.leftFist.grabHand.GrabbedObject.GetComponent<KnifePouch>() != null)
+            {
+                clip = clipHolder.throwKnifeClip;
+            }
             else
             {
                 // Unarmed picks are weighted: 5 of 11 are right punches, 3 are sides, 2 are

@@ -213,24 +213,19 @@ public class EnemyTests
 	}
 
 	[Fact]
-	public void AnEnemyWithAKnifePouchTakesAKnifeAndThrowsIt()
+	public void TheGiantsRiderTakesAKnifeFromThePouchInHisLeftHandAndThrowsIt()
 	{
 		using (Play play = new Play())
 		{
-			StartTrial(play, "Trial1", lsi => {
-				lsi.enemies.RemoveAt(1);
-				lsi.enemies[0].rightHandWeapon = EnemyWeaponType.None;
-				lsi.enemies[0].leftHandWeapon = EnemyWeaponType.ThrowingKnife;
-			});
+			StartChampionBattle(play, ChampionType.Giant);
 			WaitForTheFight(play);
-			Enemy thrower = Enemies[0];
+			Enemy thrower = Enemies.Single(e => e.type == SpecialEnemyType.ShoulderLackey);
 			KnifePouch pouch = thrower.leftFist.grabHand.GrabbedObject.GetComponent<KnifePouch>();
 			Assert.NotNull(pouch);
 			int stocked = pouch.heldKnives.Count(k => k != null);
 
 			CharacterActionClip knifeThrow = thrower.AI.clipHolder.throwKnifeClip;
-			thrower.AI.currentClip = knifeThrow;
-			knifeThrow.StartClip();
+			Assert.True(play.RunUntil(() => thrower.AI.currentClip == knifeThrow, 5f));
 			ThrowingKnife knife = null;
 			Assert.True(play.RunUntil(() => (knife = thrower.rightFist.grabHand.GrabbedObject == null ? null : thrower.rightFist.grabHand.GrabbedObject.GetComponentInParent<ThrowingKnife>()) != null, 3f));
 			Assert.Equal(stocked - 1, pouch.heldKnives.Count(k => k != null));
@@ -441,9 +436,9 @@ public class EnemyTests
 			Assert.Null(giant.ShoulderLackey);
 			Trigger(false);
 
-			MoveHandTo(rider.pelvis.transform.position);
+			MoveHandTo(rider.chest.transform.position);
 			Trigger(true);
-			Assert.Same(rider.pelvis.GetComponent<Grabbable>(), RightHand.fist.grabHand.GrabbedObject);
+			Assert.Same(rider.chest.GetComponent<Grabbable>(), RightHand.fist.grabHand.GrabbedObject);
 			ComeToRest(rider);
 			Assert.True(play.RunUntil(() => !rider.IsStunned, 5f));
 			play.Run(0.5f);
