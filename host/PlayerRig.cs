@@ -163,7 +163,7 @@ namespace GameHost {
 			fist.grappleMesh = Part("GrappleMesh", root.transform, "GrappleCaestus");
 			fist.grappleFist = GrappleFist(root.transform);
 
-			fist.knifePouchAttach = Build.Object("KnifePouchAttach", root.transform, new Vector3(0.04f, 0f, -0.05f)).transform;
+			fist.knifePouchAttach = Build.Object("KnifePouchAttach", root.transform, new Vector3(0.04f, 0f, -0.12f)).transform;
 			fist.knifePouch = KnifePouch(fist.knifePouchAttach, prefabHolder);
 
 			GameObject mobility = Part("MobilityMesh", root.transform, "MobilityCaestus");
@@ -237,6 +237,7 @@ namespace GameHost {
 
 		static GameObject KnifePouch(Transform parent, PrefabHolder prefabHolder) {
 			GameObject go = Build.Object("KnifePouch", parent);
+			go.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 			Build.Visual(go, "KnifePouch");
 			KnifePouch pouch = go.AddComponent<KnifePouch>();
 			pouch.prefabHolder = prefabHolder;

@@ -344,12 +344,15 @@ public class PlayerTests
 	}
 
 	[Fact]
-	public void KnifeTakenFromThePouchIsRestocked()
+	public void ThePouchHandPunchesAndAKnifeTheOtherHandTakesIsRestocked()
 	{
 		using (Play play = new Play())
 		{
 			Player player = Arena(play, l => l.leftCaestus = CaestusType.ThrowingKnife);
 			KnifePouch pouch = player.handLeft.fist.knifePouch.GetComponent<KnifePouch>();
+			Trigger(Left, 1f);
+			play.Run(0.05f);
+			Assert.Equal(Fist.State.Punching, player.handLeft.fist.state);
 			Assert.True(pouch.heldKnives.All(k => k != null));
 			ThrowingKnife knife = pouch.heldKnives[1];
 			ReachTo(player.handRight, knife.transform.position);
