@@ -155,6 +155,7 @@ public class DiageticOptionsController : MonoBehaviour
         if (d == strictChaperoneButton)
         {
             Options.Instance.strictChaperone = !Options.Instance.strictChaperone;
+            FindObjectOfType<Player>().ReadPlayArea();
         }
 
         if(d == smoothCameraButton)

@@ -114,6 +114,12 @@ public class Player : MonoBehaviour , AITargetable {
     void Start() {
         vrLog.gameObject.SetActive(false);
         SetupCaestus();
+        ReadPlayArea();
+        // lastPos is seeded here so the first vignette speed is not measured from the origin.
+        lastPos = startPos = transform.position;
+    }
+
+    public void ReadPlayArea() {
         if (Options.Instance.strictChaperone && InputReader.IsUsingOvr) {
             Vector3[] b = OVRManager.boundary.GetGeometry(OVRBoundary.BoundaryType.PlayArea);
             // Only four corners form a rectangle. Each bound is the extreme of the corners, giving
@@ -146,10 +152,6 @@ public class Player : MonoBehaviour , AITargetable {
                 Debug.LogError("Play space not calibrated");
             }
         }
-
-        // lastPos is seeded here so the first vignette speed is not measured from the origin.
-        lastPos = startPos = transform.position;
-
     }
 
     public float DistanceFromStart() {
@@ -165,7 +167,7 @@ public class Player : MonoBehaviour , AITargetable {
             FeelPainInRealLife(testPainDirection);
         }
 
-        if (Options.Instance.strictChaperone && chaperoneText != null) {
+        if (chaperoneText != null) {
             RunStrictChaperone();
         }
         if (Options.Instance.comfortVignette && !damageRelay.inDamageRecovery) {
@@ -574,7 +576,7 @@ public class Player : MonoBehaviour , AITargetable {
         bool justStarted = false;
         // The rig is paused whenever either hand leaves the bounds. The 3 s countdown restarts
         // every frame a hand is still outside.
-        if (!IsWithinChaperoneBounds(handLeft.transform.position) || !IsWithinChaperoneBounds(handRight.transform.position)) {
+        if (Options.Instance.strictChaperone && (!IsWithinChaperoneBounds(handLeft.transform.position) || !IsWithinChaperoneBounds(handRight.transform.position))) {
             justStarted = inStrictChaperoneMode = true;
             strictChaperoneDelay = 3f;
             Time.timeScale = 0f;

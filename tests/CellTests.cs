@@ -599,6 +599,31 @@ public class CellTests
 	}
 
 	[Fact]
+	public void StrictChaperoneTurnedOnFromTheBoardPausesOnlyOutsideThePlayAreaAndTurningItOffResumes()
+	{
+		using (Play play = new Play())
+		{
+			LoadCell(play);
+			Player player = Object.FindObjectOfType<Player>();
+			DiageticOptionsController options = Object.FindObjectOfType<DiageticOptionsController>();
+			OpenPanel(play, options.gameplayOptionsButton, options.gameplayOptionsPanel);
+			Press(options.strictChaperoneButton);
+			play.Run(0.1f);
+			Assert.Equal(1f, Time.timeScale);
+
+			player.handRight.transform.localPosition = new Vector3(1.5f, 1.2f, 0.3f);
+			play.Run(0.1f);
+			Assert.Equal(0f, Time.timeScale);
+			Press(options.strictChaperoneButton);
+			Assert.True(play.RunUntil(() => Time.timeScale == 1f, 3.5f));
+			play.Run(0.1f);
+			Assert.Equal("", player.chaperoneText.text);
+			Assert.False(player.chaperoneGrayScale.enabled);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void MovementButtonsCycleThroughEveryChoiceAndQuitEndsTheGame()
 	{
 		using (Play play = new Play())
