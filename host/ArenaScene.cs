@@ -69,6 +69,20 @@ namespace GameHost {
 			GameObject director = GameHost.Build.Object("DirectorCamera", null, new Vector3(0f, 30f, -40f));
 			director.AddComponent<Camera>();
 			director.AddComponent<CameraSmoothFollow>().transformToFollow = player.head;
+
+			Seagulls(new Vector3(-40f, 24f, -46f), 3);
+			Crate(new Vector3(25f, 1f, -15f));
+			Springboard(new Vector3(-25f, 0f, -15f));
+		}
+
+		/// <summary>
+		/// "Test DeathPit": the arena with a pit floor below the sand where a fallen fighter is out of bounds.
+		/// </summary>
+		public static void BuildDeathPit() {
+			Build();
+			GameObject pit = GameHost.Build.Object("PitFloor", null, new Vector3(0f, -4f, 0f));
+			GameHost.Build.Box(pit, new Vector3(ArenaRadius * 5f, 1f, ArenaRadius * 5f));
+			pit.AddComponent<OutOfBoundsGladiatorKiller>();
 		}
 
 		/// <summary>
@@ -454,6 +468,57 @@ namespace GameHost {
 
 			go.SetActive(false);
 			return camera;
+		}
+
+		/// <summary>
+		/// Seagulls perched on the arena wall behind the player: each with a startle zone, in a flock that
+		/// flies them about the sky until they settle back.
+		/// </summary>
+		static void Seagulls(Vector3 perch, int count) {
+			GameObject root = GameHost.Build.Object("Flock", null, perch);
+			for (int i = 0; i < count; i++) {
+				GameObject go = GameHost.Build.Object("Seagull" + i, root.transform, new Vector3(i * 2f, 0f, 0f));
+				go.AddComponent<Rigidbody>();
+				GameHost.Build.Sphere(go, 0.3f);
+				GameHost.Build.Sphere(GameHost.Build.Object("StartleZone", go.transform), 2f).isTrigger = true;
+				GameHost.Build.Visual(go, "Seagull");
+				Bird bird = go.AddComponent<Bird>();
+				bird.animator = go.AddComponent<Animator>();
+				bird.gibFeastChance = 0.5f;
+			}
+			Flock flock = root.AddComponent<Flock>();
+			flock.obstacleLayerMask = LayerMask.GetMask("Ground");
+			flock.followTarget = GameHost.Build.Object("Sky", root.transform, new Vector3(0f, 30f, 30f)).transform;
+		}
+
+		static void Crate(Vector3 position) {
+			GameObject crate = GameHost.Build.Object("Crate", null, position);
+			GameHost.Build.Box(crate, Vector3.one * 2f);
+			GameHost.Build.Visual(crate, "Crate");
+			BreakableProp prop = crate.AddComponent<BreakableProp>();
+			prop.health = 3f;
+			prop.soundEffectName = "DoorBreak";
+			prop.brokenPrefab = Engine.Prefab("BrokenCrate", root => {
+				for (int i = 0; i < 3; i++) {
+					GameObject plank = GameHost.Build.Object("Plank" + i, root.transform, new Vector3(0f, i * 0.6f - 0.6f, 0f));
+					GameHost.Build.Box(plank, new Vector3(2f, 0.5f, 2f));
+					GameHost.Build.Body(plank, 1f);
+					GameHost.Build.Visual(plank, "Crate");
+				}
+			});
+		}
+
+		/// <summary>
+		/// A springboard whose joint kicks the board out when something lands on its pad.
+		/// </summary>
+		static void Springboard(Vector3 position) {
+			GameObject board = GameHost.Build.Object("Springboard", null, position);
+			GameHost.Build.Body(board, 10f);
+			GameHost.Build.Visual(board, "Springboard");
+			SpringBoard spring = board.AddComponent<SpringBoard>();
+			spring.joint = board.AddComponent<ConfigurableJoint>();
+			GameHost.Build.Box(GameHost.Build.Object("Frame", board.transform), new Vector3(5f, 1f, 5f));
+			spring.triggerCollider = GameHost.Build.Box(GameHost.Build.Object("Pad", board.transform, new Vector3(0f, 1f, 0f)), new Vector3(4f, 0.3f, 4f));
 		}
 	}
 }

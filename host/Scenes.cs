@@ -12,7 +12,7 @@ namespace GameHost {
 			Engine.RegisterScene(MetagameController.STANDARD_ARENA, ArenaScene.Build);
 			Engine.RegisterScene(MetagameController.STANDARD_ARENA_NIGHT, ArenaScene.Build);
 			Engine.RegisterScene(MetagameController.GREAT_ARENA, ArenaScene.Build);
-			Engine.RegisterScene(MetagameController.DEATH_PIT, ArenaScene.Build);
+			Engine.RegisterScene(MetagameController.DEATH_PIT, ArenaScene.BuildDeathPit);
 		}
 	}
 }

@@ -96,7 +96,7 @@ namespace GameHost {
 		}
 
 		/// <summary>
-		/// A head on a chain: enemy swings push it, and it is what hits.
+		/// A head on a chain: enemy swings push it, and it is what hits; its link tinkles as it moves.
 		/// </summary>
 		static void FlailHead(WeaponBase weapon, float at, DamageType damage) {
 			GameObject head = Build.Object("Head", weapon.transform, new Vector3(0, 0, at + 3f));
@@ -106,6 +106,7 @@ namespace GameHost {
 			chain.connectedBody = weapon.GetComponent<Rigidbody>();
 			chain.xMotion = chain.yMotion = chain.zMotion = ConfigurableJointMotion.Limited;
 			chain.linearLimit = new SoftJointLimit { limit = 3f };
+			Build.Object("ChainLink", head.transform, new Vector3(0, 0, -1.5f)).AddComponent<ChainLinkSoundPlayer>().soundDistance = 3f;
 			Damager(head, damage);
 			weapon.addForceToRigidbodyIfWieldedByEnemy = rb;
 			weapon.addForceToRigidbodyFactor = 0.5f;

@@ -301,29 +301,6 @@ public class ViewsTests
 		}
 	}
 
-	static Bird[] Seagulls(Vector3 at, int count)
-	{
-		GameObject root = new GameObject("Flock");
-		root.SetActive(false);
-		root.transform.position = at;
-		Bird[] birds = new Bird[count];
-		for (int i = 0; i < count; i++)
-		{
-			GameObject go = GameHost.Build.Object("Seagull" + i, root.transform, new Vector3(i * 2f, 0f, 0f));
-			go.AddComponent<Rigidbody>();
-			GameHost.Build.Sphere(go, 0.3f);
-			GameHost.Build.Sphere(GameHost.Build.Object("StartleZone", go.transform), 2f).isTrigger = true;
-			GameHost.Build.Visual(go, "Seagull");
-			birds[i] = go.AddComponent<Bird>();
-			birds[i].animator = go.AddComponent<Animator>();
-		}
-		Flock flock = root.AddComponent<Flock>();
-		flock.obstacleLayerMask = LayerMask.GetMask("Ground");
-		flock.followTarget = GameHost.Build.Object("Sky", root.transform, new Vector3(0f, 30f, -30f)).transform;
-		root.SetActive(true);
-		return birds;
-	}
-
 	static Collider Thrown(string name, Vector3 at, Vector3 velocity)
 	{
 		GameObject go = GameHost.Build.Object(name, null, at);
@@ -337,8 +314,7 @@ public class ViewsTests
 		using (Play play = new Play())
 		{
 			StartTrialRound(play);
-			Bird[] birds = Seagulls(new Vector3(-10f, 20f, 40f), 3);
-			play.Run(0.5f);
+			Bird[] birds = Object.FindObjectOfType<Flock>().birds.ToArray();
 			Vector3 perch = birds[0].transform.position;
 			Collider zone = birds[0].GetComponentsInChildren<Collider>()[1];
 
@@ -355,7 +331,7 @@ public class ViewsTests
 			play.Run(1f);
 			Assert.True(Vector3.Distance(perch, birds[0].transform.position) < 0.1f);
 
-			Collider sword = Object.Instantiate(Object.FindObjectOfType<PrefabHolder>().swordPrefab, birds[1].transform.position + Vector3.left, Quaternion.identity).GetComponent<Collider>();
+			Collider sword = Weapon(h => h.swordPrefab, birds[1].transform.position + Vector3.left);
 			sword.attachedRigidbody.velocity = Vector3.right * 12f;
 			Physics.SimulateCollision(birds[1].GetComponent<Collider>(), sword, Vector3.right * 12f, birds[1].transform.position);
 			Engine.Step();
@@ -379,32 +355,22 @@ public class ViewsTests
 		using (Play play = new Play())
 		{
 			StartTrialRound(play);
-			GameObject crateObject = GameHost.Build.Object("Crate", null, new Vector3(5f, 1f, 5f));
-			Collider crate = GameHost.Build.Box(crateObject, Vector3.one * 2f);
-			BreakableProp prop = crateObject.AddComponent<BreakableProp>();
-			prop.health = 3f;
-			prop.soundEffectName = "DoorBreak";
-			prop.brokenPrefab = Engine.Prefab("BrokenCrate", root => {
-				for (int i = 0; i < 3; i++)
-				{
-					GameObject plank = GameHost.Build.Object("Plank" + i, root.transform, new Vector3(0f, i * 0.6f - 0.6f, 0f));
-					GameHost.Build.Box(plank, new Vector3(2f, 0.5f, 2f));
-					GameHost.Build.Body(plank, 1f);
-				}
-			});
+			BreakableProp prop = Object.FindObjectOfType<BreakableProp>();
+			Collider crate = prop.GetComponent<Collider>();
+			Vector3 at = prop.transform.position;
 
-			Collider rock = Thrown("Rock", new Vector3(5f, 1f, 3f), Vector3.forward * 10f);
-			Physics.SimulateCollision(crate, rock, Vector3.forward * 10f, new Vector3(5f, 1f, 4f));
+			Collider rock = Thrown("Rock", at + Vector3.back * 2f, Vector3.forward * 10f);
+			Physics.SimulateCollision(crate, rock, Vector3.forward * 10f, at + Vector3.back);
 			Engine.Step();
-			Assert.True(crateObject != null);
+			Assert.True(prop != null);
 			Assert.True(SoundPlayed("DoorBreak"));
 
-			Physics.SimulateCollision(crate, rock, Vector3.forward * 20f, new Vector3(5f, 1f, 4f));
+			Physics.SimulateCollision(crate, rock, Vector3.forward * 20f, at + Vector3.back);
 			Engine.Step();
-			Assert.True(crateObject == null);
+			Assert.True(prop == null);
 			GameObject broken = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == "BrokenCrate(Clone)");
 			Assert.NotNull(broken);
-			Assert.Equal(new Vector3(5f, 1f, 5f), broken.transform.position);
+			Assert.Equal(at, broken.transform.position);
 			Assert.Contains(broken.GetComponentsInChildren<Rigidbody>(), r => r.velocity.magnitude > 0.1f);
 
 			Rigidbody boulder = Object.Instantiate(Object.FindObjectOfType<PrefabHolder>().boulderPrefab, new Vector3(-5f, 2f, 5f), Quaternion.identity).GetComponent<Rigidbody>();
@@ -426,56 +392,71 @@ public class ViewsTests
 	}
 
 	[Fact]
-	public void SpringboardFiresOnceFromItsPadThenResetsAndTheOutOfBoundsPitKillsAFighter()
+	public void SpringboardFiresOnceFromItsPadThenResetsAndTheDeathPitsFloorKillsAFighter()
 	{
 		using (Play play = new Play())
 		{
-			StartTrialRound(play);
-			GameObject board = GameHost.Build.Object("Springboard", null, new Vector3(20f, 0f, 0f));
-			board.SetActive(false);
-			GameHost.Build.Body(board, 10f);
-			ConfigurableJoint joint = board.AddComponent<ConfigurableJoint>();
-			Collider pad = GameHost.Build.Box(GameHost.Build.Object("Pad", board.transform, new Vector3(0f, 1f, 0f)), new Vector3(4f, 0.3f, 4f));
-			Collider frame = GameHost.Build.Box(GameHost.Build.Object("Frame", board.transform), new Vector3(5f, 1f, 5f));
-			SpringBoard spring = board.AddComponent<SpringBoard>();
-			spring.joint = joint;
-			spring.triggerCollider = pad;
-			board.SetActive(true);
+			play.Load("Title");
+			GameController.currentLevelSetup = MetagameController.GetTrial("Trial1");
+			play.Load(MetagameController.DEATH_PIT);
 			play.Run(0.1f);
+			SpringBoard spring = Object.FindObjectOfType<SpringBoard>();
+			Collider pad = spring.triggerCollider;
+			Vector3 top = pad.transform.position;
 
-			Collider crate = Thrown("Crate", new Vector3(20f, 2f, 0f), Vector3.down * 3f);
-			Physics.SimulateCollision(frame, crate, Vector3.down * 3f, new Vector3(20f, 0.5f, 0f));
+			Collider crate = Thrown("Crate", top + Vector3.up, Vector3.down * 3f);
+			Physics.SimulateCollision(spring.GetComponentsInChildren<Collider>().First(c => c != pad), crate, Vector3.down * 3f, top + Vector3.down * 0.5f);
 			crate.attachedRigidbody.isKinematic = true;
-			Physics.SimulateCollision(pad, crate, Vector3.down * 3f, new Vector3(20f, 1f, 0f));
+			Physics.SimulateCollision(pad, crate, Vector3.down * 3f, top);
 			Engine.Step();
-			Assert.Equal(Vector3.zero, joint.targetPosition);
+			Assert.Equal(Vector3.zero, spring.joint.targetPosition);
 
 			crate.attachedRigidbody.isKinematic = false;
-			Physics.SimulateCollision(pad, crate, Vector3.down * 3f, new Vector3(20f, 1f, 0f));
+			Physics.SimulateCollision(pad, crate, Vector3.down * 3f, top);
 			Engine.Step();
-			Assert.Equal(new Vector3(0f, 0f, -10f), joint.targetPosition);
+			Assert.Equal(new Vector3(0f, 0f, -10f), spring.joint.targetPosition);
 
-			Enemy fighter = GameController.instance.GetComponent<EnemySpawner>().SpawnEnemy(new EnemySetupInfo { rightHandWeapon = EnemyWeaponType.Sword, leftHandWeapon = EnemyWeaponType.None, difficulty = 1 }, new Vector3(20f, 0f, 6f), Quaternion.identity, null);
+			Enemy fighter = GameController.instance.GetComponent<EnemySpawner>().SpawnEnemy(new EnemySetupInfo { rightHandWeapon = EnemyWeaponType.Sword, leftHandWeapon = EnemyWeaponType.None, difficulty = 1 }, top + Vector3.forward * 6f, Quaternion.identity, null);
 			play.Run(0.5f);
 			Collider foot = fighter.GetComponentsInChildren<SeverableLimb>().First().GetComponent<Collider>();
-			Physics.SimulateCollision(pad, foot, Vector3.down * 3f, new Vector3(20f, 1f, 0f));
+			Physics.SimulateCollision(pad, foot, Vector3.down * 3f, top);
 			Engine.Step();
 			Assert.True(fighter.IsStunned);
 
 			play.Run(2f);
-			Assert.NotEqual(new Vector3(0f, 0f, -10f), joint.targetPosition);
-			Assert.True(play.RunUntil(() => joint.targetPosition == Vector3.zero, 1.2f));
-			Physics.SimulateCollision(pad, crate, Vector3.down * 3f, new Vector3(20f, 1f, 0f));
+			Assert.NotEqual(new Vector3(0f, 0f, -10f), spring.joint.targetPosition);
+			Assert.True(play.RunUntil(() => spring.joint.targetPosition == Vector3.zero, 1.2f));
+			Physics.SimulateCollision(pad, crate, Vector3.down * 3f, top);
 			Engine.Step();
-			Assert.Equal(new Vector3(0f, 0f, -10f), joint.targetPosition);
+			Assert.Equal(new Vector3(0f, 0f, -10f), spring.joint.targetPosition);
 
-			GameObject pit = GameHost.Build.Object("OutOfBounds", null, new Vector3(0f, -20f, 0f));
-			Collider pitFloor = GameHost.Build.Box(pit, new Vector3(300f, 1f, 300f));
-			pit.AddComponent<OutOfBoundsGladiatorKiller>();
+			Collider pitFloor = Object.FindObjectOfType<OutOfBoundsGladiatorKiller>().GetComponent<Collider>();
 			play.Run(3f);
 			Physics.SimulateCollision(pitFloor, foot, Vector3.down * 10f, foot.transform.position);
 			Engine.Step();
 			Assert.True(fighter.dead);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ChainedWeaponsLinksTinkleAsTheyMove()
+	{
+		using (Play play = new Play())
+		{
+			play.Load("Title");
+			GameController.currentLevelSetup = MetagameController.GetTrial("Trial1");
+			GameController.currentLevelSetup.playerWeapons[0] = PlayerInventoryItem.MorningStar;
+			play.Load("TestVR");
+			play.Run(0.1f);
+			WeaponBase morningstar = Object.FindObjectsOfType<WeaponBase>().First(w => w.type == WeaponType.Morningstar);
+			Assert.NotNull(morningstar.GetComponentInChildren<ChainLinkSoundPlayer>());
+			play.Run(0.5f);
+			Assert.False(SoundPlayed("ChainTingle"));
+
+			morningstar.transform.position += Vector3.right * 4f;
+			play.Run(0.1f);
+			Assert.True(SoundPlayed("ChainTingle"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
