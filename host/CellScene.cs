@@ -95,7 +95,7 @@ namespace GameHost {
 
 		/// <summary>
 		/// The flat screen's view of the cell: a camera (off until CellCamera switches it on) trailing the player's
-		/// head, with an overlay canvas that Z hides.
+		/// head, with an overlay canvas that Z hides, and the debug fly camera that CellCamera turns on in the editor.
 		/// </summary>
 		static void SpectatorCamera(Transform playerHead) {
 			GameObject go = Make.Object("CellCamera", null, new Vector3(0f, 12f, -20f));
@@ -103,6 +103,16 @@ namespace GameHost {
 			CellCamera follow = go.AddComponent<CellCamera>();
 			follow.playerHead = playerHead;
 			follow.hackHideCanvas = Make.Object("HackHideCanvas", go.transform).AddComponent<Canvas>();
+			SimpleCameraMoveAndPush fly = go.AddComponent<SimpleCameraMoveAndPush>();
+			fly.enabled = false;
+			fly.pushForce = 50f;
+			fly.impulseForce = 5f;
+			fly.fireVelocity = 30f;
+			fly.firePrefab = Engine.Prefab("DebugRock", root => {
+				Make.Sphere(root, 1f);
+				Make.Body(root, 2f);
+				Make.Visual(root, "Rock");
+			});
 		}
 
 		static void BuildCell(CellController cell, Transform elevator) {

@@ -511,36 +511,36 @@ public class ViewsTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrialRound(play);
-			PrefabHolder prefabs = Object.FindObjectOfType<PrefabHolder>();
-			GameObject go = GameHost.Build.Object("FlyCamera", null, new Vector3(0f, 5f, -10f));
-			go.AddComponent<Camera>();
-			SimpleCameraMoveAndPush fly = go.AddComponent<SimpleCameraMoveAndPush>();
-			fly.pushForce = 50f;
-			fly.impulseForce = 5f;
-			fly.fireVelocity = 30f;
-			fly.firePrefab = prefabs.spikedRockPrefab.gameObject;
-			Engine.Step();
+			play.Load("CellScene JEM");
+			play.Run(0.5f);
+			SimpleCameraMoveAndPush fly = Object.FindObjectOfType<CellCamera>().GetComponent<SimpleCameraMoveAndPush>();
+			Assert.False(fly.enabled);
+			// What CellCamera.EnableCamera does in the editor:
+			fly.GetComponent<CellCamera>().enabled = false;
+			fly.enabled = true;
+			Rigidbody lever = Object.FindObjectOfType<CellController>().startFightSwitch.GetComponent<Rigidbody>();
+			Transform camera = fly.transform;
+			camera.position = lever.GetComponentInChildren<SphereCollider>().bounds.center + Vector3.back * 20f;
+			camera.rotation = Quaternion.identity;
+			float start = camera.position.z;
 
 			Hold(KeyCode.W, 1f);
-			Assert.InRange(go.transform.position.z, -4.2f, -3.8f);
+			Assert.InRange(camera.position.z - start, 5.8f, 6.2f);
 
-			Rigidbody crate = GameHost.Build.Body(GameHost.Build.Object("Crate", null, new Vector3(0f, 5f, 10f)), 1f);
-			GameHost.Build.Box(crate.gameObject, Vector3.one * 2f);
 			Input.SetMousePosition(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
 			Input.SetMouseButton(0, true);
 			play.Run(0.5f);
 			Input.SetMouseButton(0, false);
 			Engine.Step();
-			Assert.InRange(crate.velocity.z, 20f, 30f);
-			crate.velocity = Vector3.zero;
+			Assert.InRange(lever.velocity.z, 10f, 15f);
+			lever.velocity = Vector3.zero;
 			Tap(KeyCode.Mouse1);
-			Assert.Equal(5f, crate.velocity.z, 3);
+			Assert.Equal(5f, lever.velocity.z, 3);
 
 			Tap(KeyCode.Space);
-			WeaponBase fired = Object.FindObjectsOfType<WeaponBase>().Single(w => w.type == WeaponType.SpikedRock);
-			Assert.Equal(30f, fired.GetComponent<Rigidbody>().velocity.z, 3);
-			Assert.Equal(1f, fired.transform.position.z, 3);
+			Rigidbody fired = Object.FindObjectsOfType<Rigidbody>().Single(r => r.name == "DebugRock(Clone)");
+			Assert.Equal(30f, fired.velocity.z, 3);
+			Assert.Equal(camera.position.z + 5f, fired.transform.position.z, 3);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
