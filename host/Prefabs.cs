@@ -159,7 +159,7 @@ namespace GameHost {
 			return rb;
 		}
 
-		static Crab MakeCrab() {
+		public static Crab MakeCrab() {
 			Crab crab = null;
 			Engine.Prefab("Crab", root => {
 				crab = root.AddComponent<Crab>();

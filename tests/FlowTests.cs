@@ -29,6 +29,7 @@ public class FlowTests
 	[InlineData("TestVR_Night")]
 	[InlineData("TestVR Enviro 02")]
 	[InlineData("Test DeathPit")]
+	[InlineData("Lowrider")]
 	public void EverySceneLoadsAndRunsWithoutAnErrorLine(string scene)
 	{
 		using (Play play = new Play())

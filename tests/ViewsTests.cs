@@ -550,26 +550,8 @@ public class ViewsTests
 	{
 		using (Play play = new Play())
 		{
-			StartTrialRound(play);
-			PrefabHolder prefabs = Object.FindObjectOfType<PrefabHolder>();
-			EnemySpawner spawner = GameController.instance.GetComponent<EnemySpawner>();
-			EnemySetupInfo esi = new EnemySetupInfo { rightHandWeapon = EnemyWeaponType.None, leftHandWeapon = EnemyWeaponType.None, difficulty = 1 };
-			GameObject stage = GameHost.Build.Object("Lowrider", null);
-			stage.SetActive(false);
-			LowriderScene show = stage.AddComponent<LowriderScene>();
-			show.crab = Object.Instantiate(prefabs.crabPrefab, new Vector3(10f, 0f, 10f), Quaternion.identity);
-			show.rider = spawner.SpawnEnemy(esi, new Vector3(10f, 0f, 10f), Quaternion.identity, null);
-			show.rapper = spawner.SpawnEnemy(esi, new Vector3(-10f, 0f, 10f), Quaternion.identity, null);
-			show.rapBounceSpeed = 4f;
-			show.rapBounceHeight = 0.5f;
-			show.lightSpeed = 0.5f;
-			show.spotlights = new Light[3];
-			for (int i = 0; i < show.spotlights.Length; i++)
-			{
-				show.spotlights[i] = GameHost.Build.Object("Spotlight" + i, stage.transform, new Vector3(i * 4f, 10f, 0f)).AddComponent<Light>();
-				show.spotlights[i].enabled = false;
-			}
-			stage.SetActive(true);
+			play.Load("Lowrider");
+			LowriderScene show = Object.FindObjectOfType<LowriderScene>();
 			play.Run(0.1f);
 
 			Assert.Same(show.crab, show.rider.MountedToCrab);
@@ -596,6 +578,9 @@ public class ViewsTests
 			Assert.Equal(0.5f, Time.timeScale);
 			Tap(KeyCode.F1);
 			Assert.Equal(1f, Time.timeScale);
+			Tap(KeyCode.F6);
+			Assert.Equal("TitleHack 1", Play.Scene);
+			Assert.NotNull(Object.FindObjectOfType<TitleScreenController>());
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
