@@ -588,7 +588,7 @@ public class CombatTests
 			Assert.Equal(0, coins.most);
 
 			Assert.True(play.RunUntil(() => Play.Scene == "CellScene JEM", 5f));
-			Assert.True(coins.most > 0);
+			Assert.True(coins.most > 1, "coins " + coins.most);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

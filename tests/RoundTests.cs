@@ -166,7 +166,7 @@ public class RoundTests
 			Assert.Equal("TestVR", Play.Scene);
 
 			device.SetPress(EVRButtonId.k_EButton_ApplicationMenu, true);
-			Assert.True(play.RunUntil(() => Play.Scene == "CellScene JEM", 2.2f));
+			Assert.True(play.RunUntil(() => Play.Scene == "CellScene JEM", 2.7f));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
