@@ -95,8 +95,8 @@ public class ViewsTests
 			string optionsFile = Path.Combine(play.SaveFolder, "Options.xml");
 
 			Tap(KeyCode.F11);
-			Assert.True(File.Exists(optionsFile));
-			Options.Instance.directorCamFollowSpeed = 5f;
+			GUILayout.SetSlider("Follow Speed", 5f);
+			Engine.Step();
 			File.Delete(optionsFile);
 			Tap(KeyCode.F11);
 			Assert.True(File.Exists(optionsFile));
@@ -107,7 +107,11 @@ public class ViewsTests
 			Assert.True(Vector3.Distance(above, director.position) < 0.5f, "director at " + director.position);
 			Assert.True(Vector3.Dot(director.forward, Vector3.down) > 0.99f);
 
-			Options.Instance.directorCamFreeMode = true;
+			Tap(KeyCode.F11);
+			GUILayout.SetToggle("Free Camera Mode", true);
+			Engine.Step();
+			Tap(KeyCode.F11);
+			Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
 			Vector3 start = director.position;
 			Hold(KeyCode.W, 0.5f);
 			Assert.Equal(start, director.position);
@@ -123,10 +127,6 @@ public class ViewsTests
 			Input.SetMouseButton(1, false);
 			Input.SetAxis("Mouse X", 0f);
 			Assert.InRange(Quaternion.Angle(facing, director.rotation), 50f, 70f);
-
-			Tap(KeyCode.F11);
-			Tap(KeyCode.F11);
-			Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

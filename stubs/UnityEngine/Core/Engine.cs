@@ -67,6 +67,7 @@ namespace UnityEngine {
 			ActiveScene = new Scene();
 			Time.Reset();
 			Input.Reset();
+			GUILayout.Reset();
 			Random.InitState(randomSeed);
 			Physics.gravity = new Vector3(0f, -9.81f, 0f);
 			Application.persistentDataPath = persistentDataPath;
