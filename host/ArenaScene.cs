@@ -49,6 +49,7 @@ namespace GameHost {
 			game.abandonGameFlippySwitch = Lever(new Vector3(-14f, 10f, -6f), controllerObject);
 			game.partyModeESIs = PartyModeSetups();
 			game.levels = GameData.ArcadeLevels();
+			game.specialLevels = GameData.SpecialLevels();
 			game.text = Label("ObjectivesText", CanvasObject("ObjectivesCanvas", null, new Vector3(0f, 40f, 72f)).transform, "");
 			// No objectiveDisplayCamera yet: with it, UpdateObjectivesText reads objectives[0], which endless, custom and
 			// party rounds do not have; the objectives are written to game.text instead.

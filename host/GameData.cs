@@ -54,6 +54,24 @@ namespace GameHost {
 			return new[] { first, second };
 		}
 
+		/// <summary>
+		/// The arenas' special levels, loaded by the number keys in an Arcade round: a champion battle and a larger armoured fight.
+		/// </summary>
+		public static LevelSetupInfo[] SpecialLevels() {
+			LevelSetupInfo champion = new LevelSetupInfo();
+			champion.gameMode = GameMode.Champion;
+			champion.championType = ChampionType.Berserker;
+			champion.enemies.Add(Enemy(EnemyWeaponType.Axe));
+			champion.enemies[0].type = SpecialEnemyType.Berserker;
+			champion.playerWeapons.Add(PlayerInventoryItem.Sword);
+			LevelSetupInfo armoured = new LevelSetupInfo();
+			armoured.enemies.AddRange(new[] { Enemy(EnemyWeaponType.Sword), Enemy(EnemyWeaponType.Axe), Enemy(EnemyWeaponType.Mace), Enemy(EnemyWeaponType.Spear) });
+			armoured.enemies.ForEach(e => e.helmet = e.breastPlate = e.leftPauldron = e.rightPauldron = true);
+			armoured.playerWeapons.Add(PlayerInventoryItem.Sword);
+			armoured.playerWeapons.Add(PlayerInventoryItem.Mace);
+			return new[] { champion, armoured };
+		}
+
 		static Sprite Blank(string name) {
 			Sprite sprite = new Sprite();
 			sprite.name = name;

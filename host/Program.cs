@@ -7,13 +7,14 @@ using UnityEngine;
 
 namespace GameHost {
 	/// <summary>
-	/// Plays the engine's part: registers the scenes, loads "Title" and runs frames until the game quits or the
-	/// time limit (seconds, first argument) runs out, one frame each 1/60 s. Each line on standard input presses a key (a KeyCode name).
+	/// Plays the engine's part: registers the scenes, loads the first scene (third argument, default "Title") and runs
+	/// frames until the game quits or the time limit (seconds, first argument) runs out, one frame each 1/60 s. Each line on standard input presses a key (a KeyCode name).
 	/// </summary>
 	public static class Program {
 		public static int Main(string[] args) {
 			float limit = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 60f;
 			string dataPath = args.Length > 1 ? args[1] : Path.Combine(Environment.CurrentDirectory, "save");
+			string firstScene = args.Length > 2 ? args[2] : "Title";
 			ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
 			Thread reader = new Thread(() => {
 				string line;
@@ -24,7 +25,7 @@ namespace GameHost {
 
 			Engine.Reset(dataPath);
 			Scenes.RegisterAll();
-			Engine.LoadSceneNow("Title");
+			Engine.LoadSceneNow(firstScene);
 			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 			while (!Engine.IsQuitting && Time.unscaledTime < limit) {
 				string line;

@@ -279,6 +279,28 @@ public class RoundTests
 	}
 
 	[Fact]
+	public void InAnArcadeRoundTheNumberKeysLoadTheSpecialLevels()
+	{
+		using (Play play = new Play())
+		{
+			PressArcade(play);
+			GameController round = GameController.instance;
+			Input.TapKey(KeyCode.Alpha2);
+			play.Run(0.5f);
+			Assert.Same(round, GameController.instance);
+
+			Input.TapKey(KeyCode.Alpha1);
+			Assert.True(play.RunUntil(() => GameController.instance != round && GameController.instance != null, 2f));
+			play.Run(0.1f);
+			Assert.Equal("TestVR", Play.Scene);
+			Assert.Equal(new[] { WeaponType.Sword, WeaponType.Axe, WeaponType.Mace }, GameController.GetEnemies().Select(e => e.rightFist.WieldedWeaponType));
+			Assert.All(GameController.GetEnemies(), e => Assert.NotNull(e.head.armorPiece));
+			Assert.Single(GameController.instance.queuedEnemies);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void ARandomRoundIsAnOrdinaryRoundAndWinningItRecordsNoChampion()
 	{
 		using (Play play = new Play())
