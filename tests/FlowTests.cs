@@ -21,6 +21,27 @@ public class FlowTests
 		}
 	}
 
+	[Fact]
+	public void TitleDripsBloodDropsThatGrowPauseAndFall()
+	{
+		using (Play play = new Play())
+		{
+			play.Load("Title");
+			Assert.True(play.RunUntil(() => Object.FindObjectOfType<BloodDropTitle>() != null, 1f));
+			BloodDropTitle drop = Object.FindObjectOfType<BloodDropTitle>();
+			float top = drop.transform.position.y;
+			play.Run(0.2f);
+			Assert.True(drop.transform.localScale.x > drop.startSize);
+			Assert.Equal(top, drop.transform.position.y);
+
+			play.Run(0.5f);
+			Assert.Equal(drop.growToSize, drop.transform.localScale.x, 1);
+			Assert.True(drop.transform.position.y < top - 0.5f);
+			Assert.Equal("Title", Play.Scene);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
 	[Theory]
 	[InlineData("Title")]
 	[InlineData("CellScene JEM")]
