@@ -42,6 +42,7 @@ public class WeaponBlood : MonoBehaviour
 				{
 						// Party mode removes this component entirely, so no weapon blood is
 						// tracked.
+						base.enabled = false;
 						Object.Destroy(this);
 						return;
 				}
