@@ -28,7 +28,6 @@ namespace GameHost {
 			damageDisplay.blendTexWidth = damageDisplay.blendTexHeight = 64;
 			damageDisplay.UVToWorldScale = 1f;
 			enemy.meshRenderer = skin;
-			enemy.skeletonMaterial = Build.Material("Skeleton");
 			enemy.pinataMaterial = Build.Material("Pinata");
 			enemy.pinataSkeletonMaterial = Build.Material("PinataSkeleton");
 			enemy.pinataMaterialBerserker = Build.Material("PinataBerserker");
@@ -67,6 +66,8 @@ namespace GameHost {
 			Upright(chest.gameObject, true);
 
 			BuildHead(head, chest);
+			enemy.skeletonMaterial = head.skullRenderer.sharedMaterial;
+			enemy.stunnedIndicators = new[] { StunStars(head) };
 			BuildHeart(chest);
 
 			SpineMuscleChain spine = chest.gameObject.AddComponent<SpineMuscleChain>();
@@ -215,6 +216,28 @@ namespace GameHost {
 			voice.jawTransform = jaw.transform;
 			voice.jawMoveScale = 20f;
 			voice.bloodVomitTransform = Build.Object("Mouth", t, new Vector3(0, -0.8f, 1.5f)).transform;
+		}
+
+		/// <summary>
+		/// Two stars circling above the head, hidden until the enemy is stunned or dazed.
+		/// </summary>
+		static StunnedIndicator StunStars(Head head) {
+			GameObject go = Build.Object("StunnedIndicator", head.transform, new Vector3(0, 3, 0));
+			StunnedIndicator indicator = go.AddComponent<StunnedIndicator>();
+			indicator.rotSpeed = 180f;
+			indicator.wobbleAmount = 0.3f;
+			indicator.wobbleSpeed = 4f;
+			indicator.starRotSpeed = 360f;
+			indicator.stars = new GameObject[2];
+			for (int i = 0; i < 2; i++) {
+				indicator.stars[i] = Build.Object("Star" + i, go.transform, new Vector3(i * 3 - 1.5f, 0, 0));
+				TrailRenderer trail = indicator.stars[i].AddComponent<TrailRenderer>();
+				trail.sharedMaterial = Build.Material("StunStar");
+				trail.time = 0f;
+			}
+			go.transform.localScale = Vector3.zero;
+			go.SetActive(false);
+			return indicator;
 		}
 
 		static Eye MakeEye(Head head, string side, float x, out Transform holder) {

@@ -152,7 +152,7 @@ public class EnemyTests
 	}
 
 	[Fact]
-	public void AHeavyBlowStunsTheEnemyWhoStopsActingUntilItRecoversAndGetsUp()
+	public void AHeavyBlowStunsTheEnemyWhoShowsStarsAndStopsActingUntilItRecoversAndGetsUp()
 	{
 		using (Play play = new Play())
 		{
@@ -160,6 +160,8 @@ public class EnemyTests
 			WaitForTheFight(play);
 			Enemy axeman = Enemies.First(e => e.rightFist.WieldedWeaponType == WeaponType.Axe);
 			Enemy maceman = Enemies.First(e => e.rightFist.WieldedWeaponType == WeaponType.Mace);
+			StunnedIndicator stars = axeman.stunnedIndicators[0];
+			Assert.False(stars.gameObject.activeSelf);
 
 			Assert.True(Swing(WeaponOf(maceman), axeman.chest, 80f));
 			play.Run(0.1f);
@@ -167,10 +169,14 @@ public class EnemyTests
 			Assert.Null(axeman.AI.currentClip);
 			play.Run(1f);
 			Assert.Null(axeman.AI.currentClip);
+			Assert.True(stars.gameObject.activeInHierarchy);
+			Assert.True(stars.transform.localScale.x > 0.9f);
+			Assert.True(stars.stars[0].GetComponent<TrailRenderer>().time > 0.05f);
 
 			ComeToRest(axeman);
 			Assert.True(play.RunUntil(() => !axeman.IsStunned, 5f));
 			Assert.True(play.RunUntil(() => axeman.AI.currentClip == axeman.AI.clipHolder.getUpClip, 1f));
+			Assert.True(play.RunUntil(() => !stars.gameObject.activeSelf, 2f));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -468,6 +474,21 @@ public class EnemyTests
 			Assert.Null(jockey.MountedToCrab);
 			ComeToRest(jockey);
 			Assert.True(Says(jockey, "CRABJOCKEY_CRABDIED", 5f));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void InPinataModeTheSkullsWearThePinataSkeletonMaterial()
+	{
+		using (Play play = new Play())
+		{
+			Options.Instance.pinataMode = true;
+			StartTrial(play, "Trial2");
+			play.Run(0.5f);
+			Assert.NotEmpty(Enemies);
+			foreach (Enemy enemy in Enemies)
+				Assert.Same(enemy.pinataSkeletonMaterial, enemy.head.skullRenderer.sharedMaterial);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
