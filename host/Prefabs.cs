@@ -242,6 +242,8 @@ namespace GameHost {
 			leg.targetsAreRelativeTo = body;
 			leg.neutralPos = new Vector3(7 * side, -6, -1);
 			leg.targetTransform = Build.Object("LegTarget", root.transform, body.TransformPoint(leg.neutralPos)).transform;
+			leg.floorSticky = lower.gameObject.AddComponent<FloorSticky>();
+			leg.floorSticky.downForce = 200f;
 			return leg;
 		}
 	}

@@ -479,6 +479,23 @@ public class EnemyTests
 	}
 
 	[Fact]
+	public void TheWalkingCrabsPlantedFootSticksToTheGroundAndItsSwingingFootDoesNot()
+	{
+		using (Play play = new Play())
+		{
+			StartChampionBattle(play, ChampionType.Crab);
+			WaitForTheFight(play);
+			Crab crab = Object.FindObjectOfType<Crab>();
+			Assert.True(play.RunUntil(() => crab.legs.Count(l => l.floorSticky.sticking) == 1, 5f));
+
+			Collider floor = Object.FindObjectsOfType<Collider>().First(c => c.gameObject.layer == LayerMask.NameToLayer("Ground"));
+			foreach (CrabLegMuscleControl leg in crab.legs)
+				Assert.True(Physics.SimulateCollision(leg.floorSticky.GetComponent<Collider>(), floor, Vector3.down, leg.floorSticky.transform.position, Vector3.up, null, "OnCollisionStay"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void InPinataModeTheSkullsWearThePinataSkeletonMaterial()
 	{
 		using (Play play = new Play())
