@@ -96,7 +96,8 @@ namespace GameHost {
 		}
 
 		/// <summary>
-		/// A head on a chain: enemy swings push it, and it is what hits; its link tinkles as it moves.
+		/// A head on a chain: enemy swings push it, and it is what hits. Its links lie on a curve from the handle's tip,
+		/// or on a two-handed weapon from the back grip through the front grip, to the head; one tinkles as it moves.
 		/// </summary>
 		static void FlailHead(WeaponBase weapon, float at, DamageType damage) {
 			GameObject head = Build.Object("Head", weapon.transform, new Vector3(0, 0, at + 3f));
@@ -106,7 +107,30 @@ namespace GameHost {
 			chain.connectedBody = weapon.GetComponent<Rigidbody>();
 			chain.xMotion = chain.yMotion = chain.zMotion = ConfigurableJointMotion.Limited;
 			chain.linearLimit = new SoftJointLimit { limit = 3f };
-			Build.Object("ChainLink", head.transform, new Vector3(0, 0, -1.5f)).AddComponent<ChainLinkSoundPlayer>().soundDistance = 3f;
+			Transform[] links = new Transform[4];
+			for (int i = 0; i < links.Length; i++) {
+				links[i] = Build.Object("ChainLink" + i, weapon.transform).transform;
+				Build.Visual(links[i].gameObject, "ChainLink");
+			}
+			links[1].gameObject.AddComponent<ChainLinkSoundPlayer>().soundDistance = 3f;
+			TwoHandedWeaponBase twoHanded = weapon as TwoHandedWeaponBase;
+			if (twoHanded == null) {
+				BezierConnector curve = weapon.gameObject.AddComponent<BezierConnector>();
+				curve.origin = Build.Object("HandleTip", weapon.transform, new Vector3(0, 0, at)).transform;
+				curve.end = head.transform;
+				curve.midPoints = links;
+				curve.clampAngleTo = 60f;
+				curve.orientTransforms = curve.alternateOrientation = true;
+			} else {
+				TwoHandedBezierConnector curve = weapon.gameObject.AddComponent<TwoHandedBezierConnector>();
+				curve.backGrip = weapon.transform;
+				curve.frontGrip = twoHanded.frontGrip.transform;
+				curve.frontGripModel = Build.Object("FrontGripModel", curve.frontGrip).transform;
+				Build.Visual(curve.frontGripModel.gameObject, "FrontGrip");
+				curve.end = head.transform;
+				curve.midPoints = links;
+				curve.clampAngleTo = 60f;
+			}
 			Damager(head, damage);
 			weapon.addForceToRigidbodyIfWieldedByEnemy = rb;
 			weapon.addForceToRigidbodyFactor = 0.5f;

@@ -457,6 +457,38 @@ public class ViewsTests
 	}
 
 	[Fact]
+	public void FlailLinksLieBetweenGripAndHeadAndFollowTheSwungHead()
+	{
+		using (Play play = new Play())
+		{
+			play.Load("Title");
+			GameController.currentLevelSetup = MetagameController.GetTrial("Trial2");
+			GameController.currentLevelSetup.playerWeapons[0] = PlayerInventoryItem.MorningStar;
+			GameController.currentLevelSetup.playerWeapons.Add(PlayerInventoryItem.GiantFlail);
+			play.Load("TestVR");
+			play.Run(0.1f);
+			foreach (WeaponType type in new[] { WeaponType.Morningstar, WeaponType.GiantFlail })
+			{
+				WeaponBase flail = Object.FindObjectsOfType<WeaponBase>().First(w => w.type == type);
+				Transform head = flail.addForceToRigidbodyIfWieldedByEnemy.transform;
+				Transform[] links = flail.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("ChainLink")).ToArray();
+				// The physics engine's part: the swung head swings out to the side on its chain.
+				head.position += flail.transform.right * 3f;
+				play.Run(0.05f);
+				Vector3 end = flail.transform.InverseTransformPoint(head.position);
+				foreach (Transform link in links)
+				{
+					Vector3 at = flail.transform.InverseTransformPoint(link.position);
+					Assert.InRange(at.z, 0f, end.z);
+					Assert.InRange(at.x, 0f, end.x);
+				}
+				Assert.True(flail.transform.InverseTransformPoint(links[3].position).x > 0.5f);
+			}
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void LeftoversDespawnInAPuffOnlyWhenFarFromThePlayer()
 	{
 		using (Play play = new Play())
