@@ -231,6 +231,16 @@ namespace GameHost {
 				Build.Object("Claw3", visual.transform).transform
 			};
 			grapple.grappleHeadVisual = headVisual;
+			GrappleAnimator winch = go.AddComponent<GrappleAnimator>();
+			winch.grapple = grapple;
+			winch.chainOrigin = grapple.fireTransform;
+			winch.turnTransforms = new Transform[] { Build.Object("Gear", go.transform).transform };
+			winch.inverseTurnTransforms = new Transform[] { Build.Object("InverseGear", go.transform).transform };
+			winch.grappleToTurnRatio = 30f;
+			winch.inverseRatio = 45f;
+			winch.linkDistance = 0.5f;
+			winch.chainMesh = new Mesh();
+			winch.chainMaterial = Build.Material("GrappleChain");
 			go.SetActive(false);
 			return go;
 		}

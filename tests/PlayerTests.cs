@@ -278,6 +278,35 @@ public class PlayerTests
 	}
 
 	[Fact]
+	public void FiredAndReeledGrappleTurnsItsWinchGears()
+	{
+		using (Play play = new Play())
+		{
+			Player player = Arena(play, l => l.rightCaestus = CaestusType.Grapple);
+			GrappleAnimator winch = player.handRight.fist.grappleFist.GetComponent<GrappleAnimator>();
+			Transform gear = winch.turnTransforms[0];
+			Transform inverseGear = winch.inverseTurnTransforms[0];
+			Trigger(Right, 1f);
+			play.Run(0.05f);
+			// The physics engine's part: the head flies out, then is reeled back in to the glove.
+			Transform head = winch.grapple.currentGrappleHead.transform;
+			head.position = winch.grapple.transform.position + Vector3.forward * 20f;
+			play.Run(0.05f);
+			Assert.Equal(240f, gear.localRotation.eulerAngles.z, 1);
+			Assert.Equal(180f, inverseGear.localRotation.eulerAngles.z, 1);
+			Trigger(Right, 0f);
+			head.position = winch.grapple.transform.position + Vector3.forward * 15f;
+			play.Run(0.05f);
+			Assert.Equal(90f, gear.localRotation.eulerAngles.z, 1);
+			head.position = winch.grapple.transform.position + Vector3.forward * 5f;
+			play.Run(0.05f);
+			Assert.True(winch.grapple.currentGrappleHead == null);
+			Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, gear.localRotation), 1);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void CrankingTheCrossbowTwiceRoundLoadsItAndTheGestureButtonShootsABolt()
 	{
 		using (Play play = new Play())
