@@ -13,8 +13,8 @@ namespace GameHost {
 		public const int RightDevice = 2;
 
 		/// <summary>
-		/// inCombatScene switches the head's PlayerDamageRelay on (it reads GameController every
-		/// frame); prefabHolder gives the knife pouch its throwing knives.
+		/// inCombatScene switches the head's PlayerDamageRelay on and adds the third-person body (both
+		/// read GameController every frame); prefabHolder gives the knife pouch its throwing knives.
 		/// </summary>
 		public static Player Create(Transform parent, Vector3 localPos, bool inCombatScene, PrefabHolder prefabHolder) {
 			int playerLayer = LayerMask.NameToLayer("Player");
@@ -86,9 +86,41 @@ namespace GameHost {
 			player.handRight = Hand("Controller (right)", root.transform, new Vector3(0.25f, 1.2f, 0.3f), SteamVR_TrackedObject.EIndex.Device2);
 			input.leftController = player.handLeft.GetComponent<SteamVR_TrackedObject>();
 			input.rightController = player.handRight.GetComponent<SteamVR_TrackedObject>();
+			if (inCombatScene)
+				ThirdPersonBody(player, thirdPerson.transform);
 			// Scaled last: a child parented to a scaled rig keeps its world size, and the parts are sized in metres.
 			root.transform.localScale = Vector3.one * 11f;
 			return player;
+		}
+
+		/// <summary>
+		/// What the spectator camera shows of the player: the helmet follows the tracked head, a body hangs below it
+		/// and two feet step after it on the ground.
+		/// </summary>
+		static void ThirdPersonBody(Player player, Transform helmet) {
+			ThirdPersonPlayerAnimator animator = player.gameObject.AddComponent<ThirdPersonPlayerAnimator>();
+			animator.headFollowTransform = player.head;
+			animator.head = helmet;
+			animator.bodyAttach = Build.Object("BodyAttach", player.head, new Vector3(0f, -0.5f, -0.1f)).transform;
+			animator.body = animator.center = Visible("ThirdPersonBody", player.transform, new Vector3(0f, 1.2f, -0.1f), "PlayerBody");
+			animator.leftFootTargetTransform = Build.Object("LeftFootTarget", player.transform, new Vector3(-0.15f, 0f, 0f)).transform;
+			animator.rightFootTargetTransform = Build.Object("RightFootTarget", player.transform, new Vector3(0.15f, 0f, 0f)).transform;
+			animator.leftFoot = Visible("LeftFoot", animator.leftFootTargetTransform, Vector3.zero, "PlayerFoot");
+			animator.rightFoot = Visible("RightFoot", animator.rightFootTargetTransform, Vector3.zero, "PlayerFoot");
+			animator.defaultMinHeight = 6f;
+			animator.defaultMaxHeight = 25f;
+			animator.speedToStepM = 0.05f;
+			animator.stepTime = 0.4f;
+			animator.stepHeight = 2f;
+			animator.avgSpeedLerpFactor = 5f;
+			animator.bodyVelocityToFootOffsetFactor = 0.2f;
+		}
+
+		static Transform Visible(string name, Transform parent, Vector3 localPos, string material) {
+			GameObject go = Build.Object(name, parent, localPos);
+			go.layer = LayerMask.NameToLayer("Player");
+			Build.Visual(go, material);
+			return go.transform;
 		}
 
 		static Controller Hand(string name, Transform parent, Vector3 localPos, SteamVR_TrackedObject.EIndex index) {

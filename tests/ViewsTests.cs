@@ -86,6 +86,37 @@ public class ViewsTests
 	}
 
 	[Fact]
+	public void SpectatorCameraShowsThePlayersBodyFollowingTheHeadAndSteppingAsThePlayerWalks()
+	{
+		using (Play play = new Play())
+		{
+			StartTrialRound(play);
+			Camera camera = Object.FindObjectOfType<GameController>().thirdpersonCamera;
+			ThirdPersonPlayerAnimator body = Object.FindObjectOfType<ThirdPersonPlayerAnimator>();
+			Tap(KeyCode.Space);
+			Tap(KeyCode.Space);
+			Assert.True(Shows(camera, "Player"));
+			Assert.Equal(LayerMask.NameToLayer("Player"), body.body.gameObject.layer);
+
+			Transform head = GameController.PlayerHead;
+			float lift = 0f;
+			for (int i = 0; i < 60; i++)
+			{
+				// The headset's tracking: the player walks forward.
+				head.position += Vector3.forward * 0.25f;
+				Engine.Step();
+				lift = Mathf.Max(lift, body.leftFoot.position.y, body.rightFoot.position.y);
+			}
+			Assert.InRange(body.body.position.z, head.position.z - 2f, head.position.z);
+			Assert.InRange(lift, 1f, 2f);
+			play.Run(1f);
+			Assert.InRange(body.leftFoot.position.z, 13f, 17f);
+			Assert.InRange(body.rightFoot.position.z, 13f, 17f);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void DirectorCameraFollowsThePlayerOrFliesFreeAndF11SavesItsSettings()
 	{
 		using (Play play = new Play())
