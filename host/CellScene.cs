@@ -95,7 +95,8 @@ namespace GameHost {
 
 		/// <summary>
 		/// The flat screen's view of the cell: a camera (off until CellCamera switches it on) trailing the player's
-		/// head, with an overlay canvas that Z hides, and the debug fly camera that CellCamera turns on in the editor.
+		/// head, with an overlay canvas that Z hides, and the debug fly camera that CellCamera turns on in the editor. The
+		/// fly camera's highlighter glows around the grabbable under the cursor, lit by a spot light from the camera.
 		/// </summary>
 		static void SpectatorCamera(Transform playerHead) {
 			GameObject go = Make.Object("CellCamera", null, new Vector3(0f, 12f, -20f));
@@ -113,6 +114,12 @@ namespace GameHost {
 				Make.Body(root, 2f);
 				Make.Visual(root, "Rock");
 			});
+			GameObject glow = Make.Object("SelectionHighlighter", null);
+			Make.Visual(glow, "Highlight");
+			fly.highlighter = glow.AddComponent<SelectionHighlighter>();
+			fly.highlighter.highlightLight = Make.Object("HighlightLight", go.transform).AddComponent<Light>();
+			fly.highlighter.highlightLight.gameObject.SetActive(false);
+			glow.SetActive(false);
 		}
 
 		static void BuildCell(CellController cell, Transform elevator) {

@@ -604,6 +604,38 @@ public class ViewsTests
 	}
 
 	[Fact]
+	public void DebugFlyCameraHighlightsTheGrabbableUnderTheCursorAndHidesTheLightOffIt()
+	{
+		using (Play play = new Play())
+		{
+			play.Load("CellScene JEM");
+			play.Run(0.5f);
+			SimpleCameraMoveAndPush fly = Object.FindObjectOfType<CellCamera>().GetComponent<SimpleCameraMoveAndPush>();
+			Light light = fly.highlighter.highlightLight;
+			Assert.False(light.gameObject.activeInHierarchy);
+			// What CellCamera.EnableCamera does in the editor:
+			fly.GetComponent<CellCamera>().enabled = false;
+			fly.enabled = true;
+			Transform lever = Object.FindObjectOfType<CellController>().startFightSwitch.transform;
+			// The cursor is read through the main camera, the headset's eye: its tracking faces the lever.
+			Transform eye = Camera.main.transform;
+			eye.position = lever.GetComponentInChildren<SphereCollider>().bounds.center + Vector3.back * 20f;
+			eye.rotation = Quaternion.identity;
+			Input.SetMousePosition(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
+			play.Run(0.2f);
+			Assert.True(light.gameObject.activeInHierarchy);
+			Assert.Equal(lever.position, fly.highlighter.transform.position);
+			Assert.True(Vector3.Dot(light.transform.forward, (lever.position - light.transform.position).normalized) > 0.99f);
+
+			eye.rotation = Quaternion.Euler(0f, 180f, 0f);
+			play.Run(0.2f);
+			Assert.False(fly.highlighter.gameObject.activeSelf);
+			Assert.False(light.gameObject.activeInHierarchy);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void LowriderShowcaseMountsTheRiderCyclesSpotlightsAndAnswersItsKeys()
 	{
 		using (Play play = new Play())
