@@ -86,6 +86,37 @@ public class ViewsTests
 	}
 
 	[Fact]
+	public void SpectatorCameraShowsThePlayersBodyFollowingTheHeadAndSteppingAsThePlayerWalks()
+	{
+		using (Play play = new Play())
+		{
+			StartTrialRound(play);
+			Camera camera = Object.FindObjectOfType<GameController>().thirdpersonCamera;
+			ThirdPersonPlayerAnimator body = Object.FindObjectOfType<ThirdPersonPlayerAnimator>();
+			Tap(KeyCode.Space);
+			Tap(KeyCode.Space);
+			Assert.True(Shows(camera, "Player"));
+			Assert.Equal(LayerMask.NameToLayer("Player"), body.body.gameObject.layer);
+
+			Transform head = GameController.PlayerHead;
+			float lift = 0f;
+			for (int i = 0; i < 60; i++)
+			{
+				// The headset's tracking: the player walks forward.
+				head.position += Vector3.forward * 0.25f;
+				Engine.Step();
+				lift = Mathf.Max(lift, body.leftFoot.position.y, body.rightFoot.position.y);
+			}
+			Assert.InRange(body.body.position.z, head.position.z - 2f, head.position.z);
+			Assert.InRange(lift, 1f, 2f);
+			play.Run(1f);
+			Assert.InRange(body.leftFoot.position.z, 13f, 17f);
+			Assert.InRange(body.rightFoot.position.z, 13f, 17f);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void DirectorCameraFollowsThePlayerOrFliesFreeAndF11SavesItsSettings()
 	{
 		using (Play play = new Play())
@@ -457,6 +488,38 @@ public class ViewsTests
 	}
 
 	[Fact]
+	public void FlailLinksLieBetweenGripAndHeadAndFollowTheSwungHead()
+	{
+		using (Play play = new Play())
+		{
+			play.Load("Title");
+			GameController.currentLevelSetup = MetagameController.GetTrial("Trial2");
+			GameController.currentLevelSetup.playerWeapons[0] = PlayerInventoryItem.MorningStar;
+			GameController.currentLevelSetup.playerWeapons.Add(PlayerInventoryItem.GiantFlail);
+			play.Load("TestVR");
+			play.Run(0.1f);
+			foreach (WeaponType type in new[] { WeaponType.Morningstar, WeaponType.GiantFlail })
+			{
+				WeaponBase flail = Object.FindObjectsOfType<WeaponBase>().First(w => w.type == type);
+				Transform head = flail.addForceToRigidbodyIfWieldedByEnemy.transform;
+				Transform[] links = flail.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("ChainLink")).ToArray();
+				// The physics engine's part: the swung head swings out to the side on its chain.
+				head.position += flail.transform.right * 3f;
+				play.Run(0.05f);
+				Vector3 end = flail.transform.InverseTransformPoint(head.position);
+				foreach (Transform link in links)
+				{
+					Vector3 at = flail.transform.InverseTransformPoint(link.position);
+					Assert.InRange(at.z, 0f, end.z);
+					Assert.InRange(at.x, 0f, end.x);
+				}
+				Assert.True(flail.transform.InverseTransformPoint(links[3].position).x > 0.5f);
+			}
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void LeftoversDespawnInAPuffOnlyWhenFarFromThePlayer()
 	{
 		using (Play play = new Play())
@@ -536,6 +599,38 @@ public class ViewsTests
 			Rigidbody fired = Object.FindObjectsOfType<Rigidbody>().Single(r => r.name == "DebugRock(Clone)");
 			Assert.Equal(30f, fired.velocity.z, 3);
 			Assert.Equal(camera.position.z + 5f, fired.transform.position.z, 3);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void DebugFlyCameraHighlightsTheGrabbableUnderTheCursorAndHidesTheLightOffIt()
+	{
+		using (Play play = new Play())
+		{
+			play.Load("CellScene JEM");
+			play.Run(0.5f);
+			SimpleCameraMoveAndPush fly = Object.FindObjectOfType<CellCamera>().GetComponent<SimpleCameraMoveAndPush>();
+			Light light = fly.highlighter.highlightLight;
+			Assert.False(light.gameObject.activeInHierarchy);
+			// What CellCamera.EnableCamera does in the editor:
+			fly.GetComponent<CellCamera>().enabled = false;
+			fly.enabled = true;
+			Transform lever = Object.FindObjectOfType<CellController>().startFightSwitch.transform;
+			// The cursor is read through the main camera, the headset's eye: its tracking faces the lever.
+			Transform eye = Camera.main.transform;
+			eye.position = lever.GetComponentInChildren<SphereCollider>().bounds.center + Vector3.back * 20f;
+			eye.rotation = Quaternion.identity;
+			Input.SetMousePosition(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
+			play.Run(0.2f);
+			Assert.True(light.gameObject.activeInHierarchy);
+			Assert.Equal(lever.position, fly.highlighter.transform.position);
+			Assert.True(Vector3.Dot(light.transform.forward, (lever.position - light.transform.position).normalized) > 0.99f);
+
+			eye.rotation = Quaternion.Euler(0f, 180f, 0f);
+			play.Run(0.2f);
+			Assert.False(fly.highlighter.gameObject.activeSelf);
+			Assert.False(light.gameObject.activeInHierarchy);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
