@@ -113,17 +113,14 @@ public class ThirdpersonCamera : MonoBehaviour
 
 	void HidePlayerOnCamera()
 	{
-		// XOR toggles the bit rather than clearing it, so calling this twice in a row shows the
-		// "Player" layer again; hide and show calls must alternate.
-		camera.cullingMask = camera.cullingMask ^ ( 1 << LayerMask.NameToLayer( "Player" ) );
+		camera.cullingMask = camera.cullingMask & ~( 1 << LayerMask.NameToLayer( "Player" ) );
 		camera.cullingMask = camera.cullingMask | ( 1 << LayerMask.NameToLayer( "OnlyFPCamera" ) );
 	}
 
 	void ShowPlayerOnCamera()
 	{
 		camera.cullingMask = camera.cullingMask | ( 1 << LayerMask.NameToLayer( "Player" ) );
-		// Same toggle rule: if "OnlyFPCamera" was already off, this turns it back on.
-		camera.cullingMask = camera.cullingMask ^ ( 1 << LayerMask.NameToLayer( "OnlyFPCamera" ) );
+		camera.cullingMask = camera.cullingMask & ~( 1 << LayerMask.NameToLayer( "OnlyFPCamera" ) );
 	}
 
 	/// <summary>

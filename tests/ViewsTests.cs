@@ -193,6 +193,8 @@ public class ViewsTests
 			Assert.Equal(ThirdpersonCamera.Mode.FreeFocused, spectator.mode);
 			Assert.True(Shows(camera, "Player"));
 			Assert.StartsWith("Camera: Focused Free", camera.gameObject.GetComponentsInChildren<ThirdPersonCameraUI>(true)[0].mainText.text);
+			Tap(KeyCode.Space);
+			Assert.False(Shows(camera, "OnlyFPCamera"));
 			play.Run(2f);
 			Vector3 toHead = GameController.PlayerHead.position - camera.transform.position;
 			Assert.True(Vector3.Angle(camera.transform.forward, toHead) < 5f);
