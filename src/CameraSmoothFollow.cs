@@ -35,14 +35,14 @@ public class CameraSmoothFollow : MonoBehaviour
 		{
 			if (transformToFollow != null)
 			{
-				// Direction from camera to head, so the follow offset keeps the camera on its
+				// Direction from head to camera, so the follow offset keeps the camera on its
 				// current side of the player.
-				Vector3 vector = GameController.PlayerHead.position - transform.position;
+				Vector3 vector = transform.position - GameController.PlayerHead.position;
 				vector.Normalize();
 				// Unscaled time keeps the camera smooth during slow motion; a follow speed above
 				// 1/deltaTime overshoots the lerp factor, which Lerp clamps to 1 (a snap).
 				transform.position = Vector3.Lerp(transform.position, Vector3.up * 10f + transformToFollow.position + vector * Options.Instance.directorCamFollowDistance, 1f * Time.unscaledDeltaTime * Options.Instance.directorCamFollowSpeed);
-				transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(GameController.PlayerHead.position - transform.position, Vector3.up), 1f * Time.unscaledDeltaTime * Options.Instance.directorCamFollowSpeed);
+				transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(GameController.PlayerHead.position - transform.position, Vector3.up), 1f * Time.unscaledDeltaTime * Options.Instance.directorCamRotateSpeed);
 				if (Input.GetKey(KeyCode.LeftShift))
 				{
 					if (Input.GetKey(KeyCode.W))

@@ -127,6 +127,7 @@ public class ViewsTests
 
 			Tap(KeyCode.F11);
 			GUILayout.SetSlider("Follow Speed", 5f);
+			GUILayout.SetSlider("Rotation Speed", 5f);
 			Engine.Step();
 			File.Delete(optionsFile);
 			Tap(KeyCode.F11);
@@ -137,6 +138,12 @@ public class ViewsTests
 			Vector3 above = GameController.PlayerHead.position + Vector3.up * 10f;
 			Assert.True(Vector3.Distance(above, director.position) < 0.5f, "director at " + director.position);
 			Assert.True(Vector3.Dot(director.forward, Vector3.down) > 0.99f);
+			Input.SetKey(KeyCode.LeftShift, true);
+			Hold(KeyCode.W, 1f);
+			Input.SetKey(KeyCode.LeftShift, false);
+			play.Run(3f);
+			float distance = Vector3.Distance(GameController.PlayerHead.position, director.position);
+			Assert.True(distance > 12.5f, "director " + distance + " from the head");
 
 			Tap(KeyCode.F11);
 			GUILayout.SetToggle("Free Camera Mode", true);
