@@ -70,8 +70,8 @@ public class Flock : MonoBehaviour
 
         if (haveAgentsFollow)
         {
-            // Refreshes the shared goal every step. A bird with overrideFlockGoal overwrites this
-            // for all later birds in the same step.
+            // Refreshes the shared goal every step. A bird with overrideFlockGoal steers toward its
+            // own goal instead, leaving this one to the others.
             SetGoalPosition(followTarget.position, agentFollowStrength);
         }
         
@@ -181,14 +181,14 @@ public class Flock : MonoBehaviour
             neighbourAvoidance /= numNeighboursTooClose;
         }
 
+        Vector3 goalPosition = currentGoalPosition;
+        float followStrength = currentFollowStrength;
         if (bird.overrideFlockGoal)
         {
-            // Writes into the shared goal fields. Birds processed later in the same step inherit
-            // this override unless SetGoalPosition runs again.
-            currentGoalPosition = bird.goalPositionOverride;
-            currentFollowStrength = bird.goalFollowStrengthOverride;
+            goalPosition = bird.goalPositionOverride;
+            followStrength = bird.goalFollowStrengthOverride;
         }
-        neighbourVelocity += (currentGoalPosition - agentPosition) * currentFollowStrength;
+        neighbourVelocity += (goalPosition - agentPosition) * followStrength;
         
         // Each component is normalised, so the strength fields act as relative weights regardless
         // of distance.

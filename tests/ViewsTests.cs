@@ -379,6 +379,25 @@ public class ViewsTests
 		}
 	}
 
+	[Fact]
+	public void ASeagullFlyingHomeLeavesTheRestOfTheStartledFlockHeadingForTheSky()
+	{
+		using (Play play = new Play())
+		{
+			StartTrialRound(play);
+			Bird[] birds = Object.FindObjectOfType<Flock>().birds.ToArray();
+			Physics.SimulateTrigger(birds[0].GetComponentsInChildren<Collider>()[1], Thrown("Rock", birds[0].transform.position, Vector3.right * 10f));
+			Assert.True(play.RunUntil(() => birds[0].currentstate == BirdState.ReturningToPosition, 10f));
+
+			Vector3 perch = birds[2].transform.position;
+			Physics.SimulateTrigger(birds[2].GetComponentsInChildren<Collider>()[1], Thrown("Rock", perch, Vector3.right * 10f));
+			play.Run(2f);
+			Assert.Equal(BirdState.ReturningToPosition, birds[0].currentstate);
+			Assert.True(birds[2].transform.position.y > perch.y + 10f, "bird at " + birds[2].transform.position);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
 	static Collider Weapon(System.Func<PrefabHolder, WeaponBase> pick, Vector3 at)
 	{
 		return Object.Instantiate(pick(Object.FindObjectOfType<PrefabHolder>()), at, Quaternion.identity).GetComponent<Collider>();
