@@ -19,10 +19,11 @@ public class BreakableProp : MonoBehaviour
 		// Damage scales with impact speed, so a light touch still chips away; health below zero,
 		// not at zero, breaks the prop.
 		health -= col.relativeVelocity.magnitude * GameController.ForceToDamageMultiplier;
-		if (health < 0f)
+		if (health < 0f && enabled)
 		{
 			// Destroy is deferred to the end of the frame, so the transform and col are still
-			// readable below.
+			// readable below; disabling keeps a second collision in that frame from breaking it again.
+			enabled = false;
 			UnityEngine.Object.Destroy(gameObject);
 			GameObject gameObject2 = UnityEngine.Object.Instantiate(brokenPrefab, transform.position, transform.rotation);
 			Rigidbody[] componentsInChildren = gameObject2.GetComponentsInChildren<Rigidbody>();

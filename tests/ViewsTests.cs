@@ -420,10 +420,10 @@ public class ViewsTests
 			Assert.True(Play.Sounded("DoorBreak"));
 
 			Physics.SimulateCollision(crate, rock, Vector3.forward * 20f, at + Vector3.back);
+			Physics.SimulateCollision(crate, rock, Vector3.forward * 5f, at + Vector3.back);
 			Engine.Step();
 			Assert.True(prop == null);
-			GameObject broken = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == "BrokenCrate(Clone)");
-			Assert.NotNull(broken);
+			GameObject broken = Assert.Single(Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == "BrokenCrate(Clone)"));
 			Assert.Equal(at, broken.transform.position);
 			Assert.Contains(broken.GetComponentsInChildren<Rigidbody>(), r => r.velocity.magnitude > 0.1f);
 
