@@ -50,7 +50,7 @@ public class CharacterPull : MonoBehaviour {
 
 				Debug.Log("Selected Collider " + collider.name);
 					
-				pullLocalPosition = collider.transform.InverseTransformPoint(hitInfo.point);
+				pullLocalPosition = pullRigidbody.transform.InverseTransformPoint(hitInfo.point);
 				// The three points lie at the hit height, so this is a horizontal plane. The drag
 				// target is where the mouse ray meets it.
 				groundPlane = new Plane(
