@@ -11,7 +11,8 @@ public class GornBlur : PostEffectsBase {
 
 
 	private void OnRenderImage (RenderTexture src, RenderTexture dest) {
-		// Each rendered frame is drawn through mat into dest.
+		// Each rendered frame is drawn through mat into dest, with the intensity set first.
+		mat.SetFloat("_intensity", intensity);
 		Graphics.Blit(src, dest, mat);
 	}
 
