@@ -182,9 +182,7 @@ public class Sticker : MonoBehaviour {
         ls.z  = -poster.StickerCount * 0.05f;
         transform.localPosition = ls;
 
-        // This records touchingPoster, not the poster argument. If the sticker isn't touching that
-        // poster, Unstick later detaches from a different poster, or does nothing.
-        ParentedToPoster = touchingPoster;
+        ParentedToPoster = poster;
 
         // Attach runs after StickerCount is read, so the new sticker doesn't count toward its own
         // depth.
