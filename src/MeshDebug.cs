@@ -20,10 +20,13 @@ public class MeshDebug : MonoBehaviour {
 	
 		if (drawNormals) {
 			
-			mesh = new Mesh();
-			// Skinned meshes are baked so the rays follow the current pose.
+			// Skinned meshes are baked so the rays follow the current pose, into one mesh kept for
+			// every bake.
 			if (GetComponent<SkinnedMeshRenderer>() != null) {
 				
+				if (mesh == null) {
+					mesh = new Mesh();
+				}
 				GetComponent<SkinnedMeshRenderer>().BakeMesh(mesh);
 				
 			} else {
