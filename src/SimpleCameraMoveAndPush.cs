@@ -294,7 +294,7 @@ public class SimpleCameraMoveAndPush : MonoBehaviour, AITargetable {
 			
 			RaycastHit spawnHit;
 			
-			if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out spawnHit)) {
+			if (enemySpawner != null && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out spawnHit)) {
 
 				// Needs the spawner found in Start, which is only set when a GameController
 				// instance exists.
