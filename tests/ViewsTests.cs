@@ -127,6 +127,7 @@ public class ViewsTests
 
 			Tap(KeyCode.F11);
 			GUILayout.SetSlider("Follow Speed", 5f);
+			GUILayout.SetSlider("Rotation Speed", 5f);
 			Engine.Step();
 			File.Delete(optionsFile);
 			Tap(KeyCode.F11);
@@ -137,6 +138,12 @@ public class ViewsTests
 			Vector3 above = GameController.PlayerHead.position + Vector3.up * 10f;
 			Assert.True(Vector3.Distance(above, director.position) < 0.5f, "director at " + director.position);
 			Assert.True(Vector3.Dot(director.forward, Vector3.down) > 0.99f);
+			Input.SetKey(KeyCode.LeftShift, true);
+			Hold(KeyCode.W, 1f);
+			Input.SetKey(KeyCode.LeftShift, false);
+			play.Run(3f);
+			float distance = Vector3.Distance(GameController.PlayerHead.position, director.position);
+			Assert.True(distance > 12.5f, "director " + distance + " from the head");
 
 			Tap(KeyCode.F11);
 			GUILayout.SetToggle("Free Camera Mode", true);
@@ -193,6 +200,8 @@ public class ViewsTests
 			Assert.Equal(ThirdpersonCamera.Mode.FreeFocused, spectator.mode);
 			Assert.True(Shows(camera, "Player"));
 			Assert.StartsWith("Camera: Focused Free", camera.gameObject.GetComponentsInChildren<ThirdPersonCameraUI>(true)[0].mainText.text);
+			Tap(KeyCode.Space);
+			Assert.False(Shows(camera, "OnlyFPCamera"));
 			play.Run(2f);
 			Vector3 toHead = GameController.PlayerHead.position - camera.transform.position;
 			Assert.True(Vector3.Angle(camera.transform.forward, toHead) < 5f);
@@ -370,6 +379,25 @@ public class ViewsTests
 		}
 	}
 
+	[Fact]
+	public void ASeagullFlyingHomeLeavesTheRestOfTheStartledFlockHeadingForTheSky()
+	{
+		using (Play play = new Play())
+		{
+			StartTrialRound(play);
+			Bird[] birds = Object.FindObjectOfType<Flock>().birds.ToArray();
+			Physics.SimulateTrigger(birds[0].GetComponentsInChildren<Collider>()[1], Thrown("Rock", birds[0].transform.position, Vector3.right * 10f));
+			Assert.True(play.RunUntil(() => birds[0].currentstate == BirdState.ReturningToPosition, 10f));
+
+			Vector3 perch = birds[2].transform.position;
+			Physics.SimulateTrigger(birds[2].GetComponentsInChildren<Collider>()[1], Thrown("Rock", perch, Vector3.right * 10f));
+			play.Run(2f);
+			Assert.Equal(BirdState.ReturningToPosition, birds[0].currentstate);
+			Assert.True(birds[2].transform.position.y > perch.y + 10f, "bird at " + birds[2].transform.position);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
 	static Collider Weapon(System.Func<PrefabHolder, WeaponBase> pick, Vector3 at)
 	{
 		return Object.Instantiate(pick(Object.FindObjectOfType<PrefabHolder>()), at, Quaternion.identity).GetComponent<Collider>();
@@ -392,10 +420,10 @@ public class ViewsTests
 			Assert.True(Play.Sounded("DoorBreak"));
 
 			Physics.SimulateCollision(crate, rock, Vector3.forward * 20f, at + Vector3.back);
+			Physics.SimulateCollision(crate, rock, Vector3.forward * 5f, at + Vector3.back);
 			Engine.Step();
 			Assert.True(prop == null);
-			GameObject broken = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == "BrokenCrate(Clone)");
-			Assert.NotNull(broken);
+			GameObject broken = Assert.Single(Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == "BrokenCrate(Clone)"));
 			Assert.Equal(at, broken.transform.position);
 			Assert.Contains(broken.GetComponentsInChildren<Rigidbody>(), r => r.velocity.magnitude > 0.1f);
 
