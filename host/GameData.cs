@@ -36,12 +36,16 @@ namespace GameHost {
 		}
 
 		/// <summary>
-		/// The arenas' authored rounds, played in order before random ones (the Arcade button's first rounds).
+		/// The arenas' authored rounds, played in order before random ones (the Arcade button's first rounds). The first
+		/// round's maceman comes from a shared enemy setup holder.
 		/// </summary>
 		public static LevelSetupInfo[] ArcadeLevels() {
 			LevelSetupInfo first = new LevelSetupInfo();
 			first.enemies.Add(Enemy(EnemyWeaponType.Sword));
-			first.enemies.Add(Enemy(EnemyWeaponType.Mace));
+			EnemySetupInfoHolder macemen = ScriptableObject.CreateInstance<EnemySetupInfoHolder>();
+			macemen.name = "ArcadeMacemen";
+			macemen.esis = new List<EnemySetupInfo> { Enemy(EnemyWeaponType.Mace) };
+			first.enemiesScriptables = new List<EnemySetupInfoHolder> { macemen };
 			first.enemies[0].leftHandWeapon = EnemyWeaponType.Shield;
 			first.enemies[0].helmet = true;
 			first.playerWeapons.Add(PlayerInventoryItem.Sword);

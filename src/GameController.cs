@@ -478,8 +478,8 @@ public class GameController : MonoBehaviour
 
 	/// <summary>
 	/// Endless levels draw random setups until the pool holds one more than the living cap. That
-	/// extra one keeps a queued enemy ready. Other modes copy every scriptable setup in order.
-	/// These adds go into the level asset's own lists, so repeated calls keep growing them.
+	/// extra one keeps a queued enemy ready. Other modes copy every scriptable setup in order and
+	/// then empty the holder lists, so a retry of the same level does not add them again.
 	/// </summary>
 	void AddScriptableEnemiesToPool(LevelSetupInfo lsi)
 	{
@@ -518,6 +518,7 @@ public class GameController : MonoBehaviour
 						lsi.enemies.Add(esi);
 					}
 				}
+				lsi.enemiesScriptables.Clear();
 			}
 			if (lsi.waveOneEnemyScriptables != null && lsi.waves.Count > 0)
 			{
@@ -528,6 +529,7 @@ public class GameController : MonoBehaviour
 						lsi.waves[0].enemies.Add(esi);
 					}
 				}
+				lsi.waveOneEnemyScriptables.Clear();
 			}
 		}
 	}

@@ -580,6 +580,23 @@ public class RoundTests
 		}
 	}
 
+	[Fact]
+	public void LosingAnArcadeRoundRetriesItWithTheSameEnemies()
+	{
+		using (Play play = new Play())
+		{
+			PressArcade(play);
+			WaitForTheFight(play);
+			TakeAPunch(play, GameController.GetEnemies()[0]);
+			GameController first = GameController.instance;
+			Assert.True(play.RunUntil(() => GameController.instance != first && GameController.instance != null, 12f));
+			play.Run(0.1f);
+			Assert.Equal(new[] { WeaponType.Sword, WeaponType.Mace }, GameController.GetEnemies().Select(e => e.rightFist.WieldedWeaponType));
+			Assert.Empty(GameController.instance.queuedEnemies);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
 	// Job 17: slow motion and kill cam
 
 	[Fact]
