@@ -609,9 +609,9 @@ public class GameController : MonoBehaviour
 
 		currentWaveDifficulty = startingLSI.startDifficulty;
 
-		// This overwrites the royal-rumble flag that the custom options set just above. Party mode
-		// forces it on again below.
-		GroupAIController.instance.isRoyalRumble = startingLSI.royalRumble;
+		// The level's royal-rumble flag is added to the one the custom options set just above.
+		// Party mode forces it on below.
+		GroupAIController.instance.isRoyalRumble |= startingLSI.royalRumble;
 		
 		totalEnemies = startingLSI.enemies.Count;
 		currentWaveNumber = -1;

@@ -331,12 +331,14 @@ public class RoundTests
 			rules.gravity = 0f;
 			rules.gameSpeed = 1f;
 			rules.badger = true;
+			rules.royalRumble = true;
 			rules.arena = Arena.Great;
 			StartFromCell(play, CellController.StartCustomBattle, "TestVR Enviro 02");
 			Assert.Equal(33f, GameController.Player.transform.localScale.x, 3);
 			Assert.Equal(-120f * 0.05f, Physics.gravity.y, 3);
 			Assert.Equal(2.5f, Time.timeScale, 3);
 			Assert.NotNull(Object.FindObjectOfType<BadgerBouncer>());
+			Assert.True(GroupAIController.instance.isRoyalRumble);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
