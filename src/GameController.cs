@@ -564,11 +564,11 @@ public class GameController : MonoBehaviour
 		else startingLSI = currentLevelSetup;
 
 
-		// A random level replaces startingLSI but not currentLevelSetup. From here on, mode checks
-		// still read the level that was stored earlier.
+		// A random level replaces both startingLSI and currentLevelSetup, so weapons, waves and mode
+		// checks read the same level as the enemies.
 		if (useRandomLevel)
 		{
-			startingLSI = CreateRandomLevel();
+			currentLevelSetup = startingLSI = CreateRandomLevel();
 		}
 
 		if (IsSpecialPaxDemoBuild && roundNumber == 4)
