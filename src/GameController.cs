@@ -1200,9 +1200,8 @@ public class GameController : MonoBehaviour
 
 				if (championFrequency == ChampionFrequency.BossRushUltra)
 				{
-					// Random.Range is evaluated again on every pass through the loop condition, so
-					// the number of champions is not a uniform 1 to 4.
-					for (int i = 0; i < Random.Range(1, 5); i++)
+					// The number of champions is rolled once, a uniform 1 to 4.
+					for (int i = 0, count = Random.Range(1, 5); i < count; i++)
 					{
 						instance.queuedEnemies.Add(MetagameController.GetChampionEnemyForEndless());
 						totalEnemies++;
