@@ -127,7 +127,9 @@ public class GameController : MonoBehaviour
 		state = State.Tutorial;
 
 		// Reuses an existing spawner on this object, or adds one if there is none.
-		enemySpawner = GetComponent<EnemySpawner>() ?? gameObject.AddComponent<EnemySpawner>();
+		enemySpawner = GetComponent<EnemySpawner>();
+		if (enemySpawner == null)
+			enemySpawner = gameObject.AddComponent<EnemySpawner>();
 		Time.timeScale = 1f;
 	}
 
