@@ -1349,6 +1349,9 @@ public class GameController : MonoBehaviour
 				objectives.Add(new Objective(info));
 			}
 		}
+		// The 3D display is made again for the new first objective once fighting starts.
+		if (objectiveDisplay != null)
+			Destroy(objectiveDisplay.gameObject);
 
 		TutorialController.StartIntroCutscene(currentLevelSetup.trialName);
 	}
