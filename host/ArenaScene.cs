@@ -51,8 +51,7 @@ namespace GameHost {
 			game.levels = GameData.ArcadeLevels();
 			game.specialLevels = GameData.SpecialLevels();
 			game.text = Label("ObjectivesText", CanvasObject("ObjectivesCanvas", null, new Vector3(0f, 40f, 72f)).transform, "");
-			// No objectiveDisplayCamera yet: with it, UpdateObjectivesText reads objectives[0], which endless, custom and
-			// party rounds do not have; the objectives are written to game.text instead.
+			// No objectiveDisplayCamera yet: the objectives are written to game.text instead.
 			game.objectiveDisplayPrefab = ObjectiveDisplayTemplate();
 			game.unlockProgressDisplay = FanfareDisplay();
 			GameObject killCam = GameHost.Build.Object("KillCam", null, new Vector3(0f, 30f, -30f));

@@ -1954,14 +1954,14 @@ public class GameController : MonoBehaviour
 		Finished
 	}
 	/// <summary>
-	/// The 3D display shows only the first objective, so it needs at least one objective. The text
-	/// fallback lists all of them.
+	/// The 3D display shows only the first objective, so it is used only when there is one. The
+	/// text fallback lists all of them.
 	/// </summary>
 	public void UpdateObjectivesText()
 	{
 		if (state == State.Fighting)
 		{
-			if (objectiveDisplayCamera != null)
+			if (objectiveDisplayCamera != null && objectives.Count > 0)
 			{
 				if (objectiveDisplay == null)
 				{
