@@ -47,18 +47,21 @@ public class TutorialController : MonoBehaviour
 	{
 		// A cutscene with an empty parts array throws here.
 		instance.currentCutscene = instance.cutsceneDirectory.GetVictoryCutscene(trialName);
+		instance.partIndex = 0;
 		instance.StartPart(instance.currentCutscene.parts[0], 2.5f);
 		isFinished = false;
 	}
 	public static void StartIntroCutscene(string trialName)
 	{
 		instance.currentCutscene = instance.cutsceneDirectory.GetIntroCutscene(trialName);
+		instance.partIndex = 0;
 		instance.StartPart(instance.currentCutscene.parts[0], 1.5f);
 		isFinished = false;
 	}
 	public static void StartVictoryCutscene()
 	{
 		instance.currentCutscene = instance.cutsceneDirectory.GetDefaultVictoryCutscene();
+		instance.partIndex = 0;
 		instance.StartPart(instance.currentCutscene.parts[0], 2.5f);
 		isFinished = false;
 	}
