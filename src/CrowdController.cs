@@ -184,7 +184,7 @@ public class CrowdController : MonoBehaviour
 		}
 
 		talkTimer -= Time.deltaTime;
-		if (talkTimer < 0)
+		if (talkTimer < 0 && heads.Count > 0)
 		{
 			var head = heads[UnityEngine.Random.Range(0, heads.Count)];
 			head.Mumble(heads[UnityEngine.Random.Range(0, heads.Count)].transform);
