@@ -34,7 +34,9 @@ public class WeaponUnlockProgressDisplay : MonoBehaviour {
 
         headerText.text = this.currentAmount.ToString("0") + " / " + requiredAmount.ToString("0") + "\n" + action.ToFanfareString();
         // Set directly so the bar starts at the saved amount instead of easing up from empty.
-        progressBar.fillAmount = this.currentAmount / this.requiredAmount;
+        if (requiredAmount > 0) {
+            progressBar.fillAmount = this.currentAmount / this.requiredAmount;
+        }
     }
 
     void Update() {
