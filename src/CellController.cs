@@ -475,7 +475,7 @@ public class CellController : MonoBehaviour
 		float y = player.transform.position.y;
 		Vector3 position = anchor.position;
 		position.y = y;
-		position += vector;
+		position -= vector;
 		player.transform.position = position;
 	}
 }
