@@ -43,7 +43,10 @@ public class CaestusSlab : MonoBehaviour
 	private void Start()
 	{
 		panel = GetComponentInParent<CaestusSelectPanel>();
-		// Reset first, because Start runs again from Update and the state may have changed.
+		// Reset first, because Start runs again from Update and the state may have changed. A rerun
+		// (hackCheckDelay was just set) first destroys the copy that the last run made.
+		if (hackCheckDelay > 0f)
+			Destroy(slabRenderer.sharedMaterial);
 		slabRenderer.sharedMaterial = unlockedMaterial;
 		if (MetagameController.HasUnlockedCaestus(caestusType))
 		{
