@@ -127,7 +127,9 @@ public class GameController : MonoBehaviour
 		state = State.Tutorial;
 
 		// Reuses an existing spawner on this object, or adds one if there is none.
-		enemySpawner = GetComponent<EnemySpawner>() ?? gameObject.AddComponent<EnemySpawner>();
+		enemySpawner = GetComponent<EnemySpawner>();
+		if (enemySpawner == null)
+			enemySpawner = gameObject.AddComponent<EnemySpawner>();
 		Time.timeScale = 1f;
 	}
 
@@ -478,8 +480,8 @@ public class GameController : MonoBehaviour
 
 	/// <summary>
 	/// Endless levels draw random setups until the pool holds one more than the living cap. That
-	/// extra one keeps a queued enemy ready. Other modes copy every scriptable setup in order.
-	/// These adds go into the level asset's own lists, so repeated calls keep growing them.
+	/// extra one keeps a queued enemy ready. Other modes copy every scriptable setup in order and
+	/// then empty the holder lists, so a retry of the same level does not add them again.
 	/// </summary>
 	void AddScriptableEnemiesToPool(LevelSetupInfo lsi)
 	{
@@ -518,6 +520,7 @@ public class GameController : MonoBehaviour
 						lsi.enemies.Add(esi);
 					}
 				}
+				lsi.enemiesScriptables.Clear();
 			}
 			if (lsi.waveOneEnemyScriptables != null && lsi.waves.Count > 0)
 			{
@@ -528,6 +531,7 @@ public class GameController : MonoBehaviour
 						lsi.waves[0].enemies.Add(esi);
 					}
 				}
+				lsi.waveOneEnemyScriptables.Clear();
 			}
 		}
 	}
@@ -562,11 +566,11 @@ public class GameController : MonoBehaviour
 		else startingLSI = currentLevelSetup;
 
 
-		// A random level replaces startingLSI but not currentLevelSetup. From here on, mode checks
-		// still read the level that was stored earlier.
+		// A random level replaces both startingLSI and currentLevelSetup, so weapons, waves and mode
+		// checks read the same level as the enemies.
 		if (useRandomLevel)
 		{
-			startingLSI = CreateRandomLevel();
+			currentLevelSetup = startingLSI = CreateRandomLevel();
 		}
 
 		if (IsSpecialPaxDemoBuild && roundNumber == 4)
@@ -607,9 +611,9 @@ public class GameController : MonoBehaviour
 
 		currentWaveDifficulty = startingLSI.startDifficulty;
 
-		// This overwrites the royal-rumble flag that the custom options set just above. Party mode
-		// forces it on again below.
-		GroupAIController.instance.isRoyalRumble = startingLSI.royalRumble;
+		// The level's royal-rumble flag is added to the one the custom options set just above.
+		// Party mode forces it on below.
+		GroupAIController.instance.isRoyalRumble |= startingLSI.royalRumble;
 		
 		totalEnemies = startingLSI.enemies.Count;
 		currentWaveNumber = -1;
@@ -1198,9 +1202,8 @@ public class GameController : MonoBehaviour
 
 				if (championFrequency == ChampionFrequency.BossRushUltra)
 				{
-					// Random.Range is evaluated again on every pass through the loop condition, so
-					// the number of champions is not a uniform 1 to 4.
-					for (int i = 0; i < Random.Range(1, 5); i++)
+					// The number of champions is rolled once, a uniform 1 to 4.
+					for (int i = 0, count = Random.Range(1, 5); i < count; i++)
 					{
 						instance.queuedEnemies.Add(MetagameController.GetChampionEnemyForEndless());
 						totalEnemies++;
@@ -1346,6 +1349,9 @@ public class GameController : MonoBehaviour
 				objectives.Add(new Objective(info));
 			}
 		}
+		// The 3D display is made again for the new first objective once fighting starts.
+		if (objectiveDisplay != null)
+			Destroy(objectiveDisplay.gameObject);
 
 		TutorialController.StartIntroCutscene(currentLevelSetup.trialName);
 	}
@@ -1948,14 +1954,14 @@ public class GameController : MonoBehaviour
 		Finished
 	}
 	/// <summary>
-	/// The 3D display shows only the first objective, so it needs at least one objective. The text
-	/// fallback lists all of them.
+	/// The 3D display shows only the first objective, so it is used only when there is one. The
+	/// text fallback lists all of them.
 	/// </summary>
 	public void UpdateObjectivesText()
 	{
 		if (state == State.Fighting)
 		{
-			if (objectiveDisplayCamera != null)
+			if (objectiveDisplayCamera != null && objectives.Count > 0)
 			{
 				if (objectiveDisplay == null)
 				{

@@ -331,12 +331,14 @@ public class RoundTests
 			rules.gravity = 0f;
 			rules.gameSpeed = 1f;
 			rules.badger = true;
+			rules.royalRumble = true;
 			rules.arena = Arena.Great;
 			StartFromCell(play, CellController.StartCustomBattle, "TestVR Enviro 02");
 			Assert.Equal(33f, GameController.Player.transform.localScale.x, 3);
 			Assert.Equal(-120f * 0.05f, Physics.gravity.y, 3);
 			Assert.Equal(2.5f, Time.timeScale, 3);
 			Assert.NotNull(Object.FindObjectOfType<BadgerBouncer>());
+			Assert.True(GroupAIController.instance.isRoyalRumble);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -576,6 +578,23 @@ public class RoundTests
 			Assert.True(play.RunUntil(() => GameController.instance != first && GameController.instance != null, 12f));
 			Assert.Equal("TestVR", Play.Scene);
 			Assert.Equal("Trial2", GameController.currentLevelSetup.trialName);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void LosingAnArcadeRoundRetriesItWithTheSameEnemies()
+	{
+		using (Play play = new Play())
+		{
+			PressArcade(play);
+			WaitForTheFight(play);
+			TakeAPunch(play, GameController.GetEnemies()[0]);
+			GameController first = GameController.instance;
+			Assert.True(play.RunUntil(() => GameController.instance != first && GameController.instance != null, 12f));
+			play.Run(0.1f);
+			Assert.Equal(new[] { WeaponType.Sword, WeaponType.Mace }, GameController.GetEnemies().Select(e => e.rightFist.WieldedWeaponType));
+			Assert.Empty(GameController.instance.queuedEnemies);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
