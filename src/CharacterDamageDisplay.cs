@@ -21,12 +21,12 @@ public class CharacterDamageDisplay : MonoBehaviour
 	float lastFloorDamageDisplayAmount = 0.0f;
 
 	Material material;
+	bool ownsBlendTex;
 
 	/// <summary>
-	/// Blank start textures are shared across instances and keyed by width only, so two sizes with
-	/// the same width but different heights would reuse the first height's texture.
+	/// Blank start textures are shared across instances and keyed by width and height.
 	/// </summary>
-	static Dictionary<int, Texture2D> blankTexDict = new Dictionary<int, Texture2D>();
+	static Dictionary<string, Texture2D> blankTexDict = new Dictionary<string, Texture2D>();
 
 	public bool ShouldDisplayFloorDamage(float damage)
 	{
@@ -56,7 +56,8 @@ public class CharacterDamageDisplay : MonoBehaviour
 		if (blendTex == null)
 		{
 			Texture2D baseTex;
-			if (!blankTexDict.ContainsKey(blendTexWidth))
+			string blankTexKey = blendTexWidth + "x" + blendTexHeight;
+			if (!blankTexDict.ContainsKey(blankTexKey))
 			{
 				baseTex = new Texture2D(blendTexWidth, blendTexHeight, TextureFormat.ARGB32, false);
 				Color32[] colors = new Color32[blendTexWidth * blendTexHeight];
@@ -70,15 +71,16 @@ public class CharacterDamageDisplay : MonoBehaviour
 				baseTex.SetPixels32(colors);
 				baseTex.Apply();
 
-				blankTexDict.Add(blendTexWidth, baseTex);
+				blankTexDict.Add(blankTexKey, baseTex);
 			}
 			else
 			{
-				baseTex = blankTexDict[blendTexWidth];
+				baseTex = blankTexDict[blankTexKey];
 			}
 
 			blendTex = new Texture2D(blendTexWidth, blendTexHeight, TextureFormat.ARGB32, false);
 			blendTex.filterMode = FilterMode.Bilinear;
+			ownsBlendTex = true;
 			// CopyTexture needs matching size and format, which holds because both textures are
 			// built from blendTexWidth and blendTexHeight as ARGB32.
 			Graphics.CopyTexture(baseTex, blendTex);
@@ -182,6 +184,15 @@ public class CharacterDamageDisplay : MonoBehaviour
 		{
 			isDirty = false;
 			blendTex.Apply();
+		}
+	}
+
+	void OnDestroy()
+	{
+		Destroy(material);
+		if (ownsBlendTex)
+		{
+			Destroy(blendTex);
 		}
 	}
 }
