@@ -49,6 +49,7 @@ public class Choppable : MonoBehaviour {
         meshRenderer.BakeMesh(denseMesh);
         Vector3[] verts = denseMesh.vertices;
         Vector2[] uvs = denseMesh.uv;
+        Destroy(denseMesh);
 
 
         float circleSizeFactor = 1;
