@@ -188,7 +188,7 @@ public class ArmorPiece : DamageRelay {
 					
 					// Once free of overlaps, the piece becomes grabbable and a fist-type damager
 					// itself.
-					Grabbable g = gameObject.AddComponent<Grabbable>();
+					Grabbable g = grabbable != null ? grabbable : gameObject.AddComponent<Grabbable>();
 					
 					g.grabRigidbody = GetComponent<Rigidbody>();
 					
@@ -271,7 +271,7 @@ public class ArmorPiece : DamageRelay {
 
 		health -= amount;
 		
-		if (health <= 0) {
+		if (health <= 0 && !detached) {
 			
 			Detach(pos, force, collision);
 			
