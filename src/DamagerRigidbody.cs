@@ -201,7 +201,7 @@ public class DamagerRigidbody : MonoBehaviour
 
     void Awake()
     {
-        weaponBase = GetComponent<WeaponBase>() ?? GetComponentInParent<WeaponBase>();
+        weaponBase = GetComponent<WeaponBase>() != null ? GetComponent<WeaponBase>() : GetComponentInParent<WeaponBase>();
 
         lastPos = transform.position;
         rigidbody = GetComponent<Rigidbody>();
@@ -295,7 +295,7 @@ public class DamagerRigidbody : MonoBehaviour
                 }
                 // Looks for a heart once per impalement. After one is found, stabbedHeart blocks
                 // further searches until UnImpale clears it.
-                if (heartStabPoint != null && stabbedHeart == null) {
+                if (impaled && heartStabPoint != null && stabbedHeart == null) {
                     // The search uses a 0.15 radius sphere at heartStabPoint and only checks
                     // colliders on the "DontCollideWithCharacter" layer.
                     var cols = Physics.OverlapSphere(heartStabPoint.position, .15f, 1 << LayerMask.NameToLayer("DontCollideWithCharacter"));
