@@ -84,7 +84,7 @@ public class DamageableShieldChunk : MonoBehaviour {
 					).normalized;
 				// Impulse is capped at 50 so hard hits don't send chunks flying off absurdly.
 				float overrideStrength = Mathf.Clamp(force.magnitude, 0, 50f);
-				GetComponent<Rigidbody>().AddForceAtPosition(-normalizedhitDirection * overrideStrength, collision.contacts[0].point, ForceMode.Impulse);
+				GetComponent<Rigidbody>().AddForceAtPosition(normalizedhitDirection * overrideStrength, collision.contacts[0].point, ForceMode.Impulse);
 			}
 			else
 			{

@@ -30,7 +30,7 @@ public class GibHolder : MonoBehaviour
 						// Each gib gets a radial impulse from a jittered centre plus the hit force
 						// capped at 30% of explosionForce (15 with the defaults), so one huge hit
 						// cannot launch pieces arbitrarily far.
-						gib.rigidbody.AddExplosionForce(explosionForce, vector + Random.insideUnitSphere, explosionForce, 0.5f, ForceMode.Impulse);
+						gib.rigidbody.AddExplosionForce(explosionForce, vector + Random.insideUnitSphere, explosionRadius, 0.5f, ForceMode.Impulse);
 						gib.rigidbody.AddForceAtPosition(Vector3.ClampMagnitude(hitForce, explosionForce * 0.3f), hitPoint, ForceMode.Impulse);
 						if (Random.value < gibTrailProbability)
 						{
