@@ -130,10 +130,10 @@ public class BloodController : MonoBehaviour {
 					}
 					var ps = GameObject.Instantiate (instance.weaponDisappearPuff, pos, Random.rotation);
 					var main = ps.main;
-					// The delay goes on the particle start rather than the spawn, so the 2.5 s
-					// destroy timer counts from spawn time.
+					// The delay goes on the particle start rather than the spawn, so the destroy
+					// timer gives the particles their 2.5 s after the delay.
 					main.startDelay = delay;
-					Destroy (ps.gameObject, 2.5f);
+					Destroy (ps.gameObject, 2.5f + delay);
 				}
 			}
 		}

@@ -34,4 +34,9 @@ public class BloodImpactSphere : MonoBehaviour
             Destroy(this.gameObject, 0.1f);
         }
     }
+
+    void OnDestroy()
+    {
+        Destroy(GetComponent<Renderer>().material);
+    }
 }

@@ -28,14 +28,15 @@ public class SpurtPainterObject : MonoBehaviour
 		private void Update()
 		{
 				_ticker -= Time.deltaTime;
-				if (_ticker < 0f)
+				if (_ticker < 0f || Time.deltaTime == 0f)
 				{
 						return;
 				}
 				squirtDelayLeft -= Time.unscaledDeltaTime;
 				// Velocity uses scaled delta time while the squirt timer uses unscaled time, so
-				// squirts keep their rate in slow motion. On the first frame lastPos is zero, and
-				// the forward direction stands in for velocity.
+				// squirts keep their rate in slow motion; while time stands still nothing squirts.
+				// On the first frame lastPos is zero, and the forward direction stands in for
+				// velocity.
 				Vector3 velocity = (base.transform.position - lastPos) / Time.deltaTime;
 				if (lastPos == Vector3.zero)
 				{
