@@ -81,9 +81,8 @@ public class BadgerHead : MonoBehaviour
                     audioSource.pitch = idleGrowlPitch * Random.Range(0.9f, 1.1f);
                     audioSource.volume = 0.1f;
                     AudioClip newClip = growlIdle[Random.Range(0, growlIdle.Length)];
-                    // Rerolling avoids the same clip twice in a row; with a single-clip array this
-                    // loop never ends.
-                    while (newClip == audioSource.clip)
+                    // Rerolling avoids the same clip twice in a row when there is another to pick.
+                    while (growlIdle.Length > 1 && newClip == audioSource.clip)
                         newClip = growlIdle[Random.Range(0, growlIdle.Length)];
                     audioSource.clip = newClip;
                 }
@@ -91,7 +90,7 @@ public class BadgerHead : MonoBehaviour
             else
             {
                 AudioClip newClip = growlAnticipate[Random.Range(0, growlAnticipate.Length)];
-                while (newClip == audioSource.clip)
+                while (growlAnticipate.Length > 1 && newClip == audioSource.clip)
                     newClip = growlAnticipate[Random.Range(0, growlAnticipate.Length)];
                 audioSource.clip = newClip;
                 audioSource.pitch = idleGrowlPitch;
