@@ -485,12 +485,14 @@ public class Enemy : MonoBehaviour, AITargetable {
     float totalGrabTime;
     float lastCheckGrabTime = -1.0f;
     public bool AreAnyLimbsGrabbed() {
-        bool anyGrabbed = false;
+        // Between scans the last scan's answer holds.
+        bool anyGrabbed = wasLastGrabbed;
 
         // The grab scan runs at most every 0.2 s. Each scan that finds a grab within the last
         // second adds 0.2 s to totalGrabTime.
         if (Time.time - lastCheckGrabTime > 0.2f) {
             lastCheckGrabTime = Time.time;
+            anyGrabbed = false;
             foreach (var grabbable in grabbables) {
                 if (grabbable != null && !grabbable.GetComponent<SeverableLimb>().IsSevered && Time.time - grabbable.lastGrabbedTime < 1.0f) {
                     anyGrabbed = true;

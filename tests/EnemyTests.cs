@@ -479,6 +479,29 @@ public class EnemyTests
 	}
 
 	[Fact]
+	public void TheCrabJockeyHeldForLongComplainsOfBeingGrabbed()
+	{
+		using (Play play = new Play())
+		{
+			StartChampionBattle(play, ChampionType.Crab);
+			WaitForTheFight(play);
+			Enemy jockey = Enemies.Single(e => e.type == SpecialEnemyType.ShoulderLackey);
+			Collider punch = Punch(jockey.chest.transform.position + Vector3.back * 10f);
+			Assert.True(Swing(RightHand.transform, punch, jockey.chest.collider, 80f));
+			play.Run(0.1f);
+			Assert.True(jockey.IsStunned);
+			Play.Trigger(false);
+
+			Play.MoveHandTo(jockey.chest.transform.position);
+			Play.Trigger(true);
+			Assert.Same(jockey.chest.GetComponent<Grabbable>(), RightHand.fist.grabHand.GrabbedObject);
+			ComeToRest(jockey);
+			Assert.True(Says(jockey, "CRABJOCKEY_GRABBED", 15f));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void TheWalkingCrabsPlantedFootSticksToTheGroundAndItsSwingingFootDoesNot()
 	{
 		using (Play play = new Play())
