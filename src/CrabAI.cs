@@ -34,8 +34,12 @@ public class CrabAI : MonoBehaviour
 				}
 			}
 
-			// target is dereferenced every tick, so a null from the first think or
-			// GetClosestTargetable would throw here.
+			// With no target (a jockey without one, or nothing else to fight) the crab stands still.
+			if (target == null)
+			{
+				owner.walking = owner.attacking = false;
+				return;
+			}
 			float distance = Vector3.Distance(owner.body.position, target.position);
 
 			if (owner.HasJockey)
