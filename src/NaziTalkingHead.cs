@@ -241,11 +241,12 @@ public class NaziTalkingHead : MonoBehaviour
 		} while (rot < 0);
 		grabRigidbody.transform.parent = trans3;
 		grabRigidbody.isKinematic = false;
+		var aimMod = UnityEngine.Random.Range (0.8f, 1.75f);
 		foreach (var item2 in weapon.GetComponentsInChildren<Rigidbody>()) {
 			// Every child rigidbody gets the same aim, the offset to the target scaled 0.8 to
 			// 1.75, plus upward lift equal to 0.55 of the distance, so farther targets get a
 			// higher arc.
-			item2.velocity = (throwAt.position - item2.transform.position) * UnityEngine.Random.Range (0.8f, 1.75f) + Vector3.up * (throwAt.position - item2.transform.position).magnitude * 0.55f;
+			item2.velocity = (throwAt.position - item2.transform.position) * aimMod + Vector3.up * (throwAt.position - item2.transform.position).magnitude * 0.55f;
 		}
 		grabRigidbody.angularVelocity = UnityEngine.Random.insideUnitSphere * 180;
 		do {
@@ -475,7 +476,7 @@ public class NaziTalkingHead : MonoBehaviour
 			
 		// A playing clip keeps the talking pose even after isTalking is cleared, so laughing only
 		// animates once its audio has stopped or was never started.
-		if (isTalking || audioSource.isPlaying) {
+		if (isTalking || (audioSource != null && audioSource.isPlaying)) {
 			// Assumes focusTransform is non-null here; Update only fills it in from the player
 			// head or the parent, so a head with neither throws.
 			var rot = Quaternion.LookRotation (focusTransform.position - head.position, lookRotationAxis);
@@ -484,7 +485,7 @@ public class NaziTalkingHead : MonoBehaviour
 
 			float jawOffset = 0;
 
-			if (audioSource.isPlaying == false) {
+			if (audioSource == null || audioSource.isPlaying == false) {
 				float noise = Mathf.PerlinNoise ((Time.time + timeOffset) * 5, 0);
 				jawOffset = noise * (noise * 2) * maxJawOffset;
 			} else {
@@ -530,7 +531,7 @@ public class NaziTalkingHead : MonoBehaviour
 
 			float jawOffset = 0;
 
-			if (isMainHead || audioSource.isPlaying == false) {
+			if (isMainHead || audioSource == null || audioSource.isPlaying == false) {
 				jawOffset = Mathf.Abs (Mathf.Sin ((Time.time + timeOffset) * 20)) * maxJawOffset;
 			} else	{
 				audioSource.clip.GetData (samples, audioSource.timeSamples);
