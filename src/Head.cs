@@ -249,7 +249,7 @@ public class Head : SeverableLimb
 
                 if (rightEye.CanLook)
                 {
-                    rightEyeHolder.transform.LookAt(leftEyeHolder.transform.position + transform.forward * 7 + transform.right * Mathf.Cos(stunnedEyeRotationCounter) * 3 + transform.up * Mathf.Sin(stunnedEyeRotationCounter) * 3);
+                    rightEyeHolder.transform.LookAt(rightEyeHolder.transform.position + transform.forward * 7 + transform.right * Mathf.Cos(stunnedEyeRotationCounter) * 3 + transform.up * Mathf.Sin(stunnedEyeRotationCounter) * 3);
                 }
             }
             else if (!GameController.IsInCombatScene)
@@ -285,10 +285,10 @@ public class Head : SeverableLimb
 
                 }
 
-                if (leftEye.CanLook)
+                if (leftEye.CanLook && owner.AI.target != null)
                     leftEyeHolder.LookAt(owner.AI.target.position);
 
-                if (rightEye.CanLook)
+                if (rightEye.CanLook && owner.AI.target != null)
                     rightEyeHolder.LookAt(owner.AI.target.position);
             }
         }
