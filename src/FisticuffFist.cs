@@ -371,7 +371,7 @@ public class FisticuffFist : SeverableLimb
 			// The left hand stays still while the other hand salutes, except for the BadgerMancer.
 			if(!(isLeftHand && otherFist != null && otherFist.isSaluting && owner.type != SpecialEnemyType.BadgerMancer))
 			{
-				if(!isAnimating && !IsAttacking)
+				if(!isAnimating && !IsAttacking && IKchain != null)
 				{
 					// Saluting only moves halfway to the target for a gentler motion.
 					if(isSaluting)
