@@ -131,9 +131,9 @@ public class Voice : MonoBehaviour {
     {
         Vector3 rot = jawTransform.localRotation.eulerAngles;
         // Opens the jaw until it passes three quarters of jawMoveScale before blood is spawned.
-        while (rot.x - jawDefaultRotation.eulerAngles.z < jawMoveScale * 0.75f)
+        while (rot.x - jawDefaultRotation.eulerAngles.x < jawMoveScale * 0.75f)
         {
-            rot.x = Mathf.Lerp(rot.x, jawDefaultRotation.eulerAngles.z + jawMoveScale, Time.deltaTime * 15);
+            rot.x = Mathf.Lerp(rot.x, jawDefaultRotation.eulerAngles.x + jawMoveScale, Time.deltaTime * 15);
             rot.x += Time.deltaTime * jawMoveScale;
 
             if (GetComponent<Head>().jawActive)
