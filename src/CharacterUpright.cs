@@ -122,8 +122,8 @@ public class CharacterUpright : MonoBehaviour
 				angle = Vector3.Angle(current, targetUp);
 
 				// angleM runs from 0 at upright to 1 at dampAngle or more; with dampAngle left at
-				// 0, any tilt gives 1.
-				angleM = Mathf.Clamp01(angle / dampAngle);
+				// 0, it is always 1.
+				angleM = dampAngle > 0f ? Mathf.Clamp01(angle / dampAngle) : 1.0f;
 
 				// The target up is at most maxAngularOffset degrees from the current up, which
 				// limits how hard the force pair pulls.
