@@ -1294,10 +1294,7 @@ public class EnemyAI : MonoBehaviour {
                 if (Input.GetKeyDown(i))
                 {
                     int index = i - KeyCode.Alpha0;
-                    if (nextInputClip == null)
-                    {
-                        nextInputClip = clipHolder.transform.GetChild(index).GetComponent<CharacterActionClip>();
-                    }
+                    nextInputClip = clipHolder.transform.GetChild(index).GetComponent<CharacterActionClip>();
                     inputSetTime = Time.time;
                     print("Next input clip:  " + nextInputClip);
                     if (instantlyRespondToInput || currentClip == clipHolder.takeStepClip || currentClip == clipHolder.idleClip)
@@ -1338,8 +1335,8 @@ public class EnemyAI : MonoBehaviour {
         foreach (AITargetable thisTarget in targets)
         {
             float dist = Vector3.Distance(guy.head.transform.position, thisTarget.position);
-            // Skips this enemy itself. Dead enemies are not excluded here.
-            if (dist < bestDist && guy != thisTarget)
+            // Skips this enemy itself and the dead.
+            if (dist < bestDist && guy != thisTarget && !thisTarget.IsDead)
             {
                 bestTarget = thisTarget;
                 bestDist = dist;
