@@ -24,9 +24,9 @@ public class BadgerBody : MonoBehaviour
             Vector3 dir = col.relativeVelocity;
             if (dir == Vector3.zero)
                 dir = col.rigidbody.GetComponent<DamagerRigidbody>().AverageVelocity;
-            // bonusVelocity is clamped to 1.25..2, so even a weak hit at least multiplies relative
+            // bonusVelocity is clamped to 1.25..2, so even a weak hit at least multiplies the
             // velocity by 1.25 as an instant velocity change.
-            owner.body.AddForce(col.relativeVelocity * Mathf.Clamp(col.rigidbody.GetComponent<DamagerRigidbody>().bonusVelocity, 1.25f, 2), ForceMode.VelocityChange);
+            owner.body.AddForce(dir * Mathf.Clamp(col.rigidbody.GetComponent<DamagerRigidbody>().bonusVelocity, 1.25f, 2), ForceMode.VelocityChange);
             owner.Detach();
             owner.Knock();
             BloodController.CreateStartImpact(col.contacts[0].point);
