@@ -80,9 +80,9 @@ public class ThrowKnifeClip : CharacterActionClip
                     }
                 }
 
-                // The reach is measured from the left fist although the right grab hand takes the
-                // knife; when out of range the left hand is steered onto the knife instead.
-                if((throwingKnife.transform.position - guy.leftFist.transform.position).magnitude < grabRange)
+                // The right hand takes the knife once within reach; until then it is steered onto
+                // the knife.
+                if((throwingKnife.transform.position - guy.rightFist.transform.position).magnitude < grabRange)
                 {
                     rightGrabhandTest.rigidbodyToGrab = throwingKnife.grabbable;
                     rightGrabhandTest.grab = true;
@@ -90,7 +90,7 @@ public class ThrowKnifeClip : CharacterActionClip
                 }
                 else
                 {
-                    leftPoint = throwingKnife.transform.position;
+                    rightPoint = throwingKnife.transform.position;
                 }
             }
             
