@@ -158,7 +158,7 @@ public class GrabHand : MonoBehaviour
         }
 
         // Weapon handles can be taken even while another hand holds them, so a weapon can change
-        // hands or be held with two.
+        // hands.
         if (obj.grabbedBy == null || obj.GetComponent<WeaponHandle>() != null) {
 
             // Enemy kinematic grab: the object is parented and made kinematic instead of jointed,
@@ -187,8 +187,12 @@ public class GrabHand : MonoBehaviour
                 }
                 return;
             }
-            // If obj is already held, no joint is built here. The code below still marks it
-            // grabbed and may use joint, which can then be null.
+            // A handle held by another hand is let go by that hand first, so this one builds its
+            // own joint.
+            if (obj.grabbedBy != null)
+            {
+                obj.grabbedBy.LetGo();
+            }
             if (obj.IsGrabbed == false)
             {
 

@@ -278,6 +278,34 @@ public class PlayerTests
 	}
 
 	[Fact]
+	public void GrappleReelsInAnEnemysAxeAndTakesItFromHisHand()
+	{
+		using (Play play = new Play())
+		{
+			Player player = Arena(play, l => l.rightCaestus = CaestusType.Grapple);
+			Grapple grapple = player.handRight.fist.grappleFist.GetComponent<Grapple>();
+			WeaponBase axe = Object.FindObjectsOfType<WeaponBase>().First(w => w.type == WeaponType.Axe);
+			GrabHand enemyHand = axe.grabbable.grabbedBy;
+			Assert.False(enemyHand.isPlayer);
+
+			player.handRight.transform.rotation = Quaternion.LookRotation(axe.transform.position - grapple.transform.position);
+			Trigger(Right, 1f);
+			play.Run(0.05f);
+			GrappleHead head = grapple.currentGrappleHead;
+			Physics.SimulateCollision(head.GetComponent<Collider>(), axe.GetComponent<Collider>(), -head.GetComponent<Rigidbody>().velocity, axe.transform.position);
+			play.Run(0.05f);
+			Assert.Equal(Grapple.State.Attached, grapple.state);
+			axe.transform.position = grapple.transform.position + Vector3.forward * 3f;
+			play.Run(0.05f);
+			Assert.Equal(Grapple.State.Grabbing, grapple.state);
+			Assert.Equal(axe.grabbable.grabRigidbody, grapple.GetComponent<GrabHand>().GrabJoint.connectedBody);
+			Assert.Null(enemyHand.GrabbedObject);
+			Assert.True(axe.wieldedByPlayer);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void FiredAndReeledGrappleTurnsItsWinchGears()
 	{
 		using (Play play = new Play())
