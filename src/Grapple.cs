@@ -207,8 +207,8 @@ public class Grapple : MonoBehaviour
 				break;
 			
 			case State.Attached:
-				// The attached body was destroyed.
-				if(grappleJoint.connectedBody == null) {
+				// The attached body or the head was destroyed.
+				if(grappleJoint.connectedBody == null || currentGrappleHead == null) {
 					RetractGrapple();
 					break;
 				}
@@ -236,17 +236,20 @@ public class Grapple : MonoBehaviour
 
 			case State.Retracting:
 				
-				Vector3 oldPos = currentGrappleHead.transform.position;
-				var retractRb = currentGrappleHead.GetComponent<Rigidbody>();
+				if(currentGrappleHead != null)
+				{
+					Vector3 oldPos = currentGrappleHead.transform.position;
+					var retractRb = currentGrappleHead.GetComponent<Rigidbody>();
 
-				Vector3 vel = retractRb.velocity;
-				// Quadratic drag. A speed of 20 with a damper of 0.01 gives 4 units/s² against the
-				// motion.
-				retractRb.AddForce(-vel.normalized * vel.sqrMagnitude * retractDamper, ForceMode.Acceleration);
-				// Pulls toward the hand at 400 units/s².
-				retractRb.AddForce(( transform.position - currentGrappleHead.transform.position).normalized * grappleShootSpeed * 2, ForceMode.Acceleration);
-				retractRb.AddForce(-Physics.gravity * 0.5f, ForceMode.Acceleration);
-				currentGrappleHead.transform.position = oldPos;
+					Vector3 vel = retractRb.velocity;
+					// Quadratic drag. A speed of 20 with a damper of 0.01 gives 4 units/s² against the
+					// motion.
+					retractRb.AddForce(-vel.normalized * vel.sqrMagnitude * retractDamper, ForceMode.Acceleration);
+					// Pulls toward the hand at 400 units/s².
+					retractRb.AddForce(( transform.position - currentGrappleHead.transform.position).normalized * grappleShootSpeed * 2, ForceMode.Acceleration);
+					retractRb.AddForce(-Physics.gravity * 0.5f, ForceMode.Acceleration);
+					currentGrappleHead.transform.position = oldPos;
+				}
 				if(currentGrappleHead == null)
 				{
 					state = State.Idle;
@@ -379,17 +382,20 @@ public class Grapple : MonoBehaviour
 
 
 	/// <summary>
-	/// Needs a current head. Unsticks it so it cannot attach again, and gives it an instant 132
-	/// units/s (0.66 × 200) toward the hand.
+	/// Unsticks the current head so it cannot attach again, and gives it an instant 132 units/s
+	/// (0.66 × 200) toward the hand. With the head already gone, only the joint is dropped.
 	/// </summary>
 	public void RetractGrapple() {
 
-		currentGrappleHead.isSticky = false;
-		currentGrappleHead.LetGo();
+		if(currentGrappleHead != null) {
+			currentGrappleHead.isSticky = false;
+			currentGrappleHead.LetGo();
+		}
 		
 		if(grappleJoint != null)
 			Destroy(grappleJoint);
-		currentGrappleHead.GetComponent<Rigidbody>().AddForce((transform.position - currentGrappleHead.transform.position).normalized * grappleShootSpeed * 0.66f, ForceMode.VelocityChange);
+		if(currentGrappleHead != null)
+			currentGrappleHead.GetComponent<Rigidbody>().AddForce((transform.position - currentGrappleHead.transform.position).normalized * grappleShootSpeed * 0.66f, ForceMode.VelocityChange);
 		state = State.Retracting;
 	}
 
