@@ -40,7 +40,7 @@ public class GrappleAnimator : MonoBehaviour {
 			float dist = Vector3.Distance (grapple.currentGrappleHead.transform.position, chainOrigin.position);
 			// The link count is rounded down, so a gap of 2.3 with links of 1 draws 2 links and
 			// leaves a partial gap near the origin.
-			int curNum = (int)(dist / linkDistance);
+			int curNum = Mathf.Min((int)(dist / linkDistance), 1023);
 
 			//alternate the orientation of chain segments
 
