@@ -440,8 +440,7 @@ public class InputReader : MonoBehaviour
     }
 
     /// <summary>
-    /// Unlike the others, does not check for an untracked controller index, so it reads whatever
-    /// device the None value maps to.
+    /// Zero when that controller is not tracked.
     /// </summary>
     public static float GetOculusGripAmount(bool left)
     {
@@ -450,10 +449,14 @@ public class InputReader : MonoBehaviour
 
         if (left)
         {
+            if (instance.leftController.index == SteamVR_TrackedObject.EIndex.None)
+                return 0;
             return SteamVR_Controller.Input((int)instance.leftController.index).GetAxis(EVRButtonId.k_EButton_Axis1).x;
         }
         else
         {
+            if (instance.rightController.index == SteamVR_TrackedObject.EIndex.None)
+                return 0;
             return SteamVR_Controller.Input((int)instance.rightController.index).GetAxis(EVRButtonId.k_EButton_Axis1).x;
         }
     }
