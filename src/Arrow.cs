@@ -142,6 +142,7 @@ public class Arrow : WeaponHandle
 		this.damagePoint.SetCanDamageDelay(0f);
 		this.FireTime = Time.time;
 		this.inFlight = true;
+		this.isNocked = false;
 		this.damagePoint.ClearAverageVelocity();
 	}
 

@@ -500,6 +500,14 @@ public class PlayerTests
 			Assert.True(enemy.health < health);
 			Assert.Equal(enemy.chest.GetComponent<Rigidbody>(), arrow.GetComponent<FixedJoint>().connectedBody);
 			Assert.Equal(LayerMask.NameToLayer("DontCollideWithCharacter"), arrow.gameObject.layer);
+
+			Vector3 stuck = arrow.transform.position;
+			ReachTo(player.handRight, stuck);
+			Trigger(Right, 1f);
+			play.Run(0.05f);
+			Assert.Equal(player.handRight.fist.grabHand, arrow.grabbedBy);
+			Assert.Null(arrow.GetComponent<FixedJoint>());
+			Assert.Equal(stuck, arrow.transform.position);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
