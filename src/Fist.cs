@@ -499,7 +499,7 @@ public class Fist : PlayerWeapon
                 {
                     float sqrDist = (potentialGrabs[i].transform.position - grabPointTransform.transform.position).sqrMagnitude;
                     if (!grabbable.IsGrabbed
-                            && ( sqrDist < bestSqrDistance || bestGrabbale == null || grabbable.GetComponent<WeaponHandle>() != null && bestGrabbale.GetComponent<WeaponHandle>() == null))
+                            && ( bestGrabbale == null || sqrDist < bestSqrDistance && (grabbable.GetComponent<WeaponHandle>() != null || bestGrabbale.GetComponent<WeaponHandle>() == null) || grabbable.GetComponent<WeaponHandle>() != null && bestGrabbale.GetComponent<WeaponHandle>() == null))
                     {
                         {
                             bestGrab = potentialGrabs[i];

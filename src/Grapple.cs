@@ -319,8 +319,8 @@ public class Grapple : MonoBehaviour
 	/// <summary>
 	/// Grabs the best Grabbable within grabRange, found on a collider or its direct parent,
 	/// skipping held, ungrabbable and excluded ones. A candidate replaces the current pick if it is
-	/// closer, or if it has a WeaponHandle and the pick has none. Returns false when nothing
-	/// qualifies.
+	/// closer and not a plain grabbable against a WeaponHandle pick, or if it has a WeaponHandle and
+	/// the pick has none. Returns false when nothing qualifies.
 	/// </summary>
 	bool TryGrabNearbyObject() {
 		Transform t = transform;
@@ -338,7 +338,7 @@ public class Grapple : MonoBehaviour
 
 				if(g != null && g.isCurrentlyGrabbale && g.cantBeGrabbedBy != this) {
 					float sqrMag = Vector3.SqrMagnitude(nearbyColliders[i].transform.position - t.position);
-					if(!g.IsGrabbed && (sqrMag < curClosestSqrMag || curGrabbable == null ||
+					if(!g.IsGrabbed && (curGrabbable == null || sqrMag < curClosestSqrMag && (g.GetComponent<WeaponHandle>() != null || curGrabbable.GetComponent<WeaponHandle>() == null) ||
 					    (g.GetComponent<WeaponHandle>() != null && curGrabbable.GetComponent<WeaponHandle>() == null))) {
 						curClosestCollider = nearbyColliders[i];
 						curGrabbable = g;
