@@ -56,7 +56,7 @@ public class Bow : WeaponHandle
 			num = Vector3.Distance(this.nockedArrow.transform.position, this.nockRestPoint.position);
 		}
 		num = Mathf.Clamp(num - this.defaultDistance, 0f, 100f);
-		num = this.testVel;
+		num += this.testVel;
 		for (int i = 0; i < this.botBones.Length; i++)
 		{
 			this.botBones[i].transform.localRotation = Quaternion.Euler(0f, this.pullToAnimM * num, 0f);

@@ -521,13 +521,17 @@ public class PlayerTests
 			Bow bow = TakeTheBow(player);
 			Arrow first = bow.heldArrows[0];
 			float shortDraw = NockAndDraw(player, bow, first, 1f);
+			float shortBend = Quaternion.Angle(Quaternion.identity, bow.topBones[0].localRotation);
 			float slow = Loose(first);
 			Arrow second = bow.heldArrows[1];
 			float longDraw = NockAndDraw(player, bow, second, 5f);
+			float longBend = Quaternion.Angle(Quaternion.identity, bow.topBones[0].localRotation);
 			float fast = Loose(second);
 			Assert.Equal(bow.velocityMultiplier * shortDraw, slow, 2);
 			Assert.Equal(bow.velocityMultiplier * longDraw, fast, 2);
 			Assert.True(fast > slow + 30f);
+			Assert.True(longBend > shortBend + 1f);
+			Assert.Equal(Quaternion.identity, bow.topBones[0].localRotation);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
