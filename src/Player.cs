@@ -647,6 +647,8 @@ public class Player : MonoBehaviour , AITargetable {
     IEnumerator FeelPainIRL(Vector3 force) {
         float haveRotatedAmount = 0f;
         Vector3 dir = force.normalized;
+        Quaternion startRotation = transform.rotation;
+        float startY = transform.position.y;
         // The view swings out just past 40 degrees at 210 degrees per second, then back at 180
         // degrees per second.
         while (haveRotatedAmount <= 40f) {
@@ -664,12 +666,12 @@ public class Player : MonoBehaviour , AITargetable {
             haveRotatedAmount -= Time.deltaTime * 180f;
             yield return null;
         }
-        // The rig always ends with identity rotation and y = 0, whatever angle is left over from
-        // the frame steps.
-        transform.rotation = Quaternion.identity;
+        // The rig always ends with the rotation and height it had before the sway, whatever angle
+        // is left over from the frame steps.
+        transform.rotation = startRotation;
 
         Vector3 p = transform.position;
-        p.y = 0;
+        p.y = startY;
         transform.position = p;
         feelingPainInRealLife = false;
     }
