@@ -31,7 +31,7 @@ public class CrabCaestusClaw : MonoBehaviour
         if(col.rigidbody == otherClaw)
         {
             float vol = Mathf.Clamp(col.relativeVelocity.magnitude * 0.015f, 0.05f, 0.3f);
-            LansaTor.SoundController.PlaySoundEffect("CrabClawClick", 0.2f, transform.position);
+            LansaTor.SoundController.PlaySoundEffect("CrabClawClick", vol, transform.position);
         }
         else if(col.rigidbody != null)
         {
