@@ -55,8 +55,8 @@ public class GrabHand : MonoBehaviour
             return;
         }
 
-        // Velocity is only tracked while something is held, so on the first tick after a grab
-        // lastPos may be stale and the first sample can spike.
+        // Velocity is only tracked while something is held; GrabObject resets lastPos so the
+        // first sample after a grab does not spike.
         Vector3 deltaPos = (transform.position - lastPos);
         currentVelocity = deltaPos / Time.deltaTime;
         lastPos = transform.position;
@@ -156,6 +156,7 @@ public class GrabHand : MonoBehaviour
         {
             return; 
         }
+        lastPos = transform.position;
 
         // Weapon handles can be taken even while another hand holds them, so a weapon can change
         // hands.
@@ -483,10 +484,10 @@ public class GrabHand : MonoBehaviour
                 return;
             }
             else {
-                // Destroy only takes effect at the end of the frame, and joint is not nulled here.
-                // A grab in the same frame then finds joint not null and does not create a new
-                // one.
+                // Destroy only takes effect at the end of the frame, so joint is nulled here for a
+                // grab in the same frame to create a new one.
                 GameObject.Destroy(joint);
+                joint = null;
                 GrabbedObject.LetGo(this);
 
                 if (GrabbedObject.GetComponent<Arrow>() == null)
