@@ -360,6 +360,13 @@ public class PlayerTests
 			play.Run(0.05f);
 
 			int arrows = Object.FindObjectsOfType<Arrow>().Length;
+			Options.Instance.movementMode = MovementMode.GornTouchpadPress;
+			Press(Right, EVRButtonId.k_EButton_Grip, true);
+			play.Run(0.05f);
+			Assert.Equal(arrows, Object.FindObjectsOfType<Arrow>().Length);
+			Press(Right, EVRButtonId.k_EButton_Grip, false);
+			Options.Instance.movementMode = MovementMode.Gorn;
+			play.Run(0.05f);
 			Press(Right, EVRButtonId.k_EButton_Grip, true);
 			play.Run(0.05f);
 			Arrow bolt = Object.FindObjectsOfType<Arrow>().Last();
