@@ -207,8 +207,8 @@ public class Grapple : MonoBehaviour
 				break;
 			
 			case State.Attached:
-				// The attached body was destroyed.
-				if(grappleJoint.connectedBody == null) {
+				// The attached body or the head was destroyed.
+				if(grappleJoint.connectedBody == null || currentGrappleHead == null) {
 					RetractGrapple();
 					break;
 				}
@@ -236,17 +236,20 @@ public class Grapple : MonoBehaviour
 
 			case State.Retracting:
 				
-				Vector3 oldPos = currentGrappleHead.transform.position;
-				var retractRb = currentGrappleHead.GetComponent<Rigidbody>();
+				if(currentGrappleHead != null)
+				{
+					Vector3 oldPos = currentGrappleHead.transform.position;
+					var retractRb = currentGrappleHead.GetComponent<Rigidbody>();
 
-				Vector3 vel = retractRb.velocity;
-				// Quadratic drag. A speed of 20 with a damper of 0.01 gives 4 units/s² against the
-				// motion.
-				retractRb.AddForce(-vel.normalized * vel.sqrMagnitude * retractDamper, ForceMode.Acceleration);
-				// Pulls toward the hand at 400 units/s².
-				retractRb.AddForce(( transform.position - currentGrappleHead.transform.position).normalized * grappleShootSpeed * 2, ForceMode.Acceleration);
-				retractRb.AddForce(-Physics.gravity * 0.5f, ForceMode.Acceleration);
-				currentGrappleHead.transform.position = oldPos;
+					Vector3 vel = retractRb.velocity;
+					// Quadratic drag. A speed of 20 with a damper of 0.01 gives 4 units/s² against the
+					// motion.
+					retractRb.AddForce(-vel.normalized * vel.sqrMagnitude * retractDamper, ForceMode.Acceleration);
+					// Pulls toward the hand at 400 units/s².
+					retractRb.AddForce(( transform.position - currentGrappleHead.transform.position).normalized * grappleShootSpeed * 2, ForceMode.Acceleration);
+					retractRb.AddForce(-Physics.gravity * 0.5f, ForceMode.Acceleration);
+					currentGrappleHead.transform.position = oldPos;
+				}
 				if(currentGrappleHead == null)
 				{
 					state = State.Idle;
@@ -316,8 +319,8 @@ public class Grapple : MonoBehaviour
 	/// <summary>
 	/// Grabs the best Grabbable within grabRange, found on a collider or its direct parent,
 	/// skipping held, ungrabbable and excluded ones. A candidate replaces the current pick if it is
-	/// closer, or if it has a WeaponHandle and the pick has none. Returns false when nothing
-	/// qualifies.
+	/// closer and not a plain grabbable against a WeaponHandle pick, or if it has a WeaponHandle and
+	/// the pick has none. Returns false when nothing qualifies.
 	/// </summary>
 	bool TryGrabNearbyObject() {
 		Transform t = transform;
@@ -335,7 +338,7 @@ public class Grapple : MonoBehaviour
 
 				if(g != null && g.isCurrentlyGrabbale && g.cantBeGrabbedBy != this) {
 					float sqrMag = Vector3.SqrMagnitude(nearbyColliders[i].transform.position - t.position);
-					if(!g.IsGrabbed && (sqrMag < curClosestSqrMag || curGrabbable == null ||
+					if(!g.IsGrabbed && (curGrabbable == null || sqrMag < curClosestSqrMag && (g.GetComponent<WeaponHandle>() != null || curGrabbable.GetComponent<WeaponHandle>() == null) ||
 					    (g.GetComponent<WeaponHandle>() != null && curGrabbable.GetComponent<WeaponHandle>() == null))) {
 						curClosestCollider = nearbyColliders[i];
 						curGrabbable = g;
@@ -379,17 +382,20 @@ public class Grapple : MonoBehaviour
 
 
 	/// <summary>
-	/// Needs a current head. Unsticks it so it cannot attach again, and gives it an instant 132
-	/// units/s (0.66 × 200) toward the hand.
+	/// Unsticks the current head so it cannot attach again, and gives it an instant 132 units/s
+	/// (0.66 × 200) toward the hand. With the head already gone, only the joint is dropped.
 	/// </summary>
 	public void RetractGrapple() {
 
-		currentGrappleHead.isSticky = false;
-		currentGrappleHead.LetGo();
+		if(currentGrappleHead != null) {
+			currentGrappleHead.isSticky = false;
+			currentGrappleHead.LetGo();
+		}
 		
 		if(grappleJoint != null)
 			Destroy(grappleJoint);
-		currentGrappleHead.GetComponent<Rigidbody>().AddForce((transform.position - currentGrappleHead.transform.position).normalized * grappleShootSpeed * 0.66f, ForceMode.VelocityChange);
+		if(currentGrappleHead != null)
+			currentGrappleHead.GetComponent<Rigidbody>().AddForce((transform.position - currentGrappleHead.transform.position).normalized * grappleShootSpeed * 0.66f, ForceMode.VelocityChange);
 		state = State.Retracting;
 	}
 

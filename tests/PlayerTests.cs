@@ -278,6 +278,34 @@ public class PlayerTests
 	}
 
 	[Fact]
+	public void GrappleReelsInAnEnemysAxeAndTakesItFromHisHand()
+	{
+		using (Play play = new Play())
+		{
+			Player player = Arena(play, l => l.rightCaestus = CaestusType.Grapple);
+			Grapple grapple = player.handRight.fist.grappleFist.GetComponent<Grapple>();
+			WeaponBase axe = Object.FindObjectsOfType<WeaponBase>().First(w => w.type == WeaponType.Axe);
+			GrabHand enemyHand = axe.grabbable.grabbedBy;
+			Assert.False(enemyHand.isPlayer);
+
+			player.handRight.transform.rotation = Quaternion.LookRotation(axe.transform.position - grapple.transform.position);
+			Trigger(Right, 1f);
+			play.Run(0.05f);
+			GrappleHead head = grapple.currentGrappleHead;
+			Physics.SimulateCollision(head.GetComponent<Collider>(), axe.GetComponent<Collider>(), -head.GetComponent<Rigidbody>().velocity, axe.transform.position);
+			play.Run(0.05f);
+			Assert.Equal(Grapple.State.Attached, grapple.state);
+			axe.transform.position = grapple.transform.position + Vector3.forward * 3f;
+			play.Run(0.05f);
+			Assert.Equal(Grapple.State.Grabbing, grapple.state);
+			Assert.Equal(axe.grabbable.grabRigidbody, grapple.GetComponent<GrabHand>().GrabJoint.connectedBody);
+			Assert.Null(enemyHand.GrabbedObject);
+			Assert.True(axe.wieldedByPlayer);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void FiredAndReeledGrappleTurnsItsWinchGears()
 	{
 		using (Play play = new Play())
@@ -332,6 +360,13 @@ public class PlayerTests
 			play.Run(0.05f);
 
 			int arrows = Object.FindObjectsOfType<Arrow>().Length;
+			Options.Instance.movementMode = MovementMode.GornTouchpadPress;
+			Press(Right, EVRButtonId.k_EButton_Grip, true);
+			play.Run(0.05f);
+			Assert.Equal(arrows, Object.FindObjectsOfType<Arrow>().Length);
+			Press(Right, EVRButtonId.k_EButton_Grip, false);
+			Options.Instance.movementMode = MovementMode.Gorn;
+			play.Run(0.05f);
 			Press(Right, EVRButtonId.k_EButton_Grip, true);
 			play.Run(0.05f);
 			Arrow bolt = Object.FindObjectsOfType<Arrow>().Last();
@@ -472,6 +507,14 @@ public class PlayerTests
 			Assert.True(enemy.health < health);
 			Assert.Equal(enemy.chest.GetComponent<Rigidbody>(), arrow.GetComponent<FixedJoint>().connectedBody);
 			Assert.Equal(LayerMask.NameToLayer("DontCollideWithCharacter"), arrow.gameObject.layer);
+
+			Vector3 stuck = arrow.transform.position;
+			ReachTo(player.handRight, stuck);
+			Trigger(Right, 1f);
+			play.Run(0.05f);
+			Assert.Equal(player.handRight.fist.grabHand, arrow.grabbedBy);
+			Assert.Null(arrow.GetComponent<FixedJoint>());
+			Assert.Equal(stuck, arrow.transform.position);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -485,13 +528,17 @@ public class PlayerTests
 			Bow bow = TakeTheBow(player);
 			Arrow first = bow.heldArrows[0];
 			float shortDraw = NockAndDraw(player, bow, first, 1f);
+			float shortBend = Quaternion.Angle(Quaternion.identity, bow.topBones[0].localRotation);
 			float slow = Loose(first);
 			Arrow second = bow.heldArrows[1];
 			float longDraw = NockAndDraw(player, bow, second, 5f);
+			float longBend = Quaternion.Angle(Quaternion.identity, bow.topBones[0].localRotation);
 			float fast = Loose(second);
 			Assert.Equal(bow.velocityMultiplier * shortDraw, slow, 2);
 			Assert.Equal(bow.velocityMultiplier * longDraw, fast, 2);
 			Assert.True(fast > slow + 30f);
+			Assert.True(longBend > shortBend + 1f);
+			Assert.Equal(Quaternion.identity, bow.topBones[0].localRotation);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
