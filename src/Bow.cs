@@ -11,10 +11,10 @@ public class Bow : WeaponHandle
 	{
 		// While held, the bow and its collider sit on NoCollision and are kinematic, following the
 		// hand. Its arrows are grabbable only then.
-		GameObject gameObject = this.bowCollider.gameObject;
-		int num = LayerMask.NameToLayer("NoCollision");
-		base.gameObject.layer = num;
-		gameObject.layer = num;
+		GameObject colliderObject = this.bowCollider.gameObject;
+		int layer = LayerMask.NameToLayer("NoCollision");
+		base.gameObject.layer = layer;
+		colliderObject.layer = layer;
 		base.GetComponent<Rigidbody>().isKinematic = true;
 		this.SetAllArrowsGrabbable(true);
 		base.Grabbed(hand);
@@ -50,20 +50,20 @@ public class Bow : WeaponHandle
 
 	private void RunAnimation()
 	{
-		float num = 0f;
+		float drawDistance = 0f;
 		if (this.nockedArrow != null)
 		{
-			num = Vector3.Distance(this.nockedArrow.transform.position, this.nockRestPoint.position);
+			drawDistance = Vector3.Distance(this.nockedArrow.transform.position, this.nockRestPoint.position);
 		}
-		num = Mathf.Clamp(num - this.defaultDistance, 0f, 100f);
-		num += this.testVel;
+		drawDistance = Mathf.Clamp(drawDistance - this.defaultDistance, 0f, 100f);
+		drawDistance += this.testVel;
 		for (int i = 0; i < this.botBones.Length; i++)
 		{
-			this.botBones[i].transform.localRotation = Quaternion.Euler(0f, this.pullToAnimM * num, 0f);
+			this.botBones[i].transform.localRotation = Quaternion.Euler(0f, this.pullToAnimM * drawDistance, 0f);
 		}
 		for (int j = 0; j < this.topBones.Length; j++)
 		{
-			this.topBones[j].transform.localRotation = Quaternion.Euler(0f, -this.pullToAnimM * num, 0f);
+			this.topBones[j].transform.localRotation = Quaternion.Euler(0f, -this.pullToAnimM * drawDistance, 0f);
 		}
 		this.bowStringLine.SetPosition(0, base.transform.InverseTransformPoint(this.bowStringAttachPoints[0].position));
 		this.bowStringLine.SetPosition(2, base.transform.InverseTransformPoint(this.bowStringAttachPoints[1].position));
@@ -75,19 +75,19 @@ public class Bow : WeaponHandle
 		if (this.nockedArrow != null)
 		{
 			this.nockedArrow.GetComponent<Rigidbody>().isKinematic = false;
-			Vector3 a = this.nockRestPoint.position - this.nockedArrow.transform.position;
+			Vector3 launchDirection = this.nockRestPoint.position - this.nockedArrow.transform.position;
 			this.nockPoint.transform.localPosition = base.transform.InverseTransformPoint(this.bowStringAttachPoints[1].position) + base.transform.InverseTransformPoint(this.bowStringAttachPoints[0].position);
-			float num = Vector3.Distance(this.nockedArrow.transform.position, this.nockRestPoint.position);
+			float drawDistance = Vector3.Distance(this.nockedArrow.transform.position, this.nockRestPoint.position);
 			// An arrow pushed forward past the rest point (dot <= 0) leaves with zero speed.
-			if (Vector3.Dot(base.transform.forward, a) <= 0f)
+			if (Vector3.Dot(base.transform.forward, launchDirection) <= 0f)
 			{
-				num = 0f;
+				drawDistance = 0f;
 			}
 			// Keeps the launched arrow from hitting the bow.
 			Physics.IgnoreCollision(this.nockedArrow.GetComponent<Collider>(), this.bowCollider);
 			// Speed is velocityMultiplier times the draw distance. For example, 10 * 0.6 = 6 along
 			// the string-to-rest direction.
-			this.nockedArrow.GetComponent<Rigidbody>().velocity = a.normalized * this.velocityMultiplier * num;
+			this.nockedArrow.GetComponent<Rigidbody>().velocity = launchDirection.normalized * this.velocityMultiplier * drawDistance;
 			this.nockedArrow.Fire();
 			// Cleared so FixedUpdate can nock another arrow.
 			this.nockedArrow = null;
@@ -107,10 +107,10 @@ public class Bow : WeaponHandle
 			this.FireArrow();
 		}
 		base.GetComponent<Rigidbody>().isKinematic = false;
-		GameObject gameObject = this.bowCollider.gameObject;
-		int num = LayerMask.NameToLayer("Default");
-		base.gameObject.layer = num;
-		gameObject.layer = num;
+		GameObject colliderObject = this.bowCollider.gameObject;
+		int layer = LayerMask.NameToLayer("Default");
+		base.gameObject.layer = layer;
+		colliderObject.layer = layer;
 		this.SetAllArrowsGrabbable(false);
 		base.LetGo(hand);
 	}
@@ -133,22 +133,22 @@ public class Bow : WeaponHandle
 		{
 			if (this.arrowHolders.Length > 0 && this.prefabHolder != null)
 			{
-				GameObject gameObject = this.prefabHolder.GetWeaponPrefab(WeaponType.Arrow).gameObject;
-				GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject, this.arrowHolders[0].position, this.arrowHolders[0].rotation);
-				gameObject2.transform.localScale = base.transform.localScale;
-				this.GrabArrow(gameObject2.GetComponent<Arrow>());
+				GameObject arrowPrefab = this.prefabHolder.GetWeaponPrefab(WeaponType.Arrow).gameObject;
+				GameObject arrowObject = UnityEngine.Object.Instantiate<GameObject>(arrowPrefab, this.arrowHolders[0].position, this.arrowHolders[0].rotation);
+				arrowObject.transform.localScale = base.transform.localScale;
+				this.GrabArrow(arrowObject.GetComponent<Arrow>());
 			}
 		}
 		else
 		{
-			foreach (Transform transform in this.arrowHolders)
+			foreach (Transform holder in this.arrowHolders)
 			{
 				if (this.prefabHolder != null)
 				{
-					GameObject gameObject3 = this.prefabHolder.GetWeaponPrefab(WeaponType.Arrow).gameObject;
-					GameObject gameObject4 = UnityEngine.Object.Instantiate<GameObject>(gameObject3, transform.position, transform.rotation);
-					gameObject4.transform.localScale = base.transform.localScale;
-					this.GrabArrow(gameObject4.GetComponent<Arrow>());
+					GameObject arrowPrefab = this.prefabHolder.GetWeaponPrefab(WeaponType.Arrow).gameObject;
+					GameObject arrowObject = UnityEngine.Object.Instantiate<GameObject>(arrowPrefab, holder.position, holder.rotation);
+					arrowObject.transform.localScale = base.transform.localScale;
+					this.GrabArrow(arrowObject.GetComponent<Arrow>());
 				}
 			}
 		}
@@ -163,24 +163,24 @@ public class Bow : WeaponHandle
 			// Looks near the nock point first, then near the rest point, within 0.75 on the
 			// ArrowNock layer. The hit collider's parent must carry an Arrow that is being
 			// wielded.
-			Collider[] array = Physics.OverlapSphere(this.nockPoint.transform.position, 0.75f, 1 << LayerMask.NameToLayer("ArrowNock"));
-			if (array.Length > 0)
+			Collider[] nocks = Physics.OverlapSphere(this.nockPoint.transform.position, 0.75f, 1 << LayerMask.NameToLayer("ArrowNock"));
+			if (nocks.Length > 0)
 			{
-				Arrow component = array[0].gameObject.transform.parent.GetComponent<Arrow>();
-				if (component != null && component.BeingWielded)
+				Arrow nearbyArrow = nocks[0].gameObject.transform.parent.GetComponent<Arrow>();
+				if (nearbyArrow != null && nearbyArrow.BeingWielded)
 				{
-					this.Nock(component);
+					this.Nock(nearbyArrow);
 				}
 			}
 			else
 			{
-				array = Physics.OverlapSphere(this.nockRestPoint.transform.position, 0.75f, 1 << LayerMask.NameToLayer("ArrowNock"));
-				if (array.Length > 0)
+				nocks = Physics.OverlapSphere(this.nockRestPoint.transform.position, 0.75f, 1 << LayerMask.NameToLayer("ArrowNock"));
+				if (nocks.Length > 0)
 				{
-					Arrow component2 = array[0].gameObject.transform.parent.GetComponent<Arrow>();
-					if (component2 != null && component2.BeingWielded)
+					Arrow nearbyArrow = nocks[0].gameObject.transform.parent.GetComponent<Arrow>();
+					if (nearbyArrow != null && nearbyArrow.BeingWielded)
 					{
-						this.Nock(component2);
+						this.Nock(nearbyArrow);
 					}
 				}
 			}
@@ -198,23 +198,23 @@ public class Bow : WeaponHandle
 		}
 		if (this.grabbedBy != null)
 		{
-			Transform transform = this.grabbedBy.transform;
+			Transform holdPoint = this.grabbedBy.transform;
 			if (!this.grabbedBy.isPlayer)
 			{
 				// Non-player hands hold the bow at their anchorPoint.
-				transform = this.grabbedBy.anchorPoint;
+				holdPoint = this.grabbedBy.anchorPoint;
 			}
-			base.transform.position = transform.transform.position;
-			base.transform.rotation = transform.transform.rotation;
+			base.transform.position = holdPoint.transform.position;
+			base.transform.rotation = holdPoint.transform.rotation;
 			if (this.nockedArrow != null)
 			{
 				// While drawn, the bow aims from the arrow toward the rest point, the string's
 				// middle follows the arrow, and the arrow lines up with that direction.
-				Vector3 a = this.nockRestPoint.position - this.nockedArrow.transform.position;
-				base.transform.rotation = Quaternion.LookRotation(a, transform.transform.up);
+				Vector3 aimDirection = this.nockRestPoint.position - this.nockedArrow.transform.position;
+				base.transform.rotation = Quaternion.LookRotation(aimDirection, holdPoint.transform.up);
 				this.nockPoint.transform.position = this.nockedArrow.transform.position;
-				Vector3 a2 = this.nockRestPoint.position - this.nockPoint.position;
-				this.nockedArrow.transform.rotation = Quaternion.LookRotation(a2, this.nockedArrow.transform.up);
+				Vector3 stringDirection = this.nockRestPoint.position - this.nockPoint.position;
+				this.nockedArrow.transform.rotation = Quaternion.LookRotation(stringDirection, this.nockedArrow.transform.up);
 				this.bowStringLine.SetPosition(1, this.nockPoint.transform.localPosition);
 			}
 		}
@@ -226,14 +226,14 @@ public class Bow : WeaponHandle
 	{
 		if (this.grabbedBy != null && this.nockedArrow != null)
 		{
-			Vector3 a = this.nockRestPoint.position - this.nockedArrow.transform.position;
+			Vector3 pull = this.nockRestPoint.position - this.nockedArrow.transform.position;
 			this.nockPoint.transform.localPosition = (this.bowStringAttachPoints[1].localPosition + this.bowStringAttachPoints[0].localPosition) * 0.5f;
-			float num = Vector3.Distance(this.nockedArrow.transform.position, this.nockRestPoint.position);
+			float drawDistance = Vector3.Distance(this.nockedArrow.transform.position, this.nockRestPoint.position);
 			// Draw counts as zero while the arrow is nearer the rest point than the undrawn
 			// string.
-			if (a.magnitude < Vector3.Distance(this.nockPoint.transform.position, this.nockRestPoint.transform.position))
+			if (pull.magnitude < Vector3.Distance(this.nockPoint.transform.position, this.nockRestPoint.transform.position))
 			{
-				num = 0f;
+				drawDistance = 0f;
 			}
 			if (!this.audio.isPlaying)
 			{
@@ -241,18 +241,18 @@ public class Bow : WeaponHandle
 			}
 			// Pulling further lifts the volume to at least 0.2 and then adds the increase. The
 			// volume fades by 3 per second.
-			if (num - this.lastVel > 0f && this.audio.volume < 0.2f)
+			if (drawDistance - this.lastVel > 0f && this.audio.volume < 0.2f)
 			{
 				this.audio.volume = 0.2f;
 			}
-			this.audio.volume += num - this.lastVel;
-			this.lastVel = num;
+			this.audio.volume += drawDistance - this.lastVel;
+			this.lastVel = drawDistance;
 			this.audio.volume -= Time.deltaTime * 3f;
 			// For example, a draw of 5 gives pitch 1.0, and 15 or more caps it at 2.0.
-			this.audio.pitch = 0.5f + Mathf.Clamp(num / 10f, 0f, 1.5f);
+			this.audio.pitch = 0.5f + Mathf.Clamp(drawDistance / 10f, 0f, 1.5f);
 			if (this.grabbedBy.ownerFist != null)
 			{
-				this.grabbedBy.ownerFist.VibrateControllerContinuous(num / 15f);
+				this.grabbedBy.ownerFist.VibrateControllerContinuous(drawDistance / 15f);
 			}
 		}
 		else
@@ -265,8 +265,8 @@ public class Bow : WeaponHandle
 
 	public void Nock(Arrow arrow)
 	{
-		Vector3 a = this.nockRestPoint.position - this.nockPoint.position;
-		arrow.transform.rotation = Quaternion.LookRotation(a, arrow.transform.up);
+		Vector3 nockDirection = this.nockRestPoint.position - this.nockPoint.position;
+		arrow.transform.rotation = Quaternion.LookRotation(nockDirection, arrow.transform.up);
 		arrow.GetComponent<Rigidbody>().isKinematic = true;
 		arrow.transform.position = this.nockPoint.position;
 		arrow.Nock(this);
@@ -278,21 +278,21 @@ public class Bow : WeaponHandle
 	/// </summary>
 	public void GrabArrow(Arrow arrow)
 	{
-		int num = -1;
+		int freeSlot = -1;
 		for (int i = 0; i < this.heldArrows.Length; i++)
 		{
 			if (this.heldArrows[i] == null)
 			{
-				num = i;
+				freeSlot = i;
 				break;
 			}
 		}
-		if (num >= 0)
+		if (freeSlot >= 0)
 		{
-			this.heldArrows[num] = arrow;
+			this.heldArrows[freeSlot] = arrow;
 			arrow.gameObject.layer = LayerMask.NameToLayer("NoCollision");
 			arrow.GetComponent<Rigidbody>().isKinematic = true;
-			arrow.transform.parent = this.arrowHolders[num];
+			arrow.transform.parent = this.arrowHolders[freeSlot];
 			arrow.transform.localPosition = Vector3.zero;
 			arrow.transform.localRotation = Quaternion.identity;
 			arrow.quiveredTo = this;
@@ -305,16 +305,16 @@ public class Bow : WeaponHandle
 	/// </summary>
 	public void LetGoOfArrow(Arrow arrow)
 	{
-		int num = -1;
+		int heldSlot = -1;
 		for (int i = 0; i < this.heldArrows.Length; i++)
 		{
 			if (this.heldArrows[i] == arrow)
 			{
-				num = i;
+				heldSlot = i;
 				this.heldArrows[i] = null;
 			}
 		}
-		if (num == -1)
+		if (heldSlot == -1)
 		{
 			Debug.LogError("Knife pouch somehow trying to let go of knife its not currently holding");
 		}
