@@ -10,16 +10,16 @@ public class ClawVisual : MonoBehaviour
 	private void Update()
 	{
 		// Weight 0 is extended and 100 retracted. At 500 per second a full change takes 0.2 s.
-		float num = this.rend.GetBlendShapeWeight(0);
+		float weight = this.rend.GetBlendShapeWeight(0);
 		if (this.extended)
 		{
-			num = Mathf.MoveTowards(num, 0f, 500f * Time.deltaTime);
+			weight = Mathf.MoveTowards(weight, 0f, 500f * Time.deltaTime);
 		}
 		else
 		{
-			num = Mathf.MoveTowards(num, 100f, 500f * Time.deltaTime);
+			weight = Mathf.MoveTowards(weight, 100f, 500f * Time.deltaTime);
 		}
-		this.rend.SetBlendShapeWeight(0, num);
+		this.rend.SetBlendShapeWeight(0, weight);
 	}
 
 	public bool IsFullyExtended()
