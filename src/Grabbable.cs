@@ -62,9 +62,9 @@ using UnityEngine;
 					if (hideHandModelOnGrab)
 						LansaTor.SoundController.PlaySoundEffect ("GrabRigid", 0.5f, grabRigidbody.position, 128);
 					else
-						LansaTor.SoundController.PlaySoundEffect ("GrabWobbly" + (grabSoundName ?? string.Empty), 0.5f, grabRigidbody.position, 128);
+						LansaTor.SoundController.PlaySoundEffect ("GrabWobbly" + grabSoundName, 0.5f, grabRigidbody.position, 128);
 				} else
-					LansaTor.SoundController.PlaySoundEffect ("Grab" + (grabSoundName ?? string.Empty), 0.5f, grabRigidbody.position, 128);
+					LansaTor.SoundController.PlaySoundEffect ("Grab" + grabSoundName, 0.5f, grabRigidbody.position, 128);
 			}
 			grabbedBy = hand;
 
