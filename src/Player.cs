@@ -233,8 +233,8 @@ public class Player : MonoBehaviour , AITargetable {
         }
     }
 
-    private Vector3 GetPosRelativeToPlayerBaseTransform(Vector3 vector3) {
-        return vector3 - transform.position;
+    private Vector3 GetPosRelativeToPlayerBaseTransform(Vector3 worldPosition) {
+        return worldPosition - transform.position;
     }
 
     private Fist worldGrabbingFist;
