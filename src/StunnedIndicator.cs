@@ -31,19 +31,17 @@ public class StunnedIndicator : MonoBehaviour
 				stars[1].transform.Rotate(new Vector3(0f, starRotSpeed * Time.deltaTime, 0f), Space.World);
 				if (showing)
 				{
-						GameObject[] array = stars;
-						foreach (GameObject gameObject in array)
+						foreach (GameObject star in stars)
 						{
-								gameObject.GetComponent<TrailRenderer>().time = Mathf.Lerp(gameObject.GetComponent<TrailRenderer>().time, 0.15f, Time.deltaTime);
+								star.GetComponent<TrailRenderer>().time = Mathf.Lerp(star.GetComponent<TrailRenderer>().time, 0.15f, Time.deltaTime);
 						}
 						base.transform.localScale = Vector3.Lerp(base.transform.localScale, Vector3.one, Time.deltaTime * 3f);
 				}
 				else
 				{
-						GameObject[] array2 = stars;
-						foreach (GameObject gameObject2 in array2)
+						foreach (GameObject star in stars)
 						{
-								gameObject2.GetComponent<TrailRenderer>().time = Mathf.Lerp(gameObject2.GetComponent<TrailRenderer>().time, 0f, Time.deltaTime * 5f);
+								star.GetComponent<TrailRenderer>().time = Mathf.Lerp(star.GetComponent<TrailRenderer>().time, 0f, Time.deltaTime * 5f);
 						}
 						base.transform.localScale = Vector3.Lerp(base.transform.localScale, Vector3.zero, Time.deltaTime * 5f);
 						if (base.transform.localScale.magnitude < 0.2f)
@@ -64,14 +62,13 @@ public class StunnedIndicator : MonoBehaviour
 		public void Hide()
 		{
 				showing = false;
-				GameObject[] array = stars;
-				foreach (GameObject gameObject in array)
+				foreach (GameObject star in stars)
 				{
-						if ((bool)gameObject)
+						if (star)
 						{
 								// Trails are cut at once on Hide so they do not streak while the
 								// indicator shrinks.
-								gameObject.GetComponent<TrailRenderer>().time = 0f;
+								star.GetComponent<TrailRenderer>().time = 0f;
 						}
 				}
 		}
