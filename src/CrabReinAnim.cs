@@ -33,7 +33,7 @@ public class CrabReinAnim : MonoBehaviour
         if (this.showing && this.connectedTo != null)
         {
             // The array is sized to midPoints and rebuilt each frame; midPoints of zero draws
-            // nothing. The connected limb must carry a GrabHand or line 149 throws.
+            // nothing. The connected limb must carry a GrabHand or the lookup below throws.
             Matrix4x4[] matrices = new Matrix4x4[this.midPoints];
             Vector3 forward = this.connectedTo.transform.position - this.reinAnchor.transform.position;
             for (int i = 0; i < this.midPoints; i++)
@@ -45,8 +45,7 @@ public class CrabReinAnim : MonoBehaviour
                 // degrees around the rope axis, like chain links.
                 matrices[i].SetTRS(pos, Quaternion.LookRotation(forward, (i % 2 != 0) ? base.transform.right : base.transform.up), Vector3.one);
             }
-            ShadowCastingMode castShadow = ShadowCastingMode.Off;
-            Graphics.DrawMeshInstanced(mesh, 0, this.material, matrices, this.midPoints, null, castShadow, false);
+            Graphics.DrawMeshInstanced(mesh, 0, this.material, matrices, this.midPoints, null, ShadowCastingMode.Off, false);
         }
     }
 }
