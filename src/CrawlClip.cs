@@ -34,38 +34,38 @@ public class CrawlClip : CharacterActionClip
         {
             // A zero moveTarget means no target; the direction then comes only from the chest's up
             // axis.
-            Vector3 a = this.moveTarget - base.guy.chest.transform.position;
+            Vector3 moveDir = this.moveTarget - base.guy.chest.transform.position;
             if (this.moveTarget == Vector3.zero)
             {
-                a = Vector3.zero;
+                moveDir = Vector3.zero;
             }
             // Averages the target direction with chest up, flattens it and normalises it to a
             // horizontal unit vector; if both cancel, Normalize leaves it zero and no torso push
             // is applied.
-            a = (a + base.guy.chest.transform.up) * 0.5f;
-            a.y = 0f;
-            a.Normalize();
-            float num = this.progress / this.liftTime;
-            float d = this.upwardCurve.Evaluate(num);
-            float d2 = this.forwardCurve.Evaluate(num);
+            moveDir = (moveDir + base.guy.chest.transform.up) * 0.5f;
+            moveDir.y = 0f;
+            moveDir.Normalize();
+            float t = this.progress / this.liftTime;
+            float upwardCurveT = this.upwardCurve.Evaluate(t);
+            float forwardCurveT = this.forwardCurve.Evaluate(t);
             // While the fist is still behind the chest it is pushed along chest up to reach
             // forward first, instead of dragging the torso toward the target.
             if (this.ArmIsBehindChest())
             {
                 this.arm.AddForce(base.guy.chest.transform.up * this.upwardForce, ForceMode.Acceleration);
-                this.arm.AddForce(base.guy.chest.transform.up * this.forwardForce * d2, ForceMode.Acceleration);
-                base.guy.chest.AddForceAtPosition(Vector3.up * this.upwardForce * d * 0.3f, this.arm.transform.position, ForceMode.Acceleration);
-                base.guy.chest.AddForce(a * this.torsoForce * d, ForceMode.Acceleration);
+                this.arm.AddForce(base.guy.chest.transform.up * this.forwardForce * forwardCurveT, ForceMode.Acceleration);
+                base.guy.chest.AddForceAtPosition(Vector3.up * this.upwardForce * upwardCurveT * 0.3f, this.arm.transform.position, ForceMode.Acceleration);
+                base.guy.chest.AddForce(moveDir * this.torsoForce * upwardCurveT, ForceMode.Acceleration);
             }
             else
             {
-                this.arm.AddForce(a * this.forwardForce * d2, ForceMode.Acceleration);
-                this.arm.AddForce(Vector3.up * this.upwardForce * d, ForceMode.Acceleration);
+                this.arm.AddForce(moveDir * this.forwardForce * forwardCurveT, ForceMode.Acceleration);
+                this.arm.AddForce(Vector3.up * this.upwardForce * upwardCurveT, ForceMode.Acceleration);
                 this.otherArm.AddForce(Vector3.down * this.downwardForce, ForceMode.Acceleration);
                 // Lifts the chest at a point 10 units out on the side opposite the reaching arm,
                 // tilting the torso up on the supporting side.
-                base.guy.chest.AddForceAtPosition(Vector3.up * this.shoulderForce * d, base.guy.chest.transform.position + ((!this.leftArm) ? (base.guy.chest.transform.right * 10f) : (base.guy.chest.transform.right * -10f)), ForceMode.Acceleration);
-                base.guy.chest.AddForce(a * this.torsoForce * d, ForceMode.Acceleration);
+                base.guy.chest.AddForceAtPosition(Vector3.up * this.shoulderForce * upwardCurveT, base.guy.chest.transform.position + ((!this.leftArm) ? (base.guy.chest.transform.right * 10f) : (base.guy.chest.transform.right * -10f)), ForceMode.Acceleration);
+                base.guy.chest.AddForce(moveDir * this.torsoForce * upwardCurveT, ForceMode.Acceleration);
             }
         }
         else
@@ -83,8 +83,8 @@ public class CrawlClip : CharacterActionClip
     /// </summary>
     private bool ArmIsBehindChest()
     {
-        Vector3 lhs = this.arm.transform.position - base.guy.chest.transform.position;
-        if (Vector3.Dot(lhs, base.guy.chest.transform.up) > 0f)
+        Vector3 chestToArm = this.arm.transform.position - base.guy.chest.transform.position;
+        if (Vector3.Dot(chestToArm, base.guy.chest.transform.up) > 0f)
         {
             return false;
         }
@@ -117,10 +117,10 @@ public class CrawlClip : CharacterActionClip
         this.turnTarget = base.guy.AI.target.position;
         // The move target is the point defaultDistanceFromOpponent away from the AI's target, on
         // the flattened line toward this body.
-        Vector3 a = base.guy.chest.transform.position - base.guy.AI.target.position;
-        a.y = 0f;
-        a.Normalize();
-        this.moveTarget = base.guy.AI.target.position + a * base.guy.AI.defaultDistanceFromOpponent;
+        Vector3 awayFromTarget = base.guy.chest.transform.position - base.guy.AI.target.position;
+        awayFromTarget.y = 0f;
+        awayFromTarget.Normalize();
+        this.moveTarget = base.guy.AI.target.position + awayFromTarget * base.guy.AI.defaultDistanceFromOpponent;
         if (this.leftArm)
         {
             this.arm = base.guy.leftFist;
