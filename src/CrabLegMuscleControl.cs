@@ -123,18 +123,18 @@ public class CrabLegMuscleControl : MonoBehaviour
         }
         if (this.upperMuscle != null)
         {
-            Quaternion localRotation = Quaternion.Inverse(this.upperArmRotationOffset) * this.upperFollowTransform.localRotation;
+            Quaternion upperRotation = Quaternion.Inverse(this.upperArmRotationOffset) * this.upperFollowTransform.localRotation;
             // A joint's targetRotation is expressed opposite to the local rotation it should
             // produce, hence the inverse. RotateTowards caps the change per step, e.g. 180 degrees
             // per second at 0.02 s gives 3.6 degrees.
-            this.upperMuscle.targetRotation = Quaternion.RotateTowards(this.upperMuscle.targetRotation, Quaternion.Inverse(localRotation), this.GetRotationSpeed() * Time.deltaTime);
-            this.currentUpperRotationDifference = Quaternion.Angle(this.upperMuscle.targetRotation, Quaternion.Inverse(localRotation));
+            this.upperMuscle.targetRotation = Quaternion.RotateTowards(this.upperMuscle.targetRotation, Quaternion.Inverse(upperRotation), this.GetRotationSpeed() * Time.deltaTime);
+            this.currentUpperRotationDifference = Quaternion.Angle(this.upperMuscle.targetRotation, Quaternion.Inverse(upperRotation));
         }
         if (this.lowerMuscle != null)
         {
-            Quaternion localRotation2 = Quaternion.Inverse(this.lowerArmRotationOffset) * this.lowerFollowTransform.localRotation;
-            this.lowerMuscle.targetRotation = Quaternion.RotateTowards(this.lowerMuscle.targetRotation, Quaternion.Inverse(localRotation2), this.GetRotationSpeed() * Time.deltaTime);
-            this.currentLowerRotationDifference = Quaternion.Angle(this.lowerMuscle.targetRotation, Quaternion.Inverse(localRotation2));
+            Quaternion lowerRotation = Quaternion.Inverse(this.lowerArmRotationOffset) * this.lowerFollowTransform.localRotation;
+            this.lowerMuscle.targetRotation = Quaternion.RotateTowards(this.lowerMuscle.targetRotation, Quaternion.Inverse(lowerRotation), this.GetRotationSpeed() * Time.deltaTime);
+            this.currentLowerRotationDifference = Quaternion.Angle(this.lowerMuscle.targetRotation, Quaternion.Inverse(lowerRotation));
         }
     }
 }
