@@ -366,16 +366,16 @@ public class Head : SeverableLimb
         // only when the hit lands within 0.75 of it.
         if (damage > 12.5f)
         {
-            float ldist = Vector3.Distance(hitPos, rightEye.transform.position);
-            float rdist = Vector3.Distance(hitPos, leftEye.transform.position);
+            float rdist = Vector3.Distance(hitPos, rightEye.transform.position);
+            float ldist = Vector3.Distance(hitPos, leftEye.transform.position);
 
             if (UnityEngine.Random.value < 0.25f && !Options.Instance.pinataMode)
             {
-                if (ldist < 0.75f && rightEye.CanLook)
+                if (rdist < 0.75f && rightEye.CanLook)
                 {
                     rightEye.Popout();
                 }
-                if (rdist < 0.75f && leftEye.CanLook)
+                if (ldist < 0.75f && leftEye.CanLook)
                 {
                     leftEye.Popout();
                 }
