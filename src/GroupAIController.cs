@@ -321,12 +321,12 @@ public class GroupAIController : MonoBehaviour
                     }
                     else if (count == 2)
                     {
-                        var num = 0;
+                        var slot = 0;
                         // Sorting by world x keeps the leftmost foe on the left slot, so the two
                         // don't cross paths.
                         foreach (var item in engagedEnemies.OrderBy(g => g.guy.chest.transform.position.x))
                         {
-                            if (num == 0)
+                            if (slot == 0)
                             {
                                 item.moveTargetOffset = (Vector3.left * 1.5f + Vector3.forward).normalized;
                             }
@@ -334,19 +334,19 @@ public class GroupAIController : MonoBehaviour
                             {
                                 item.moveTargetOffset = (Vector3.right * 1.5f + Vector3.forward).normalized;
                             }
-                            num++;
+                            slot++;
                         }
                     }
                     else if (count == 3)
                     {
-                        var num = 0;
+                        var slot = 0;
                         foreach (var item in engagedEnemies.OrderBy(g => g.guy.chest.transform.position.x))
                         {
-                            if (num == 0)
+                            if (slot == 0)
                             {
                                 item.moveTargetOffset = (Vector3.left);
                             }
-                            else if (num == 1)
+                            else if (slot == 1)
                             {
                                 item.moveTargetOffset = (Vector3.forward);
                             }
@@ -354,7 +354,7 @@ public class GroupAIController : MonoBehaviour
                             {
                                 item.moveTargetOffset = (Vector3.right);
                             }
-                            num++;
+                            slot++;
                         }
                     }
                 }
