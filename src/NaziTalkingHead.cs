@@ -180,51 +180,51 @@ public class NaziTalkingHead : MonoBehaviour
 		}
 	}
 
-	public void ThrowCoinAt (Transform transform)
+	public void ThrowCoinAt (Transform target)
 	{
 		// isThrowing keeps one throw per head at a time; the coroutines clear it at their end.
 		if (isThrowing == false) {
 			isThrowing = true;
-			StartCoroutine (ThrowCoin (transform));
+			StartCoroutine (ThrowCoin (target));
 		}
 	}
 
-	public void ThrowArrowAt (Transform transform)
+	public void ThrowArrowAt (Transform target)
 	{
 		if (isThrowing == false) {
 			isThrowing = true;
-			StartCoroutine (ThrowWeapon (transform,WeaponType.Arrow));
-			LansaTor.SoundController.PlaySoundEffect ("ArrowThrowAlert", 0.6f, base.transform.position);
+			StartCoroutine (ThrowWeapon (target,WeaponType.Arrow));
+			LansaTor.SoundController.PlaySoundEffect ("ArrowThrowAlert", 0.6f, transform.position);
 		}
 	}
 
-	public void ThrowWeaponAt (Transform transform, WeaponType type,bool boo = false)
+	public void ThrowWeaponAt (Transform target, WeaponType type,bool boo = false)
 	{
 		if (isThrowing == false) {
 			isThrowing = true;
-			StartCoroutine (ThrowWeapon (transform,type));
+			StartCoroutine (ThrowWeapon (target,type));
 		}
 	}
 
-	public void ThrowKnifeAt (Transform transform)
+	public void ThrowKnifeAt (Transform target)
 	{
 		if (isThrowing == false) {
 			isThrowing = true;
-			StartCoroutine (ThrowWeapon (transform,WeaponType.ThrowingKnife));
-			LansaTor.SoundController.PlaySoundEffect ("ArrowThrowAlert", 0.6f, base.transform.position);
+			StartCoroutine (ThrowWeapon (target,WeaponType.ThrowingKnife));
+			LansaTor.SoundController.PlaySoundEffect ("ArrowThrowAlert", 0.6f, transform.position);
 		}
 	}
 
-	IEnumerator ThrowWeapon (Transform throwAt , WeaponType item)
+	IEnumerator ThrowWeapon (Transform throwAt , WeaponType weaponType)
 	{
 		// The weapon rides kinematically on the spawn transform while the shoulder winds back 90
 		// degrees and returns at double speed, then it is released and the arm follows through to
 		// +90 and back to 0.
-		var weapon = Instantiate (prefabHolder.GetWeaponPrefab (item), throwSpawnTransform.position, Quaternion.identity);
+		var weapon = Instantiate (prefabHolder.GetWeaponPrefab (weaponType), throwSpawnTransform.position, Quaternion.identity);
 		var grabRigidbody = weapon.GetComponent<WeaponBase> ().grabbable.grabRigidbody;
 		// The original parent is stored so the grabbable rigidbody is put back into the weapon's
 		// own hierarchy on release.
-		var trans3 = grabRigidbody.transform.parent;
+		var originalParent = grabRigidbody.transform.parent;
 		grabRigidbody.isKinematic = true;
 		grabRigidbody.transform.parent = throwSpawnTransform;
 		float rot = 0;
@@ -239,14 +239,14 @@ public class NaziTalkingHead : MonoBehaviour
 			rot += 90 * Time.deltaTime * 2 * speedMod;
 			yield return null;
 		} while (rot < 0);
-		grabRigidbody.transform.parent = trans3;
+		grabRigidbody.transform.parent = originalParent;
 		grabRigidbody.isKinematic = false;
 		var aimMod = UnityEngine.Random.Range (0.8f, 1.75f);
-		foreach (var item2 in weapon.GetComponentsInChildren<Rigidbody>()) {
+		foreach (var body in weapon.GetComponentsInChildren<Rigidbody>()) {
 			// Every child rigidbody gets the same aim, the offset to the target scaled 0.8 to
 			// 1.75, plus upward lift equal to 0.55 of the distance, so farther targets get a
 			// higher arc.
-			item2.velocity = (throwAt.position - item2.transform.position) * aimMod + Vector3.up * (throwAt.position - item2.transform.position).magnitude * 0.55f;
+			body.velocity = (throwAt.position - body.transform.position) * aimMod + Vector3.up * (throwAt.position - body.transform.position).magnitude * 0.55f;
 		}
 		grabRigidbody.angularVelocity = UnityEngine.Random.insideUnitSphere * 180;
 		do {
