@@ -575,11 +575,11 @@ public class Enemy : MonoBehaviour, AITargetable {
                 // The head turns toward the target relative to the chest. The turn is clamped to
                 // 45 degrees from straight ahead and eased at 135 degrees per second.
                 Vector3 lookDir = (AI.target.position - head.transform.position).normalized;
-                Quaternion a = Quaternion.LookRotation(chest.transform.InverseTransformDirection(lookDir), chest.transform.up);
-                Quaternion b = Quaternion.RotateTowards(Quaternion.identity, a, 45.0f);
-                Quaternion c = head.GetComponent<ConfigurableJoint>().targetRotation;
-                Quaternion d = Quaternion.RotateTowards(c, b, 135.0f * Time.deltaTime);
-                head.GetComponent<ConfigurableJoint>().targetRotation = d;
+                Quaternion lookRotation = Quaternion.LookRotation(chest.transform.InverseTransformDirection(lookDir), chest.transform.up);
+                Quaternion clampedRotation = Quaternion.RotateTowards(Quaternion.identity, lookRotation, 45.0f);
+                Quaternion currentRotation = head.GetComponent<ConfigurableJoint>().targetRotation;
+                Quaternion newRotation = Quaternion.RotateTowards(currentRotation, clampedRotation, 135.0f * Time.deltaTime);
+                head.GetComponent<ConfigurableJoint>().targetRotation = newRotation;
             }
 
 
@@ -886,16 +886,16 @@ public class Enemy : MonoBehaviour, AITargetable {
         rightFist.GetComponent<GrabHand>().LetGo();
     }
 
-    private void SetAllLimbsGrabbable(bool grabbable) {
-        foreach (var grabbable2 in grabbables) {
-            if (grabbable2 != null) {
+    private void SetAllLimbsGrabbable(bool isGrabbable) {
+        foreach (var grabbable in grabbables) {
+            if (grabbable != null) {
                 // Severed limbs are skipped, except that a dead foe being made grabbable includes
                 // them. Parts without a SeverableLimb are always updated. Non-fist damagers only
                 // deal damage while grabbable.
-                if (dead && grabbable || grabbable2.GetComponent<SeverableLimb>() == null || !grabbable2.GetComponent<SeverableLimb>().IsSevered) {
-                    grabbable2.isCurrentlyGrabbale = grabbable;
-                    if (grabbable2.GetComponent<FisticuffFist>() == null && grabbable2.GetComponent<DamagerRigidbody>() != null) {
-                        grabbable2.GetComponent<DamagerRigidbody>().enabled = grabbable2.GetComponent<DamagerRigidbody>().isDamaging = grabbable;
+                if (dead && isGrabbable || grabbable.GetComponent<SeverableLimb>() == null || !grabbable.GetComponent<SeverableLimb>().IsSevered) {
+                    grabbable.isCurrentlyGrabbale = isGrabbable;
+                    if (grabbable.GetComponent<FisticuffFist>() == null && grabbable.GetComponent<DamagerRigidbody>() != null) {
+                        grabbable.GetComponent<DamagerRigidbody>().enabled = grabbable.GetComponent<DamagerRigidbody>().isDamaging = isGrabbable;
                     }
                 }
             }
