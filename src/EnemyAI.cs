@@ -1311,9 +1311,9 @@ public class EnemyAI : MonoBehaviour {
     /// Returns the yaw, 0 to 360, of the point as seen from the head. It is used to order targets
     /// from left to right.
     /// </summary>
-    public float GetRelativeXPos(Vector3 target)
+    public float GetRelativeXPos(Vector3 point)
     {
-        return Quaternion.FromToRotation(Vector3.forward, guy.head.transform.InverseTransformPoint(target)).eulerAngles.y;
+        return Quaternion.FromToRotation(Vector3.forward, guy.head.transform.InverseTransformPoint(point)).eulerAngles.y;
     }
 
     public void SwitchToNearestTarget()
@@ -1443,10 +1443,10 @@ public class EnemyAI : MonoBehaviour {
 
     public bool CanBeSeenByPlayer()
     {
-        Vector3 enemyToPlayer = guy.chest.transform.position - GameController.PlayerHead.position;
-        float dot = Vector3.Dot(enemyToPlayer.normalized, GameController.PlayerHead.forward.normalized);
+        Vector3 playerToEnemy = guy.chest.transform.position - GameController.PlayerHead.position;
+        float dot = Vector3.Dot(playerToEnemy.normalized, GameController.PlayerHead.forward.normalized);
         // The player's view direction is within about 72° of the direction from the player to this
-        // enemy. The vector is taken from the enemy to the player, so the sign follows that.
+        // enemy.
         if (dot > .3f)
         {
             return true;
