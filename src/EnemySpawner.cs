@@ -98,32 +98,32 @@ public class EnemySpawner : MonoBehaviour {
 				
 			// Passing false keeps the prefab's local offset relative to the limb rather than its
 			// world pose.
-			ArmorPiece helmet = Instantiate (prefab, spawned.head.transform, false) as ArmorPiece;
+			ArmorPiece helmet = Instantiate (prefab, spawned.head.transform, false);
 			helmet.armoredTo = spawned.head.GetComponent<SeverableLimb>();
 			helmet.transform.parent = spawned.head.transform;
 			spawned.head.armorPiece = helmet;
 		}
 		if (esi.rightLowerBracer) {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.rightLowerBracer, esi.armorType);
-			ArmorPiece rightLowerBracer = Instantiate (prefab, spawned.rightLowerArm.transform, false) as ArmorPiece;
+			ArmorPiece rightLowerBracer = Instantiate (prefab, spawned.rightLowerArm.transform, false);
 			rightLowerBracer.armoredTo = spawned.rightLowerArm;
 			spawned.rightLowerArm.armorPiece = rightLowerBracer;
 		}
 		if (esi.rightUpperBracer) {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.rightUpperBracer, esi.armorType);
-			ArmorPiece rightUpperBracer = Instantiate (prefab, spawned.rightUpperArm.transform, false) as ArmorPiece;
+			ArmorPiece rightUpperBracer = Instantiate (prefab, spawned.rightUpperArm.transform, false);
 			rightUpperBracer.armoredTo = spawned.rightUpperArm;
 			spawned.rightUpperArm.armorPiece = rightUpperBracer;
 		}
 		if (esi.rightThighArmor) {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.rightThighArmor, esi.armorType);
-			ArmorPiece rightThighArmor = Instantiate (prefab, spawned.rightThigh.transform, false) as ArmorPiece;
+			ArmorPiece rightThighArmor = Instantiate (prefab, spawned.rightThigh.transform, false);
 			rightThighArmor.armoredTo = spawned.rightThigh;
 			spawned.rightThigh.armorPiece = rightThighArmor;
 		}
 		if (esi.rightShinArmor) {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.rightShinArmor, esi.armorType);
-			ArmorPiece rightShinArmor = Instantiate (prefab, spawned.rightShin.transform, false) as ArmorPiece;
+			ArmorPiece rightShinArmor = Instantiate (prefab, spawned.rightShin.transform, false);
 			rightShinArmor.armoredTo = spawned.rightShin;
 			spawned.rightShin.armorPiece = rightShinArmor;
 		}
@@ -131,13 +131,13 @@ public class EnemySpawner : MonoBehaviour {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.rightPauldron, esi.armorType);
 			// Pauldrons share the upper arm with the bracer, so whichever is spawned later
 			// replaces the limb's armorPiece reference.
-			ArmorPiece rightPauldron = Instantiate (prefab, spawned.rightUpperArm.transform, false) as ArmorPiece;
+			ArmorPiece rightPauldron = Instantiate (prefab, spawned.rightUpperArm.transform, false);
 			rightPauldron.armoredTo = spawned.rightUpperArm;
 			spawned.rightUpperArm.armorPiece = rightPauldron;
 		}
 		if (esi.leftLowerBracer) {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.leftLowerBracer, esi.armorType);
-			ArmorPiece leftLowerBracer = Instantiate (prefab, spawned.leftLowerArm.transform, false) as ArmorPiece;
+			ArmorPiece leftLowerBracer = Instantiate (prefab, spawned.leftLowerArm.transform, false);
 			leftLowerBracer.armoredTo = spawned.leftLowerArm;
 			spawned.leftLowerArm.armorPiece = leftLowerBracer;
 		}
@@ -149,31 +149,31 @@ public class EnemySpawner : MonoBehaviour {
 			else {
 				prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.leftUpperBracer, esi.armorType);
 			}
-			ArmorPiece leftUpperBracer = Instantiate (prefab, spawned.leftUpperArm.transform, false) as ArmorPiece;
+			ArmorPiece leftUpperBracer = Instantiate (prefab, spawned.leftUpperArm.transform, false);
 			leftUpperBracer.armoredTo = spawned.leftUpperArm;
 			spawned.leftUpperArm.armorPiece = leftUpperBracer;
 		}
 		if (esi.leftThighArmor) {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.leftThighArmor, esi.armorType);
-			ArmorPiece leftThighArmor = Instantiate (prefab, spawned.leftThigh.transform, false) as ArmorPiece;
+			ArmorPiece leftThighArmor = Instantiate (prefab, spawned.leftThigh.transform, false);
 			leftThighArmor.armoredTo = spawned.leftThigh;
 			spawned.leftThigh.armorPiece = leftThighArmor;
 		}
 		if (esi.leftShinArmor) {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.leftShinArmor, esi.armorType);
-			ArmorPiece leftShinArmor = Instantiate (prefab, spawned.leftShin.transform, false) as ArmorPiece;
+			ArmorPiece leftShinArmor = Instantiate (prefab, spawned.leftShin.transform, false);
 			leftShinArmor.armoredTo = spawned.leftShin;
 			spawned.leftShin.armorPiece = leftShinArmor;
 		}
 		if (esi.leftPauldron) {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.leftPauldron, esi.armorType);
-			ArmorPiece leftPauldron = Instantiate (prefab, spawned.leftUpperArm.transform, false) as ArmorPiece;
+			ArmorPiece leftPauldron = Instantiate (prefab, spawned.leftUpperArm.transform, false);
 			leftPauldron.armoredTo = spawned.leftUpperArm;
 			spawned.leftUpperArm.armorPiece = leftPauldron;
 		}
 		if (esi.breastPlate) {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.breastPlate, esi.armorType);
-			ArmorPiece breastPlate = Instantiate (prefab, spawned.chest.transform, false) as ArmorPiece;
+			ArmorPiece breastPlate = Instantiate (prefab, spawned.chest.transform, false);
 			breastPlate.armoredTo = spawned.chest;
 			spawned.chest.armorPiece = breastPlate;
 		}
@@ -181,18 +181,18 @@ public class EnemySpawner : MonoBehaviour {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.belt, esi.armorType);
 			// The belt is not stored on the pelvis as its armorPiece; only its armoredTo link is
 			// set.
-			ArmorPiece belt = Instantiate (prefab, spawned.pelvis.transform, false) as ArmorPiece;
+			ArmorPiece belt = Instantiate (prefab, spawned.pelvis.transform, false);
 			belt.armoredTo = spawned.pelvis.GetComponent<SeverableLimb>();
 		}
 		if (esi.leftFootArmor) {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.leftFootArmor, esi.armorType);
-			ArmorPiece leftFootArmor = Instantiate (prefab, spawned.leftFoot.transform, false) as ArmorPiece;
+			ArmorPiece leftFootArmor = Instantiate (prefab, spawned.leftFoot.transform, false);
 			leftFootArmor.armoredTo = spawned.leftFoot;
 			spawned.leftFoot.armorPiece = leftFootArmor;
 		}
 		if (esi.leftHandArmor) {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.leftHandArmor, esi.armorType);
-			ArmorPiece leftHandArmor = Instantiate (prefab, spawned.leftFist.transform, false) as ArmorPiece;
+			ArmorPiece leftHandArmor = Instantiate (prefab, spawned.leftFist.transform, false);
 			leftHandArmor.armoredTo = spawned.leftFist;
 			spawned.leftFist.armorPiece = leftHandArmor;
 		}
@@ -200,25 +200,25 @@ public class EnemySpawner : MonoBehaviour {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.leftKneePad, esi.armorType);
 			// Kneepads share the thigh with thigh armour, and the later one wins the armorPiece
 			// slot.
-			ArmorPiece leftKneepad = Instantiate (prefab, spawned.leftThigh.transform, false) as ArmorPiece;
+			ArmorPiece leftKneepad = Instantiate (prefab, spawned.leftThigh.transform, false);
 			leftKneepad.armoredTo = spawned.leftThigh;
 			spawned.leftThigh.armorPiece = leftKneepad;
 		}
 		if (esi.rightFootArmor) {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.rightFootArmor, esi.armorType);
-			ArmorPiece rightFootArmor = Instantiate (prefab, spawned.rightFoot.transform, false) as ArmorPiece;
+			ArmorPiece rightFootArmor = Instantiate (prefab, spawned.rightFoot.transform, false);
 			rightFootArmor.armoredTo = spawned.rightFoot;
 			spawned.rightFoot.armorPiece = rightFootArmor;
 		}
 		if (esi.rightHandArmor) {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.rightHandArmor, esi.armorType);
-			ArmorPiece rightHandArmor = Instantiate (prefab, spawned.rightFist.transform, false) as ArmorPiece;
+			ArmorPiece rightHandArmor = Instantiate (prefab, spawned.rightFist.transform, false);
 			rightHandArmor.armoredTo = spawned.rightFist;
 			spawned.rightFist.armorPiece = rightHandArmor;
 		}
 		if (esi.rightKneepad) {
 			ArmorPiece prefab = prefabHolder.GetArmorPiece (EnemyArmorPieceType.rightKneePad, esi.armorType);
-			ArmorPiece rightKneepad = Instantiate (prefab, spawned.rightThigh.transform, false) as ArmorPiece;
+			ArmorPiece rightKneepad = Instantiate (prefab, spawned.rightThigh.transform, false);
 			rightKneepad.armoredTo = spawned.rightThigh;
 			spawned.rightThigh.armorPiece = rightKneepad;
 		}
@@ -236,7 +236,7 @@ public class EnemySpawner : MonoBehaviour {
 
 				Vector3 spawnPos = spawned.rightFist.GetComponent<GrabHand>().anchorPoint.position;
 				Quaternion spawnRot = spawned.rightFist.GetComponent<GrabHand>().anchorPoint.rotation;
-				WeaponBase weapon = Instantiate (prefab, spawnPos, spawnRot) as WeaponBase;
+				WeaponBase weapon = Instantiate (prefab, spawnPos, spawnRot);
 				// The right hand weapon must carry TwoHandedWeaponBase or this lookup throws.
 				spawned.rightFist.GetComponent<TestGrabJoint>().rigidbodyToGrab = weapon.GetComponent<TwoHandedWeaponBase>().grabbable;
 				//grab with joint
@@ -257,7 +257,7 @@ public class EnemySpawner : MonoBehaviour {
 
 					spawnPos = spawned.leftFist.GetComponent<GrabHand>().anchorPoint.position;
 					spawnRot = spawned.leftFist.GetComponent<GrabHand>().anchorPoint.rotation;
-					weapon = Instantiate (prefab, spawnPos, spawnRot) as WeaponBase;
+					weapon = Instantiate (prefab, spawnPos, spawnRot);
 					spawned.leftFist.GetComponent<TestGrabJoint>().rigidbodyToGrab = weapon.grabbable;
 					//grab with joint
 					spawned.leftFist.GetComponent<TestGrabJoint> ().grab = true;
@@ -286,7 +286,7 @@ public class EnemySpawner : MonoBehaviour {
 
 				Vector3 spawnPos = spawned.hammerSpawn.position;
 				Quaternion spawnRot = spawned.hammerSpawn.rotation;
-				WeaponBase weapon = Instantiate (prefab, spawnPos, spawnRot) as WeaponBase;
+				WeaponBase weapon = Instantiate (prefab, spawnPos, spawnRot);
 				// Left hand takes the back grip and right hand the front grip of one shared
 				// weapon.
 				spawned.leftFist.GetComponent<TestGrabJoint>().rigidbodyToGrab = weapon.GetComponent<TwoHandedWeaponBase>().grabbable;
@@ -312,7 +312,7 @@ public class EnemySpawner : MonoBehaviour {
 
 				Vector3 spawnPos = spawned.rightFist.GetComponent<GrabHand>().anchorPoint.position;
 				Quaternion spawnRot = spawned.rightFist.GetComponent<GrabHand>().anchorPoint.rotation;
-				BadgerBouncer weapon = Instantiate (prefab, spawnPos, spawnRot) as BadgerBouncer;
+				BadgerBouncer weapon = Instantiate (prefab, spawnPos, spawnRot);
 				spawned.rightFist.GetComponent<TestGrabJoint>().rigidbodyToGrab = weapon.grabbable;
 				//grab with joint
 				spawned.rightFist.GetComponent<TestGrabJoint> ().grab = true;
@@ -329,7 +329,7 @@ public class EnemySpawner : MonoBehaviour {
 
 				Vector3 spawnPos = spawned.rightFist.GetComponent<GrabHand>().anchorPoint.position;
 				Quaternion spawnRot = spawned.rightFist.GetComponent<GrabHand>().anchorPoint.rotation;
-				WeaponBase weapon = Instantiate (prefab, spawnPos, spawnRot) as WeaponBase;
+				WeaponBase weapon = Instantiate (prefab, spawnPos, spawnRot);
 				//scale special case for lackeys
 				if (esi.type == SpecialEnemyType.ShoulderLackey) {
 					// Only the rider's weapon is scaled, because it is spawned outside the spacer
@@ -359,7 +359,7 @@ public class EnemySpawner : MonoBehaviour {
 
 				Vector3 spawnPos = spawned.leftFist.GetComponent<GrabHand>().anchorPoint.position;
 				Quaternion spawnRot = spawned.leftFist.GetComponent<GrabHand>().anchorPoint.rotation;
-				BadgerBouncer weapon = Instantiate (prefab, spawnPos, spawnRot) as BadgerBouncer;
+				BadgerBouncer weapon = Instantiate (prefab, spawnPos, spawnRot);
 				spawned.leftFist.GetComponent<TestGrabJoint>().rigidbodyToGrab = weapon.grabbable;
 				//grab with joint
 				spawned.leftFist.GetComponent<TestGrabJoint> ().grab = true;
@@ -368,7 +368,7 @@ public class EnemySpawner : MonoBehaviour {
 
 				Vector3 spawnPos = spawned.leftFist.GetComponent<GrabHand>().anchorPoint.position;
 				Quaternion spawnRot = spawned.leftFist.GetComponent<GrabHand>().anchorPoint.rotation;
-				WeaponBase weapon = Instantiate (prefab, spawnPos, spawnRot) as WeaponBase;
+				WeaponBase weapon = Instantiate (prefab, spawnPos, spawnRot);
 				spawned.leftFist.GetComponent<TestGrabJoint>().rigidbodyToGrab = weapon.grabbable;
 				//grab with joint
 				spawned.leftFist.GetComponent<TestGrabJoint> ().grab = true;
