@@ -107,10 +107,10 @@ public class ThrowKnifeClip : CharacterActionClip
                 totargetyim.y = 0;
                 totargetyim.Normalize();
 
-                Quaternion rot2 = Quaternion.Euler(0, 75f, 0);
+                Quaternion twist = Quaternion.Euler(0, 75f, 0);
 
                 Matrix4x4 mat = new Matrix4x4();
-                mat.SetTRS(guy.chest.transform.position, Quaternion.LookRotation(totargetyim, Vector3.up)*rot2, Vector3.one);
+                mat.SetTRS(guy.chest.transform.position, Quaternion.LookRotation(totargetyim, Vector3.up)*twist, Vector3.one);
                 totargetyim = mat.MultiplyVector(Vector3.forward);
 
                 // Equal and opposite forces 20 units ahead of and behind the chest make a couple
@@ -171,10 +171,10 @@ public class ThrowKnifeClip : CharacterActionClip
 
                     // Opposite rotation to the wind-up, so the chest twists forward through the
                     // throw.
-                    Quaternion rot2 = Quaternion.Euler(0, -90f, 0);
+                    Quaternion twist = Quaternion.Euler(0, -90f, 0);
 
                     Matrix4x4 mat = new Matrix4x4();
-                    mat.SetTRS(guy.chest.transform.position, Quaternion.LookRotation(totargetyim, Vector3.up) * rot2, Vector3.one);
+                    mat.SetTRS(guy.chest.transform.position, Quaternion.LookRotation(totargetyim, Vector3.up) * twist, Vector3.one);
                     totargetyim = mat.MultiplyVector(Vector3.forward);
 
                     guy.chest.AddForceAtPosition(totargetyim * 1500 * SpeedMod, guy.chest.transform.position + guy.chest.transform.forward * 20, ForceMode.Acceleration);
