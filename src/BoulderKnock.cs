@@ -6,9 +6,9 @@ public class BoulderKnock : MonoBehaviour
 	{
 		if (col.collider.GetComponent<DamagerRigidbody>() != null)
 		{
-			DamagerRigidbody component = col.collider.GetComponent<DamagerRigidbody>();
+			DamagerRigidbody damager = col.collider.GetComponent<DamagerRigidbody>();
 			// Only heavy weapons, or blunt weapons the player wields, move the boulder.
-			if (component.isHeavy || (component.damageType == DamageType.Blunt && component.weaponBase != null && component.weaponBase.wieldedByPlayer))
+			if (damager.isHeavy || (damager.damageType == DamageType.Blunt && damager.weaponBase != null && damager.weaponBase.wieldedByPlayer))
 			{
 				if (col.impulse.magnitude > 100f)
 				{

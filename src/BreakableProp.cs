@@ -25,10 +25,9 @@ public class BreakableProp : MonoBehaviour
 			// readable below; disabling keeps a second collision in that frame from breaking it again.
 			enabled = false;
 			UnityEngine.Object.Destroy(gameObject);
-			GameObject gameObject2 = UnityEngine.Object.Instantiate(brokenPrefab, transform.position, transform.rotation);
-			Rigidbody[] componentsInChildren = gameObject2.GetComponentsInChildren<Rigidbody>();
-			Rigidbody[] array = componentsInChildren;
-			foreach (Rigidbody rigidbody in array)
+			GameObject brokenProp = UnityEngine.Object.Instantiate(brokenPrefab, transform.position, transform.rotation);
+			Rigidbody[] pieces = brokenProp.GetComponentsInChildren<Rigidbody>();
+			foreach (Rigidbody rigidbody in pieces)
 			{
 				// Each piece gets a random share of up to a fifth of the impact speed, pushed out
 				// from the first contact point.
@@ -37,7 +36,7 @@ public class BreakableProp : MonoBehaviour
 			}
 			// The broken copy is removed after 30 s, after every piece's own 10–25 s timer has run
 			// out.
-			UnityEngine.Object.Destroy(gameObject2, 30f);
+			UnityEngine.Object.Destroy(brokenProp, 30f);
 		}
 	}
 }
