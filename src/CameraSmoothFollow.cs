@@ -37,11 +37,11 @@ public class CameraSmoothFollow : MonoBehaviour
 			{
 				// Direction from head to camera, so the follow offset keeps the camera on its
 				// current side of the player.
-				Vector3 vector = transform.position - GameController.PlayerHead.position;
-				vector.Normalize();
+				Vector3 awayFromHead = transform.position - GameController.PlayerHead.position;
+				awayFromHead.Normalize();
 				// Unscaled time keeps the camera smooth during slow motion; a follow speed above
 				// 1/deltaTime overshoots the lerp factor, which Lerp clamps to 1 (a snap).
-				transform.position = Vector3.Lerp(transform.position, Vector3.up * 10f + transformToFollow.position + vector * Options.Instance.directorCamFollowDistance, 1f * Time.unscaledDeltaTime * Options.Instance.directorCamFollowSpeed);
+				transform.position = Vector3.Lerp(transform.position, Vector3.up * 10f + transformToFollow.position + awayFromHead * Options.Instance.directorCamFollowDistance, 1f * Time.unscaledDeltaTime * Options.Instance.directorCamFollowSpeed);
 				transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(GameController.PlayerHead.position - transform.position, Vector3.up), 1f * Time.unscaledDeltaTime * Options.Instance.directorCamRotateSpeed);
 				if (Input.GetKey(KeyCode.LeftShift))
 				{
@@ -73,31 +73,31 @@ public class CameraSmoothFollow : MonoBehaviour
 			if (Input.GetKey(KeyCode.LeftControl))
 			{
 				// Holding Shift doubles speed: 10 × 4 = 40 units/s instead of 20.
-				float num = ((!Input.GetKey(KeyCode.LeftShift)) ? 2 : 4);
-				float num2 = 10f;
+				float shiftMultiplier = ((!Input.GetKey(KeyCode.LeftShift)) ? 2 : 4);
+				float baseSpeed = 10f;
 				if (Input.GetKey(KeyCode.A))
 				{
-					transform.Translate(Vector3.left * Time.unscaledDeltaTime * num2 * num, Space.Self);
+					transform.Translate(Vector3.left * Time.unscaledDeltaTime * baseSpeed * shiftMultiplier, Space.Self);
 				}
 				if (Input.GetKey(KeyCode.D))
 				{
-					transform.Translate(Vector3.right * Time.unscaledDeltaTime * num2 * num, Space.Self);
+					transform.Translate(Vector3.right * Time.unscaledDeltaTime * baseSpeed * shiftMultiplier, Space.Self);
 				}
 				if (Input.GetKey(KeyCode.W))
 				{
-					transform.Translate(Vector3.forward * Time.unscaledDeltaTime * num2 * num, Space.Self);
+					transform.Translate(Vector3.forward * Time.unscaledDeltaTime * baseSpeed * shiftMultiplier, Space.Self);
 				}
 				if (Input.GetKey(KeyCode.S))
 				{
-					transform.Translate(Vector3.back * Time.unscaledDeltaTime * num2 * num, Space.Self);
+					transform.Translate(Vector3.back * Time.unscaledDeltaTime * baseSpeed * shiftMultiplier, Space.Self);
 				}
 				if (Input.GetKey(KeyCode.Q))
 				{
-					transform.Translate(Vector3.down * Time.unscaledDeltaTime * num2 * num, Space.Self);
+					transform.Translate(Vector3.down * Time.unscaledDeltaTime * baseSpeed * shiftMultiplier, Space.Self);
 				}
 				if (Input.GetKey(KeyCode.E))
 				{
-					transform.Translate(Vector3.up * Time.unscaledDeltaTime * num2 * num, Space.Self);
+					transform.Translate(Vector3.up * Time.unscaledDeltaTime * baseSpeed * shiftMultiplier, Space.Self);
 				}
 			}
 			if (Input.GetMouseButton(1))
