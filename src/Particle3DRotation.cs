@@ -18,15 +18,15 @@ public class Particle3DRotation : MonoBehaviour
 				InitIfNeeded();
 				// GetParticles returns the live count; only that many entries are rotated and
 				// written back.
-				int particles = particleSystem.GetParticles(this.particles);
-				for (int i = 0; i < particles; i++)
+				int particleCount = particleSystem.GetParticles(this.particles);
+				for (int i = 0; i < particleCount; i++)
 				{
 						Vector3 velocity = this.particles[i].velocity;
 						// Each particle faces along its velocity, with a fixed Euler offset for
 						// the mesh's own orientation.
 						this.particles[i].rotation3D = Quaternion.LookRotation(velocity).eulerAngles + rotationOffset;
 				}
-				particleSystem.SetParticles(this.particles, particles);
+				particleSystem.SetParticles(this.particles, particleCount);
 		}
 
 		private void InitIfNeeded()
