@@ -47,8 +47,7 @@ public class SelectionHighlighter : MonoBehaviour
 
 	void RecalculateSize(Grabbable grab)
     {
-		Rigidbody longHaul = grab.grabRigidbody;
-		Vector3 closestPoint = longHaul.ClosestPointOnBounds(Camera.main.transform.position);
+		Vector3 closestPoint = grab.grabRigidbody.ClosestPointOnBounds(Camera.main.transform.position);
 		// The base size is fixed at 5 whatever the grabbable's bounds.
 		baseSize = 5f;
 		transform.localScale = Vector3.one * baseSize;

@@ -203,7 +203,7 @@ public class SimpleCameraMoveAndPush : MonoBehaviour, AITargetable {
 				
 				// Spawns 5 units ahead. Every child rigidbody gets the velocity, so multi-body
 				// prefabs fly together. The fist path needs a Rigidbody on the root.
-				firedPrefab = (GameObject) Instantiate(firePrefab, transform.position + transform.forward * 5, targetRot);
+				firedPrefab = Instantiate(firePrefab, transform.position + transform.forward * 5, targetRot);
 				
 				
 				foreach (Rigidbody fired in firedPrefab.GetComponentsInChildren<Rigidbody>()) {
@@ -214,7 +214,7 @@ public class SimpleCameraMoveAndPush : MonoBehaviour, AITargetable {
 				
 			} else {
 				
-				firedPrefab = (GameObject) Instantiate(firePrefab, fistFireTransform.position, fistFireTransform.rotation);
+				firedPrefab = Instantiate(firePrefab, fistFireTransform.position, fistFireTransform.rotation);
 				
 				firedPrefab.GetComponent<Rigidbody>().velocity = transform.forward * fireVelocity;
 				
@@ -298,7 +298,7 @@ public class SimpleCameraMoveAndPush : MonoBehaviour, AITargetable {
 
 				// Needs the spawner found in Start, which is only set when a GameController
 				// instance exists.
-				Enemy enemySpawner = this.enemySpawner.SpawnEnemy(
+				Enemy spawnedEnemy = this.enemySpawner.SpawnEnemy(
 					esi,
 					spawnHit.point,
 					Quaternion.identity,
