@@ -21,14 +21,14 @@ public class BezierConnector : MonoBehaviour
 
     void Update()
     {
-        Vector3 midToEnd = end.position - origin.position;
+        Vector3 originToEnd = end.position - origin.position;
         Vector3 dir = origin.forward;
         // Vector3.Angle is never negative, so only the upper clamp bites; it holds the cosine
         // below away from zero.
-        float angle = Mathf.Clamp(Vector3.Angle(midToEnd, dir), -clampAngleTo, clampAngleTo);
+        float angle = Mathf.Clamp(Vector3.Angle(originToEnd, dir), -clampAngleTo, clampAngleTo);
         // Distance d such that d·cos(angle) is half the span, capped at twice the span divided by
         // the midpoint count; with span 4, angle 60° and 4 midpoints: 4/(2·0.5)=4 capped at 2.
-        float distance = Mathf.Clamp(midToEnd.magnitude / (2f * Mathf.Cos(angle * Mathf.Deg2Rad)), 0f, midToEnd.magnitude/midPoints.Length * 2f);
+        float distance = Mathf.Clamp(originToEnd.magnitude / (2f * Mathf.Cos(angle * Mathf.Deg2Rad)), 0f, originToEnd.magnitude/midPoints.Length * 2f);
         Vector3 topPoint = origin.position + origin.forward * distance;
         for (int i = 0; i < midPoints.Length; i++)
         {
