@@ -155,7 +155,7 @@ public class ArmorPiece : DamageRelay {
 				foreach (Collider c in colliders) {
 					if (c is SphereCollider) {
 						SphereCollider sc = c as SphereCollider;
-						if (Physics.CheckSphere(sc.transform.TransformPoint(sc.center), (c as SphereCollider).radius)) {
+						if (Physics.CheckSphere(sc.transform.TransformPoint(sc.center), sc.radius)) {
 							obstructed = false;
 						}
 					} else if (c is BoxCollider) {
@@ -394,7 +394,7 @@ public class ArmorPiece : DamageRelay {
 				// The piece is destroyed either way, so with this option off it simply vanishes.
 				if (Options.Instance.armorShatters) {
 					
-					GameObject broken = (GameObject) Instantiate(shatteredPrefab, transform.position, transform.rotation);
+					GameObject broken = Instantiate(shatteredPrefab, transform.position, transform.rotation);
 					
 					// The copy has no parent, so the world scale is copied as its local scale.
 					broken.transform.localScale = transform.lossyScale;
