@@ -107,14 +107,13 @@ public class BloodController : MonoBehaviour {
 	}
 
 	public static void AddGibTrail(Transform t){
-		var box = Options.Instance.pinataMode ? GameObject.Instantiate (instance.gibTrailPrefabCandy, t.position, t.rotation) : GameObject.Instantiate (instance.gibTrailPrefab, t.position, t.rotation);
-		box.transform.parent = t;
+		var trail = Options.Instance.pinataMode ? GameObject.Instantiate (instance.gibTrailPrefabCandy, t.position, t.rotation) : GameObject.Instantiate (instance.gibTrailPrefab, t.position, t.rotation);
+		trail.transform.parent = t;
 	}
 
-	public static void CreateWeaponDisappearPuff(GameObject obj, float delay = 0){
-		LansaTor.SoundController.PlaySoundEffectDelayed ("WeaponDisappearPuff", 0.3f, obj.transform.position, delay);
-		var renderers = obj.GetComponentsInChildren<Renderer> ();
-		foreach (var renderer in obj.GetComponentsInChildren<Renderer>()) {
+	public static void CreateWeaponDisappearPuff(GameObject disappearingObject, float delay = 0){
+		LansaTor.SoundController.PlaySoundEffectDelayed ("WeaponDisappearPuff", 0.3f, disappearingObject.transform.position, delay);
+		foreach (var renderer in disappearingObject.GetComponentsInChildren<Renderer>()) {
 			var bounds = renderer.bounds;
 			var mag = bounds.size.magnitude;
 
@@ -165,10 +164,10 @@ public class BloodController : MonoBehaviour {
 			// Candy works as a FIFO of at most maxBloodDrops; the oldest entry may already be
 			// destroyed by its timer, hence the null check.
 			if (instance.candyList.Count > instance.maxBloodDrops) {
-				var bloodDrop = instance.candyList [0];
+				var oldestCandy = instance.candyList [0];
 				instance.candyList.RemoveAt (0);
-				if (bloodDrop != null) {
-					Destroy (bloodDrop.gameObject);
+				if (oldestCandy != null) {
+					Destroy (oldestCandy.gameObject);
 				}
 			}
 		} else {
@@ -269,18 +268,18 @@ public class BloodController : MonoBehaviour {
 	}
 
 	public static void CreateImpact(Vector3 pos, Vector3 direction, float damage){
-		GameObject obj;
+		GameObject impact;
 		if (IsPinataMode) {
-			obj = GameObject.Instantiate (instance.bluntImpactNoBlood, pos, Quaternion.LookRotation (direction));
+			impact = GameObject.Instantiate (instance.bluntImpactNoBlood, pos, Quaternion.LookRotation (direction));
 		} else {
-			obj = GameObject.Instantiate (instance.bluntImpact, pos, Quaternion.LookRotation (direction));
+			impact = GameObject.Instantiate (instance.bluntImpact, pos, Quaternion.LookRotation (direction));
 		}
 		// Damage 15 gives full scale; the clamp keeps it between 0.2 and 1.25, so damage 3 or less
 		// gives 0.2 and 18.75 or more gives 1.25.
 		float size = damage / 15f;
 		size = Mathf.Clamp (size, 0.2f, 1.25f);
-		obj.transform.localScale = size * Vector3.one;
-		Destroy (obj, 5f);
+		impact.transform.localScale = size * Vector3.one;
+		Destroy (impact, 5f);
 		if (damage > 10){
 			var puff = GameObject.Instantiate (instance.starPuffPrefab, pos, Quaternion.LookRotation(direction));
 			Destroy (puff.gameObject, 2f);
@@ -289,22 +288,22 @@ public class BloodController : MonoBehaviour {
 
 	public static void CreateShieldImpact(Vector3 pos, Vector3 direction, float damage){
 		var dir = Camera.main.transform.position - pos;
-		var obj = GameObject.Instantiate (instance.shieldImpact, pos, Quaternion.LookRotation(dir, Vector3.up ));
+		var impact = GameObject.Instantiate (instance.shieldImpact, pos, Quaternion.LookRotation(dir, Vector3.up ));
 		// Shield hits need 25 damage for full scale, and weak shield hits need 30, with a range of
 		// 0.15 to 1.5.
 		float size = damage / 25f;
 		size = Mathf.Clamp (size, 0.2f, 1.25f);
-		obj.transform.localScale = size * Vector3.one;
-		Destroy (obj, 15f);
+		impact.transform.localScale = size * Vector3.one;
+		Destroy (impact, 15f);
 	}
 
 	public static void CreateWeakShieldImpact(Vector3 pos, Vector3 direction, float damage){
 		var dir = Camera.main.transform.position - pos;
-		var obj = GameObject.Instantiate (instance.shieldImpactWeak, pos, Quaternion.LookRotation(dir, Vector3.up ));
+		var impact = GameObject.Instantiate (instance.shieldImpactWeak, pos, Quaternion.LookRotation(dir, Vector3.up ));
 		float size = damage / 30f;
 		size = Mathf.Clamp (size, 0.15f, 1.5f);
-		obj.transform.localScale = size * Vector3.one;
-		Destroy (obj, 15f);
+		impact.transform.localScale = size * Vector3.one;
+		Destroy (impact, 15f);
 	}
 	
 	// Update is called once per frame
@@ -317,9 +316,9 @@ public class BloodController : MonoBehaviour {
 		gibHolder.gameObject.SetActive (true);
 		// Detaching child 0 shrinks childCount; the counter stops the loop after childCount + 1
 		// passes if a child cannot be detached.
-		int collisionDetect = gibHolder.childCount + 1;
-		while (gibHolder.childCount > 0 && collisionDetect > 0) {
-			collisionDetect--;
+		int passesLeft = gibHolder.childCount + 1;
+		while (gibHolder.childCount > 0 && passesLeft > 0) {
+			passesLeft--;
 			var rb = gibHolder.GetChild(0).GetComponent<Rigidbody> ();
 			// Each gib flies outward from the holder centre along its local offset, plus the
 			// shared hit direction.
