@@ -89,20 +89,20 @@ public class BloodDrop : MonoBehaviour
             // Checks get rarer as more drops exist, e.g. td 0.016 and 100 drops give 0.064 + 0.1 +
             // 0.01 = 0.174 s.
             wallSprayDelay = td * 4 + BloodController.BloodDropCount * 0.001f + 0.01f;
-            RaycastHit ray;
+            RaycastHit hit;
             // The ray covers the distance travelled until the next check, so hits between checks
             // are not missed.
-            if (Physics.Raycast(transform.position, velocity, out ray, currentScale * 0.2f + velocity.magnitude * wallSprayDelay, bloodLayer))
+            if (Physics.Raycast(transform.position, velocity, out hit, currentScale * 0.2f + velocity.magnitude * wallSprayDelay, bloodLayer))
             {
                 if (Options.Instance.persistentBlood)
                 {
 
-                    if (ray.collider.gameObject.GetComponent<BloodSprayableSurface>() == null)
+                    if (hit.collider.gameObject.GetComponent<BloodSprayableSurface>() == null)
                     {
-                        print(ray.collider.gameObject.name + " has no blood surface component");
+                        print(hit.collider.gameObject.name + " has no blood surface component");
                     }
                     else
-                        ray.collider.gameObject.GetComponent<BloodSprayableSurface>().MakeBlob(ray, bloodDrawRadius * 0.2f, velocity);
+                        hit.collider.gameObject.GetComponent<BloodSprayableSurface>().MakeBlob(hit, bloodDrawRadius * 0.2f, velocity);
 
                 }
 
@@ -113,7 +113,7 @@ public class BloodDrop : MonoBehaviour
                     // only while under the drop cap.
                     if ((currentScale > 0.2f) && velocity.magnitude > 20 && (BloodController.BloodDropCount < BloodController.MaxBloodDropCount))
                     {
-                        velocity = Vector3.Reflect(velocity, ray.normal) * 0.2f;
+                        velocity = Vector3.Reflect(velocity, hit.normal) * 0.2f;
                         currentScale *= 0.5f;
                     }
                     else

@@ -186,17 +186,17 @@ public class BloodSprayableSurface : MonoBehaviour {
 
             float newSize = size * relativeMagnitude * 0.8f;
             int layer = BloodController.BloodLayer;
-            RaycastHit hit2;
+            RaycastHit nextHit;
 
-            if (newSize > 0f && Physics.Raycast(hit.point + hit.normal - driftDirection * 0.02f, -hit.normal, out hit2, 20f, layer))
+            if (newSize > 0f && Physics.Raycast(hit.point + hit.normal - driftDirection * 0.02f, -hit.normal, out nextHit, 20f, layer))
             {
                 // Streaks are queued only while the chain is still on this surface's collider.
                 if (hit.collider == GetComponent<Collider>())
                 {
-                    JoinBlobs(hit, size * UnityEngine.Random.Range(0f, 2f), hit2, newSize * UnityEngine.Random.Range(0f, 2f));
+                    JoinBlobs(hit, size * UnityEngine.Random.Range(0f, 2f), nextHit, newSize * UnityEngine.Random.Range(0f, 2f));
                 }
                 size = newSize;
-                hit = hit2;
+                hit = nextHit;
             }
             else
             {
