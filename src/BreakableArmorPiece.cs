@@ -21,16 +21,16 @@ public class BreakableArmorPiece : ArmorPiece
 	{
 		// Chunks within 1.5 of the first contact share the force, falling off linearly: half at
 		// distance 0, a quarter at 0.75, none at 1.5. Detached chunks are skipped.
-		float num = 1.5f;
+		float shareRadius = 1.5f;
 		foreach (DamageableShieldChunk damageableShieldChunk in this.chunks)
 		{
 			if (!damageableShieldChunk.detached)
 			{
-				float num2 = Vector3.Distance(damageableShieldChunk.col.ClosestPoint(collision.contacts[0].point), collision.contacts[0].point);
-				if (num2 < num)
+				float distance = Vector3.Distance(damageableShieldChunk.col.ClosestPoint(collision.contacts[0].point), collision.contacts[0].point);
+				if (distance < shareRadius)
 				{
-					float d = (1f - num2 / num) * 0.5f;
-					damageableShieldChunk.Damage(collision, force, force * d);
+					float share = (1f - distance / shareRadius) * 0.5f;
+					damageableShieldChunk.Damage(collision, force, force * share);
 				}
 			}
 		}
