@@ -61,12 +61,12 @@ public class DamageRelay : MonoBehaviour
             {
                 this.bloodSpurtCounter -= 0.05f;
                 this.bloodSpurtTimeLeft -= 0.05f;
-                Vector3 relativeVelocity = Vector3.zero;
+                Vector3 inheritedVelocity = Vector3.zero;
                 if (base.GetComponent<Rigidbody>() != null)
                 {
-                    relativeVelocity = base.GetComponent<Rigidbody>().velocity;
+                    inheritedVelocity = base.GetComponent<Rigidbody>().velocity;
                 }
-                BloodController.SpawnBlood(base.transform.TransformPoint(this.bloodSpurtPoint), base.transform.TransformDirection(this.bloodSpurtDirection), 15f, 0.1f, 1, 0.75f, relativeVelocity);
+                BloodController.SpawnBlood(base.transform.TransformPoint(this.bloodSpurtPoint), base.transform.TransformDirection(this.bloodSpurtDirection), 15f, 0.1f, 1, 0.75f, inheritedVelocity);
             }
         }
     }
@@ -81,11 +81,11 @@ public class DamageRelay : MonoBehaviour
         {
             Debug.Break();
         }
-        bool flag = false;
+        bool isHeavyHit = false;
         // Heavy damagers count when choosing chops and stuns later on.
         if (sender.GetComponent<DamagerRigidbody>() != null && sender.GetComponent<DamagerRigidbody>().isHeavy)
         {
-            flag = true;
+            isHeavyHit = true;
         }
         // Hits from an object this enemy holds itself are ignored.
         if (sender.GetComponent<Grabbable>() != null && sender.GetComponent<Grabbable>().grabbedBy != null && sender.GetComponent<Grabbable>().grabbedBy.owner == this.owner)
@@ -187,12 +187,12 @@ public class DamageRelay : MonoBehaviour
         // Part health drops before the gib and chop checks, so this hit's damage counts toward
         // them.
         this.DamageInternal(mag, sender);
-        bool flag2 = false;
+        bool choppedOrGibbed = false;
         // Gibbing comes first and excludes the chop branches; stabs never gib, and a strong blunt
         // hit gibs at half the health cutoff.
         if (!this.gibbed && this.canGib && damageType != DamageType.Stab && (this.health < this.gibHealthCutoff || (damageType == DamageType.Blunt && mag > this.chopThreshhold * 2f && this.health < this.gibHealthCutoff * 0.5f)))
         {
-            flag2 = true;
+            choppedOrGibbed = true;
             this.Gib(pos, force, sender);
         }
         else if (damageType == DamageType.Cut)
@@ -200,16 +200,16 @@ public class DamageRelay : MonoBehaviour
             // A zero hitNormal means no cut plane, so no chop is possible.
             if (hitNormal != Vector3.zero && mag > this.cutThreshhold && base.GetComponent<Choppable>() != null)
             {
-                if (base.GetComponent<Choppable>().canBeChopped || (flag && base.GetComponent<Choppable>().canBeChoppedByHeavy))
+                if (base.GetComponent<Choppable>().canBeChopped || (isHeavyHit && base.GetComponent<Choppable>().canBeChoppedByHeavy))
                 {
                     LansaTor.SoundController.PlaySoundEffect("CutLimb", 0.75f, base.transform.position, 128);
                     ChopScript.Chop(base.GetComponent<Choppable>(), pos, hitNormal, sender);
-                    flag2 = true;
+                    choppedOrGibbed = true;
                     BloodController.CreateSliceImpact(pos, hitNormal);
                     BloodController.SpawnBlood(pos, force, mag * 2f, 3f, (int)(mag * 1.5f), 1.5f, Vector3.zero);
                 }
             }
-            if (!flag2)
+            if (!choppedOrGibbed)
             {
                 this.bloodSpurtDirection = base.transform.InverseTransformDirection(force);
                 this.bloodSpurtPoint = base.transform.InverseTransformPoint(pos);
@@ -223,7 +223,7 @@ public class DamageRelay : MonoBehaviour
                 ChopScript.Chop(base.GetComponent<Choppable>(), Vector3.zero, Vector3.zero, sender);
                 LansaTor.SoundController.PlaySoundEffect("SeverLimb", 0.5f, base.transform.position, 128);
                 BloodController.SpawnBlood(pos, force, mag * 2f, 3f, (int)(mag * 2f), 1.5f, Vector3.zero);
-                flag2 = true;
+                choppedOrGibbed = true;
             }
         }
         else if (damageType == DamageType.Bite && this.chopThreshhold > 0f && this.health <= -5f)
@@ -233,28 +233,28 @@ public class DamageRelay : MonoBehaviour
                 ChopScript.Chop(base.GetComponent<Choppable>(), Vector3.zero, Vector3.zero, sender);
                 LansaTor.SoundController.PlaySoundEffect("SeverLimb", 0.5f, base.transform.position, 128);
                 BloodController.SpawnBlood(pos, force, mag * 1.5f, 3f, (int)(mag * 2f), 1.5f, Vector3.zero);
-                flag2 = true;
+                choppedOrGibbed = true;
             }
         }
-        if (!flag2 && base.GetComponent<Choppable>() != null && mag > 5f)
+        if (!choppedOrGibbed && base.GetComponent<Choppable>() != null && mag > 5f)
         {
             base.GetComponent<Choppable>().ShowDamage(pos, mag, damageType, 1.5f, isFloor);
         }
         // Volume is damage over 15, clamped to 0.1–0.8; e.g. 6 damage at mod 1 gives 0.4.
-        float num = Mathf.Clamp(mag * this.healthDamageMod * 0.06666667f, 0.1f, 0.8f);
+        float hitVolume = Mathf.Clamp(mag * this.healthDamageMod * 0.06666667f, 0.1f, 0.8f);
         if (damageType == DamageType.Blunt)
         {
-            LansaTor.SoundController.PlaySoundEffect("BluntBodyHit", num, base.transform.position, 128);
+            LansaTor.SoundController.PlaySoundEffect("BluntBodyHit", hitVolume, base.transform.position, 128);
         }
         else if (damageType == DamageType.Punch)
         {
-            LansaTor.SoundController.PlaySoundEffect("PunchHard", num, base.transform.position, 128);
+            LansaTor.SoundController.PlaySoundEffect("PunchHard", hitVolume, base.transform.position, 128);
         }
         else if (damageType == DamageType.Cut || damageType == DamageType.Arrow)
         {
-            LansaTor.SoundController.PlaySoundEffect("SwordBodyHit", num, base.transform.position, 128);
+            LansaTor.SoundController.PlaySoundEffect("SwordBodyHit", hitVolume, base.transform.position, 128);
         }
-        return flag2;
+        return choppedOrGibbed;
     }
 
     /// <summary>
@@ -266,14 +266,14 @@ public class DamageRelay : MonoBehaviour
         this.gibbed = true;
         if (base.GetComponent<SeverableLimb>() != null)
         {
-            foreach (SeverableLimb choppable in base.GetComponent<SeverableLimb>().childLimbs)
+            foreach (SeverableLimb childLimb in base.GetComponent<SeverableLimb>().childLimbs)
             {
-                if (choppable != null)
+                if (childLimb != null)
                 {
-                    Choppable component = choppable.GetComponent<Choppable>();
-                    if (component != null && !component.hasBeenChopped)
+                    Choppable choppable = childLimb.GetComponent<Choppable>();
+                    if (choppable != null && !choppable.hasBeenChopped)
                     {
-                        ChopScript.Chop(component, Vector3.zero, Vector3.zero, sender);
+                        ChopScript.Chop(choppable, Vector3.zero, Vector3.zero, sender);
                         LansaTor.SoundController.PlaySoundEffect("SeverLimb", 0.5f, base.transform.position, 128);
                     }
                 }
@@ -284,12 +284,12 @@ public class DamageRelay : MonoBehaviour
         LansaTor.SoundController.PlaySoundEffect("SeverLimb", 0.5f, base.transform.position, 128);
         // Either prefab may be empty; then no gib holder is spawned, but the part is still
         // destroyed.
-        GibHolder gibHolder = (Options.Instance.pinataMode) ? this.gibHolderPinata : this.gibHolderPrefab;
-        if (gibHolder != null)
+        GibHolder prefab = (Options.Instance.pinataMode) ? this.gibHolderPinata : this.gibHolderPrefab;
+        if (prefab != null)
         {
-            GibHolder gibHolder2 = UnityEngine.Object.Instantiate<GibHolder>(gibHolder, base.transform.position, base.transform.rotation);
-            gibHolder2.hitPoint = pos;
-            gibHolder2.hitForce = force;
+            GibHolder gibHolder = UnityEngine.Object.Instantiate<GibHolder>(prefab, base.transform.position, base.transform.rotation);
+            gibHolder.hitPoint = pos;
+            gibHolder.hitForce = force;
         }
         
         UnityEngine.Object.Destroy(base.gameObject);
