@@ -407,8 +407,8 @@ public class DamagerRigidbody : MonoBehaviour
         // other collider is enough to go on.
         if (nonDamagingCollider != null) {
             var foundGoodCol = false;
-            foreach (var col in collision.contacts) {
-                if (col.thisCollider != nonDamagingCollider) {
+            foreach (var contact in collision.contacts) {
+                if (contact.thisCollider != nonDamagingCollider) {
                     foundGoodCol = true;
                 }
             }
@@ -809,11 +809,11 @@ public class DamagerRigidbody : MonoBehaviour
             // The anchor is the point on this collider nearest the limb's center of mass, and the
             // limb anchor is the nearest limb point to that. Together they keep the weld at the
             // surface.
-            var hit = col.contacts[0].thisCollider.ClosestPoint(limb.rigidbody.worldCenterOfMass);
+            var anchorPoint = col.contacts[0].thisCollider.ClosestPoint(limb.rigidbody.worldCenterOfMass);
 
-            Vector3 limbPoint = col.collider.ClosestPoint(hit);
+            Vector3 limbPoint = col.collider.ClosestPoint(anchorPoint);
 
-            stuckJoint.anchor = transform.InverseTransformPoint(hit);
+            stuckJoint.anchor = transform.InverseTransformPoint(anchorPoint);
             stuckJoint.connectedAnchor = limb.transform.InverseTransformPoint(limbPoint);
             // Break force is the impulse times 550, clamped to 10000..80000. An impulse of 50
             // gives 27500.
