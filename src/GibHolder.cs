@@ -16,21 +16,20 @@ public class GibHolder : MonoBehaviour
 
 		private void Start()
 		{
-				Gib[] componentsInChildren = GetComponentsInChildren<Gib>();
-				Vector3 vector = base.transform.position;
+				Gib[] gibs = GetComponentsInChildren<Gib>();
+				Vector3 explosionCenter = base.transform.position;
 				if (explosionCenterTransform != null)
 				{
-						vector = explosionCenterTransform.position;
+						explosionCenter = explosionCenterTransform.position;
 				}
-				Gib[] array = componentsInChildren;
-				foreach (Gib gib in array)
+				foreach (Gib gib in gibs)
 				{
 						Vector3 position = gib.rigidbody.position;
 						Extensions.DoNothing(position);
 						// Each gib gets a radial impulse from a jittered centre plus the hit force
 						// capped at 30% of explosionForce (15 with the defaults), so one huge hit
 						// cannot launch pieces arbitrarily far.
-						gib.rigidbody.AddExplosionForce(explosionForce, vector + Random.insideUnitSphere, explosionRadius, 0.5f, ForceMode.Impulse);
+						gib.rigidbody.AddExplosionForce(explosionForce, explosionCenter + Random.insideUnitSphere, explosionRadius, 0.5f, ForceMode.Impulse);
 						gib.rigidbody.AddForceAtPosition(Vector3.ClampMagnitude(hitForce, explosionForce * 0.3f), hitPoint, ForceMode.Impulse);
 						if (Random.value < gibTrailProbability)
 						{

@@ -15,8 +15,8 @@ public class ShatteredArmor : MonoBehaviour
 			bodyPos = Vector3.Lerp(bodyPos, bodyPos, 1.0f);
 			// Force is the break magnitude scaled by a random 0..1, clamped to 5..105; a zero
 			// break vector still gives 5.
-			float val = Mathf.Clamp (breakVector.magnitude * Random.value, 5f, 105f);
-			body.AddExplosionForce(val, breakPoint, 25f, 0.0f, ForceMode.VelocityChange);
+			float force = Mathf.Clamp (breakVector.magnitude * Random.value, 5f, 105f);
+			body.AddExplosionForce(force, breakPoint, 25f, 0.0f, ForceMode.VelocityChange);
 
 			Destroy(body.gameObject, Random.Range(5f, 15f));
 		}

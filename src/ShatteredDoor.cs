@@ -10,16 +10,15 @@ public class ShatteredDoor : MonoBehaviour
 
 		private void Start()
 		{
-				Rigidbody[] componentsInChildren = GetComponentsInChildren<Rigidbody>();
-				Rigidbody[] array = componentsInChildren;
-				foreach (Rigidbody rigidbody in array)
+				Rigidbody[] bodies = GetComponentsInChildren<Rigidbody>();
+				foreach (Rigidbody body in bodies)
 				{
 						// Kinematic pieces receive the force call but stay in place and are never
 						// destroyed.
-						rigidbody.AddExplosionForce(explosionForce, base.transform.TransformPoint(explosionCenter), explosionRange, 0f, ForceMode.Impulse);
-						if (!rigidbody.isKinematic)
+						body.AddExplosionForce(explosionForce, base.transform.TransformPoint(explosionCenter), explosionRange, 0f, ForceMode.Impulse);
+						if (!body.isKinematic)
 						{
-								Object.Destroy(rigidbody.gameObject, Random.Range(5f, 15f));
+								Object.Destroy(body.gameObject, Random.Range(5f, 15f));
 						}
 				}
 		}
