@@ -65,16 +65,16 @@ public class MeshBloodSpurter : MonoBehaviour
 						verts.Add(attachedTo.InverseTransformPoint(base.transform.TransformPoint(vertices[triangles[j]])));
 				}
 				spurtBatchCounter = 1.25f;
-				Enemy componentInParent = GetComponentInParent<Enemy>();
-				if (Options.Instance.bloodGushes && componentInParent != null)
+				Enemy enemy = GetComponentInParent<Enemy>();
+				if (Options.Instance.bloodGushes && enemy != null)
 				{
 						// A gush spawns only if the enemy died less than 0.2 s ago, so stumps
 						// created later on a corpse do not gush.
-						if (componentInParent.IsDead && componentInParent.TimeSinceDeath < 0.2f)
+						if (enemy.IsDead && enemy.TimeSinceDeath < 0.2f)
 						{
 								// attachedTo is dereferenced above, so the fallback to this
 								// transform never applies once Start gets this far.
-								bloodSpurtParticleSystem = Object.Instantiate(BloodController.BloodSpurtParticleSystem, (!(attachedTo == null)) ? attachedTo : base.transform);
+								bloodSpurtParticleSystem = Object.Instantiate(BloodController.BloodSpurtParticleSystem, (attachedTo != null) ? attachedTo : base.transform);
 								bloodSpurtParticleSystem.transform.localPosition = Vector3.zero;
 								bloodSpurtParticleSystem.transform.localRotation = Quaternion.identity;
 								ParticleSystem.ShapeModule shape = bloodSpurtParticleSystem.shape;
@@ -85,8 +85,8 @@ public class MeshBloodSpurter : MonoBehaviour
 				else if (Options.Instance.bloodGushes && !Options.Instance.pinataMode)
 				{
 						bloodSpurtParticleSystem = Object.Instantiate(BloodController.BloodTrailParticleSystem, base.transform);
-						ParticleSystem.ShapeModule shape2 = bloodSpurtParticleSystem.shape;
-						shape2.skinnedMeshRenderer = meshRenderer;
+						ParticleSystem.ShapeModule shape = bloodSpurtParticleSystem.shape;
+						shape.skinnedMeshRenderer = meshRenderer;
 				}
 		}
 
@@ -104,7 +104,7 @@ public class MeshBloodSpurter : MonoBehaviour
 								spurtDropDelay = 0.075f;
 								// A power of 5 fires 5 drops this tick, then 4, and so on; drop
 								// speed is 10 + 3 × power, so 25 falls to 13.
-								for (int i = 0; (float)i < currentSpurtPower; i++)
+								for (int i = 0; i < currentSpurtPower; i++)
 								{
 										int index = Random.Range(0, verts.Count);
 										Vector3 position = attachedTo.TransformPoint(verts[index]);
