@@ -186,12 +186,12 @@ public class SeverableLimb : MonoBehaviour
 
 		if(impaled && severJoint != null && impaleJoint != null)
         {
-			float i = impaleJoint.currentForce.magnitude;
+			float impaleForce = impaleJoint.currentForce.magnitude;
 
 
 
 			// Impale tiring starts above 5000 force, e.g. 10000 drains 2 fatigue per second.
-			if(i > 5000f)
+			if(impaleForce > 5000f)
             {
 				tiring = true;
 				float jointTorque = impaleJoint.currentForce.magnitude / 5000f;

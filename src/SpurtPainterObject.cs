@@ -51,14 +51,14 @@ public class SpurtPainterObject : MonoBehaviour
 						RaycastHit hitInfo;
 						if (Physics.Raycast(PaintChild.position, PaintChild.forward, out hitInfo, squirtDistance, BloodController.BloodLayer))
 						{
-								BloodSprayableSurface component = hitInfo.collider.GetComponent<BloodSprayableSurface>();
-								if (component != null)
+								BloodSprayableSurface surface = hitInfo.collider.GetComponent<BloodSprayableSurface>();
+								if (surface != null)
 								{
 										// Blob scale averages closeness to the surface and the
 										// remaining squirt time. A hit at 10 of 20 units with 1 of
 										// 2 s left gives (0.5 + 0.5) × 0.5 = 0.5.
-										float num = (1f - hitInfo.distance / squirtDistance + _ticker / SquirtDuration) * 0.5f;
-										component.MakeBlob(hitInfo, BlobSize * num, velocity);
+										float blobScale = (1f - hitInfo.distance / squirtDistance + _ticker / SquirtDuration) * 0.5f;
+										surface.MakeBlob(hitInfo, BlobSize * blobScale, velocity);
 								}
 						}
 				}
