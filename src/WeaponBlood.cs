@@ -48,16 +48,16 @@ public class WeaponBlood : MonoBehaviour
 				}
 				weaponMeshes = new List<Mesh>();
 				materials = new List<Material>();
-				MeshFilter[] componentsInChildren = GetComponentsInChildren<MeshFilter>();
-				foreach (MeshFilter meshFilter in componentsInChildren)
+				MeshFilter[] meshFilters = GetComponentsInChildren<MeshFilter>();
+				foreach (MeshFilter meshFilter in meshFilters)
 				{
 						if (meshFilter.mesh != null)
 						{
 								weaponMeshes.Add(meshFilter.mesh);
 						}
 				}
-				SkinnedMeshRenderer[] componentsInChildren2 = GetComponentsInChildren<SkinnedMeshRenderer>();
-				foreach (SkinnedMeshRenderer skinnedMeshRenderer in componentsInChildren2)
+				SkinnedMeshRenderer[] skinnedRenderers = GetComponentsInChildren<SkinnedMeshRenderer>();
+				foreach (SkinnedMeshRenderer skinnedMeshRenderer in skinnedRenderers)
 				{
 						if (skinnedMeshRenderer.sharedMesh != null)
 						{
@@ -74,22 +74,20 @@ public class WeaponBlood : MonoBehaviour
 				SaveObjPosToUV();
 				skinnedMeshesRenderers = GetComponentsInChildren<SkinnedMeshRenderer>();
 				meshRenderers = GetComponentsInChildren<MeshRenderer>();
-				SkinnedMeshRenderer[] array3 = skinnedMeshesRenderers;
-				foreach (SkinnedMeshRenderer skinnedMeshRenderer2 in array3)
+				foreach (SkinnedMeshRenderer skinnedMeshRenderer in skinnedMeshesRenderers)
 				{
-						Material[] materials = skinnedMeshRenderer2.materials;
-						foreach (Material item in materials)
+						Material[] rendererMaterials = skinnedMeshRenderer.materials;
+						foreach (Material material in rendererMaterials)
 						{
-								this.materials.Add(item);
+								this.materials.Add(material);
 						}
 				}
-				MeshRenderer[] array4 = meshRenderers;
-				foreach (MeshRenderer meshRenderer in array4)
+				foreach (MeshRenderer meshRenderer in meshRenderers)
 				{
-						Material[] materials = meshRenderer.materials;
-						foreach (Material item2 in materials)
+						Material[] rendererMaterials = meshRenderer.materials;
+						foreach (Material material in rendererMaterials)
 						{
-								this.materials.Add(item2);
+								this.materials.Add(material);
 						}
 				}
 				if (velocityTrackTransform == null)
@@ -120,10 +118,10 @@ public class WeaponBlood : MonoBehaviour
 				{
 						return;
 				}
-				Vector3 vector = velocityTrackTransform.position - lastTransformPosition;
+				Vector3 moved = velocityTrackTransform.position - lastTransformPosition;
 				// Speed is capped at 1000 units/s so a teleport does not drain all blood in one
 				// frame.
-				Vector3 velocity = Vector3.ClampMagnitude(vector / Time.deltaTime, 1000f);
+				Vector3 velocity = Vector3.ClampMagnitude(moved / Time.deltaTime, 1000f);
 				lastTransformPosition = velocityTrackTransform.position;
 				for (int j = 0; j < splatters.Length; j++)
 				{
@@ -134,15 +132,15 @@ public class WeaponBlood : MonoBehaviour
 								// Draining combines a constant rate, a rate proportional to speed
 								// and a decay proportional to size, so a size of 1 at rest loses
 								// 0.07 per second.
-								int num = Mathf.FloorToInt(splatterInfo.size / 0.1f);
+								int dripStepsBefore = Mathf.FloorToInt(splatterInfo.size / 0.1f);
 								splatterInfo.size -= (0.025f + velocity.magnitude * 0.005f + splatterInfo.size * 0.045f) * Time.deltaTime;
 								if (splatterInfo.size < 0f)
 								{
 										splatterInfo.size = 0f;
 								}
-								int num2 = Mathf.FloorToInt(splatterInfo.size / 0.1f);
+								int dripStepsAfter = Mathf.FloorToInt(splatterInfo.size / 0.1f);
 								SetSplatterMaterial(splatterInfo);
-								if (num2 < num)
+								if (dripStepsAfter < dripStepsBefore)
 								{
 										Vector3 wSpawnPos = velocityTrackTransform.TransformPoint(splatterInfo.pos[0]);
 										BloodController.SpawnBlood(wSpawnPos, Vector3.zero, 0f, 0f, 1, Mathf.Clamp(splatterInfo.size * 0.2f, 0.1f, 1f), velocity * 0.5f);
@@ -154,15 +152,15 @@ public class WeaponBlood : MonoBehaviour
 		public void SplatterWeapon(Vector3 position, float size)
 		{
 				SplatterInfo splatterInfo = null;
-				float num = float.PositiveInfinity;
+				float smallestSize = float.PositiveInfinity;
 				// A new splatter overwrites the smallest of the three slots, which is an empty one
 				// if any remain.
 				for (int i = 0; i < splatters.Length; i++)
 				{
-						if (splatters[i].size < num)
+						if (splatters[i].size < smallestSize)
 						{
 								splatterInfo = splatters[i];
-								num = splatterInfo.size;
+								smallestSize = splatterInfo.size;
 						}
 				}
 				if (splatterInfo != null)
@@ -173,8 +171,8 @@ public class WeaponBlood : MonoBehaviour
 								// pos gets one entry per renderer: skinned renderers first, then
 								// mesh renderers. SetSplatterMaterial indexes it per material, so
 								// this matches only while each renderer has one material.
-								Vector3 position2 = skinnedMeshesRenderers[j].bounds.ClosestPoint(position);
-								splatterInfo.pos.Add(PosedWorldSpaceToLocalMeshSpace(position2, skinnedMeshesRenderers[j]));
+								Vector3 closestPoint = skinnedMeshesRenderers[j].bounds.ClosestPoint(position);
+								splatterInfo.pos.Add(PosedWorldSpaceToLocalMeshSpace(closestPoint, skinnedMeshesRenderers[j]));
 						}
 						for (int k = 0; k < meshRenderers.Length; k++)
 						{
@@ -188,27 +186,25 @@ public class WeaponBlood : MonoBehaviour
 
 		private void SetSplatterMaterial(SplatterInfo info)
 		{
-				int num = 0;
-				SkinnedMeshRenderer[] array = skinnedMeshesRenderers;
-				foreach (SkinnedMeshRenderer skinnedMeshRenderer in array)
+				int posIndex = 0;
+				foreach (SkinnedMeshRenderer skinnedMeshRenderer in skinnedMeshesRenderers)
 				{
-						Material[] materials = skinnedMeshRenderer.materials;
-						foreach (Material material in materials)
+						Material[] rendererMaterials = skinnedMeshRenderer.materials;
+						foreach (Material material in rendererMaterials)
 						{
 								// xyz hold the splatter position and w holds its scaled size; a w
 								// of 0 hides the splatter.
-								material.SetVector(info.name, new Vector4(info.pos[num].x, info.pos[num].y, info.pos[num].z, info.size * SplatterScaleFactor));
-								num++;
+								material.SetVector(info.name, new Vector4(info.pos[posIndex].x, info.pos[posIndex].y, info.pos[posIndex].z, info.size * SplatterScaleFactor));
+								posIndex++;
 						}
 				}
-				MeshRenderer[] array2 = meshRenderers;
-				foreach (MeshRenderer meshRenderer in array2)
+				foreach (MeshRenderer meshRenderer in meshRenderers)
 				{
-						Material[] materials = meshRenderer.materials;
-						foreach (Material material2 in materials)
+						Material[] rendererMaterials = meshRenderer.materials;
+						foreach (Material material in rendererMaterials)
 						{
-								material2.SetVector(info.name, new Vector4(info.pos[num].x, info.pos[num].y, info.pos[num].z, info.size * SplatterScaleFactor));
-								num++;
+								material.SetVector(info.name, new Vector4(info.pos[posIndex].x, info.pos[posIndex].y, info.pos[posIndex].z, info.size * SplatterScaleFactor));
+								posIndex++;
 						}
 				}
 		}
@@ -217,8 +213,8 @@ public class WeaponBlood : MonoBehaviour
 		{
 				foreach (Mesh weaponMesh in weaponMeshes)
 				{
-						List<Vector3> list = new List<Vector3>(weaponMesh.vertices);
-						weaponMesh.SetUVs(2, list);
+						List<Vector3> vertices = new List<Vector3>(weaponMesh.vertices);
+						weaponMesh.SetUVs(2, vertices);
 						// Passing false keeps the mesh readable, so its vertices stay accessible
 						// on the CPU.
 						weaponMesh.UploadMeshData(false);
@@ -248,25 +244,24 @@ public class WeaponBlood : MonoBehaviour
 				Transform[] bones = skin.bones;
 				Matrix4x4[] bindposes = skin.sharedMesh.bindposes;
 				int index = 0;
-				float num = float.PositiveInfinity;
+				float nearestDistance = float.PositiveInfinity;
 				// The world point is bound to the nearest bone, then moved into bind-pose mesh
 				// space with that bone's inverse bindpose.
 				for (int i = 0; i < bones.Length; i++)
 				{
-						float num2 = Vector3.Distance(bones[i].position, worldSpacePos);
-						if (num2 < num)
+						float distance = Vector3.Distance(bones[i].position, worldSpacePos);
+						if (distance < nearestDistance)
 						{
-								num = num2;
+								nearestDistance = distance;
 								index = i;
 						}
 				}
-				Vector3 vector = bones[index].InverseTransformPoint(worldSpacePos);
+				Vector3 boneLocalPos = bones[index].InverseTransformPoint(worldSpacePos);
 				// Multiplying a Vector3 promotes it to w = 0, so this applies only the rotation
 				// and scale. Adding the image of the origin restores the translation, which gives
 				// the full affine transform.
-				Vector4 rhs = bindposes[index].inverse * vector;
-				Vector4 rhs2 = bindposes[index].inverse * new Vector4(0f, 0f, 0f, 1f);
-				Vector4 vector2 = rhs + rhs2;
-				return vector2;
+				Vector4 rhs = bindposes[index].inverse * boneLocalPos;
+				Vector4 translation = bindposes[index].inverse * new Vector4(0f, 0f, 0f, 1f);
+				return rhs + translation;
 		}
 }
