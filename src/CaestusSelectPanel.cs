@@ -18,9 +18,8 @@ public class CaestusSelectPanel : MonoBehaviour
 	public void Start()
 	{
 		slabs = new List<CaestusSlab>();
-		CaestusSlab[] componentsInChildren = GetComponentsInChildren<CaestusSlab>();
-		CaestusSlab[] array = componentsInChildren;
-		foreach (CaestusSlab caestusSlab in array)
+		CaestusSlab[] childSlabs = GetComponentsInChildren<CaestusSlab>();
+		foreach (CaestusSlab caestusSlab in childSlabs)
 		{
 			slabs.Add(caestusSlab);
 		}

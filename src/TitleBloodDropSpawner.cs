@@ -26,9 +26,9 @@ public class TitleBloodDropSpawner : MonoBehaviour
 						// Subtracting the period instead of resetting keeps the average rate
 						// steady despite frame jitter.
 						counter -= frequency;
-						BloodDropTitle component = Object.Instantiate(prefab, base.transform.position + Random.insideUnitSphere * 0.3f, Quaternion.identity).GetComponent<BloodDropTitle>();
-						component.growToSize = growToSize;
-						component.growSpeed = growSpeed;
+						BloodDropTitle bloodDrop = Object.Instantiate(prefab, base.transform.position + Random.insideUnitSphere * 0.3f, Quaternion.identity).GetComponent<BloodDropTitle>();
+						bloodDrop.growToSize = growToSize;
+						bloodDrop.growSpeed = growSpeed;
 				}
 		}
 }
