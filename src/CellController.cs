@@ -76,8 +76,8 @@ public class CellController : MonoBehaviour
 				{
 					// Maps the key to its uppercase letter, e.g. KeyCode.C gives 2, and 65 + 2 is
 					// 'C', which compares with the upper-cased code.
-					int num = keyCode - KeyCode.A;
-					char c = (char)(65 + num);
+					int letterIndex = keyCode - KeyCode.A;
+					char c = (char)(65 + letterIndex);
 					if (codeArray[currentIndex] == c)
 					{
 						currentIndex++;
@@ -151,21 +151,21 @@ public class CellController : MonoBehaviour
 		}
 	}
 
-	private void SwitchPulled(Object obj)
+	private void SwitchPulled(Object pulledSwitch)
 	{
-		if (obj == startFightSwitch)
+		if (pulledSwitch == startFightSwitch)
 		{
 			StartFight(string.Empty);
 		}
-		else if (obj == endlessModeSwitch)
+		else if (pulledSwitch == endlessModeSwitch)
 		{
 			StartEndlessMode();
 		}
-		else if (obj == championSwitch)
+		else if (pulledSwitch == championSwitch)
 		{
 			StartChampionBattle();
 		}
-		else if (obj == customSwitch)
+		else if (pulledSwitch == customSwitch)
 		{
 			if (customModeToggleSwitch != null)
 			{
@@ -207,10 +207,10 @@ public class CellController : MonoBehaviour
 		{
 			return;
 		}
-		ChampionDoor[] array = Object.FindObjectsOfType<ChampionDoor>();
-		for (int i = 0; i < array.Length; i++)
+		ChampionDoor[] championDoors = Object.FindObjectsOfType<ChampionDoor>();
+		for (int i = 0; i < championDoors.Length; i++)
 		{
-			if (array[i].ContainsTrial(lastPlayedTrial) && array[i].corridorEntranceAnchor != null)
+			if (championDoors[i].ContainsTrial(lastPlayedTrial) && championDoors[i].corridorEntranceAnchor != null)
 			{
 				break;
 			}
@@ -315,8 +315,8 @@ public class CellController : MonoBehaviour
 		{
 			// Berserker alone is placed as a wave group instead of in the plain enemy list.
 			EnemyGroupInfo enemyGroupInfo = new EnemyGroupInfo();
-			EnemySetupInfo championESI2 = MetagameController.GetChampionESI(ChampionType.Berserker, false);
-			enemyGroupInfo.enemies.Add(championESI2);
+			EnemySetupInfo championESI = MetagameController.GetChampionESI(ChampionType.Berserker, false);
+			enemyGroupInfo.enemies.Add(championESI);
 			levelSetupInfo.waves.Add(enemyGroupInfo);
 			levelSetupInfo.playerWeapons.Add(PlayerInventoryItem.Mace);
 			// Each case overrides the arena argument, so the parameter only matters for types not
@@ -326,24 +326,24 @@ public class CellController : MonoBehaviour
 		}
 		case ChampionType.Achilles:
 		{
-			EnemySetupInfo championESI3 = MetagameController.GetChampionESI(ChampionType.Achilles, false);
-			levelSetupInfo.enemies.Add(championESI3);
+			EnemySetupInfo championESI = MetagameController.GetChampionESI(ChampionType.Achilles, false);
+			levelSetupInfo.enemies.Add(championESI);
 			levelSetupInfo.playerWeapons.Add(PlayerInventoryItem.Sword);
 			arena = Arena.StandardNight;
 			break;
 		}
 		case ChampionType.Mountain:
 		{
-			EnemySetupInfo championESI4 = MetagameController.GetChampionESI(ChampionType.Mountain, false);
-			levelSetupInfo.enemies.Add(championESI4);
+			EnemySetupInfo championESI = MetagameController.GetChampionESI(ChampionType.Mountain, false);
+			levelSetupInfo.enemies.Add(championESI);
 			levelSetupInfo.playerWeapons.Add(PlayerInventoryItem.MorningStar);
 			arena = Arena.StandardNight;
 			break;
 		}
 		case ChampionType.Fencer:
 		{
-			EnemySetupInfo championESI5 = MetagameController.GetChampionESI(ChampionType.Fencer, false);
-			levelSetupInfo.enemies.Add(championESI5);
+			EnemySetupInfo championESI = MetagameController.GetChampionESI(ChampionType.Fencer, false);
+			levelSetupInfo.enemies.Add(championESI);
 			levelSetupInfo.playerWeapons.Add(PlayerInventoryItem.Shield);
 			levelSetupInfo.playerWeapons.Add(PlayerInventoryItem.Mace);
 			arena = Arena.StandardNight;
@@ -351,8 +351,8 @@ public class CellController : MonoBehaviour
 		}
 		case ChampionType.Defender:
 		{
-			EnemySetupInfo championESI6 = MetagameController.GetChampionESI(ChampionType.Defender, false);
-			levelSetupInfo.enemies.Add(championESI6);
+			EnemySetupInfo championESI = MetagameController.GetChampionESI(ChampionType.Defender, false);
+			levelSetupInfo.enemies.Add(championESI);
 			levelSetupInfo.playerWeapons.Add(PlayerInventoryItem.Shield);
 			levelSetupInfo.playerWeapons.Add(PlayerInventoryItem.ArmorBreaker);
 			arena = Arena.StandardNight;
@@ -360,23 +360,23 @@ public class CellController : MonoBehaviour
 		}
 		case ChampionType.BadgerMancer:
 		{
-			EnemySetupInfo championESI9 = MetagameController.GetChampionESI(ChampionType.BadgerMancer, false);
-			levelSetupInfo.enemies.Add(championESI9);
+			EnemySetupInfo championESI = MetagameController.GetChampionESI(ChampionType.BadgerMancer, false);
+			levelSetupInfo.enemies.Add(championESI);
 			arena = Arena.StandardNight;
 			break;
 		}
 		case ChampionType.Giant:
 		{
-			EnemySetupInfo championESI8 = MetagameController.GetChampionESI(ChampionType.Giant, false);
-			levelSetupInfo.enemies.Add(championESI8);
+			EnemySetupInfo championESI = MetagameController.GetChampionESI(ChampionType.Giant, false);
+			levelSetupInfo.enemies.Add(championESI);
 			arena = Arena.StandardNight;
 			levelSetupInfo.playerWeapons.Add(PlayerInventoryItem.Mace);
 			break;
 		}
 		case ChampionType.Crab:
 		{
-			EnemySetupInfo championESI7 = MetagameController.GetChampionESI(ChampionType.Crab, false);
-			levelSetupInfo.enemies.Add(championESI7);
+			EnemySetupInfo championESI = MetagameController.GetChampionESI(ChampionType.Crab, false);
+			levelSetupInfo.enemies.Add(championESI);
 			arena = Arena.Great;
 			levelSetupInfo.playerWeapons.Add(PlayerInventoryItem.TowerShield);
 			levelSetupInfo.playerWeapons.Add(PlayerInventoryItem.CrabMallet);
@@ -470,12 +470,12 @@ public class CellController : MonoBehaviour
 		Debug.Log("positioning player...");
 		// The head's local offset is scaled by 10 and flattened so the head, not the rig origin,
 		// ends up over the anchor.
-		Vector3 vector = player.head.transform.localPosition * 10f;
-		vector.y = 0f;
+		Vector3 headOffset = player.head.transform.localPosition * 10f;
+		headOffset.y = 0f;
 		float y = player.transform.position.y;
 		Vector3 position = anchor.position;
 		position.y = y;
-		position -= vector;
+		position -= headOffset;
 		player.transform.position = position;
 	}
 }

@@ -17,8 +17,8 @@ public class MovementIntroCellController : MonoBehaviour {
     /// <summary>
     /// Reached through SendMessage from FlippySwitch.
     /// </summary>
-    void SwitchPulled(Object obj) {
-        if (obj == startSwitch) {
+    void SwitchPulled(Object pulledSwitch) {
+        if (pulledSwitch == startSwitch) {
             if (GameController.IsSpecialPaxDemoBuild) {
                 StartPAXDemo();
             } else {

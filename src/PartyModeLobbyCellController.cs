@@ -34,8 +34,8 @@ public class PartyModeLobbyCellController : MonoBehaviour {
         }
     }
 
-    void SwitchPulled(Object obj) {
-        if (obj == startSwitch) {
+    void SwitchPulled(Object pulledSwitch) {
+        if (pulledSwitch == startSwitch) {
             if (GamepadPlayerController.ActivePlayerCount > 0) {
                 StartFight();
             }
