@@ -135,8 +135,8 @@ public class GameController : MonoBehaviour
 
 	void SwitchPulled(UnityEngine.Object s)
 	{
-		FlippySwitch switch0 = s as FlippySwitch;
-		if (switch0 == abandonGameFlippySwitch && abandonGameFlippySwitch.GetComponent<Grabbable>().IsGrabbed)
+		FlippySwitch pulledSwitch = s as FlippySwitch;
+		if (pulledSwitch == abandonGameFlippySwitch && abandonGameFlippySwitch.GetComponent<Grabbable>().IsGrabbed)
 		{
 			CellController.LoadCellScene();
 		}
@@ -268,9 +268,9 @@ public class GameController : MonoBehaviour
 
 	void InitializeObjectives()
 	{
-		foreach (Objective obj in objectives)
+		foreach (Objective objective in objectives)
 		{
-			obj.Initialize();
+			objective.Initialize();
 		}
 	}
 
@@ -493,8 +493,8 @@ public class GameController : MonoBehaviour
 			{
 				while (lsi.enemies.Count < GetMaxLivingEnemies(lsi.startDifficulty) + 1)
 				{
-					EnemySetupInfoHolder esi = lsi.enemiesScriptables[Random.Range(0, lsi.enemiesScriptables.Count)];
-					EnemySetupInfo newESI = esi.esis[Random.Range(0, esi.esis.Count)];
+					EnemySetupInfoHolder esiHolder = lsi.enemiesScriptables[Random.Range(0, lsi.enemiesScriptables.Count)];
+					EnemySetupInfo newESI = esiHolder.esis[Random.Range(0, esiHolder.esis.Count)];
 					lsi.enemies.Add(newESI);
 				}
 			}
@@ -503,8 +503,8 @@ public class GameController : MonoBehaviour
 			{
 				while (lsi.waves[0].enemies.Count < GetMaxLivingEnemies(lsi.waves[0].levelTier) + 1)
 				{
-					EnemySetupInfoHolder esi = lsi.waveOneEnemyScriptables[Random.Range(0, lsi.waveOneEnemyScriptables.Count)];
-					EnemySetupInfo newESI = esi.esis[Random.Range(0, esi.esis.Count)];
+					EnemySetupInfoHolder esiHolder = lsi.waveOneEnemyScriptables[Random.Range(0, lsi.waveOneEnemyScriptables.Count)];
+					EnemySetupInfo newESI = esiHolder.esis[Random.Range(0, esiHolder.esis.Count)];
 					lsi.waves[0].enemies.Add(newESI);
 				}
 			}
@@ -1111,9 +1111,9 @@ public class GameController : MonoBehaviour
 	{
 		if (objectives != null)
 		{
-			foreach (Objective obj in objectives)
+			foreach (Objective objective in objectives)
 			{
-				obj.Update();
+				objective.Update();
 			}
 		}
 	}
@@ -1131,9 +1131,9 @@ public class GameController : MonoBehaviour
 	private bool CheckTrialFinished()
 	{
 		bool result = true;
-		foreach (Objective obj in objectives)
+		foreach (Objective objective in objectives)
 		{
-			if (!obj.IsComplete)
+			if (!objective.IsComplete)
 				result = false;
 		}
 		return result;
@@ -1374,7 +1374,7 @@ public class GameController : MonoBehaviour
 			GameObject prefab = FetchWeaponPrefab(weaponEnum);
 			Vector3 spawnPos = startPos + Vector3.right * i * weaponOffset;
 			Quaternion spawnRotation = playerWeaponSpawn.rotation;
-			GameObject weapon = (GameObject)Instantiate(prefab, spawnPos, spawnRotation);
+			GameObject weapon = Instantiate(prefab, spawnPos, spawnRotation);
 			if (weaponEnum != PlayerInventoryItem.Boulder)
 			{
 				playerWeapons.Add(weapon.gameObject);
@@ -1572,9 +1572,9 @@ public class GameController : MonoBehaviour
 
 		if (AreShittyOptionsActiveAndAllowed)
 		{
-			float result2 = result;
-			result2 *= Options.Instance.shittyOptions.EnemyAggressionMult;
-			result = (int) result2;
+			float scaledResult = result;
+			scaledResult *= Options.Instance.shittyOptions.EnemyAggressionMult;
+			result = (int) scaledResult;
 			if (result < 1)
 				result = 1;
 		}
@@ -1975,9 +1975,9 @@ public class GameController : MonoBehaviour
 			else
 			{
 				StringBuilder sb = new StringBuilder();
-				foreach (Objective obj in objectives)
+				foreach (Objective objective in objectives)
 				{
-					sb.AppendLine(obj.ToString());
+					sb.AppendLine(objective.ToString());
 					sb.AppendLine();
 				}
 				if (!string.IsNullOrEmpty(sb.ToString()))
