@@ -719,16 +719,16 @@ public class MetagameController : MonoBehaviour
 			esi.combatDelay = 0f;
 			esi.speedBonus = 0.4f;
 
-			List<EnemyArmorPieceType> eneArmor = new List<EnemyArmorPieceType>();
-			foreach (EnemyArmorMetaInfo m2 in Config.enemyArmorUnlocks)
+			List<EnemyArmorPieceType> mountainArmor = new List<EnemyArmorPieceType>();
+			foreach (EnemyArmorMetaInfo armorUnlock in Config.enemyArmorUnlocks)
 			{
-				eneArmor.Add(m2.type);
+				mountainArmor.Add(armorUnlock.type);
 			}
 			
 			
 			// This replaces esi with the returned setup. The type, speed and delay set above stay
 			// because SuitUpEnemy only changes armour.
-			esi = MetagameController.SuitUpEnemy(1000, esi, eneArmor, ArmorType.Steel);
+			esi = MetagameController.SuitUpEnemy(1000, esi, mountainArmor, ArmorType.Steel);
 
 			if (isForEndless && Random.value < 0.3f)
 			{
@@ -751,14 +751,14 @@ public class MetagameController : MonoBehaviour
 			esi.type = SpecialEnemyType.Fencer;
 			esi.combatDelay = 0f;
 
-			List<EnemyArmorPieceType> eneArmor5 = new List<EnemyArmorPieceType>();
-			foreach (EnemyArmorMetaInfo m3 in Config.enemyArmorUnlocks)
+			List<EnemyArmorPieceType> fencerArmor = new List<EnemyArmorPieceType>();
+			foreach (EnemyArmorMetaInfo armorUnlock in Config.enemyArmorUnlocks)
 			{
-				eneArmor5.Add(m3.type);
+				fencerArmor.Add(armorUnlock.type);
 			}
 			
 			
-			esi = MetagameController.SuitUpEnemy(1000, esi, eneArmor5, ArmorType.Steel);
+			esi = MetagameController.SuitUpEnemy(1000, esi, fencerArmor, ArmorType.Steel);
 
 			esi.breastPlate = false;
 
@@ -770,14 +770,14 @@ public class MetagameController : MonoBehaviour
 			esi.type = SpecialEnemyType.Defender;
 			esi.combatDelay = 0f;
 
-			List<EnemyArmorPieceType> eneArmor2 = new List<EnemyArmorPieceType>();
-			foreach (EnemyArmorMetaInfo m in Config.enemyArmorUnlocks)
+			List<EnemyArmorPieceType> defenderArmor = new List<EnemyArmorPieceType>();
+			foreach (EnemyArmorMetaInfo armorUnlock in Config.enemyArmorUnlocks)
 			{
-				eneArmor2.Add(m.type);
+				defenderArmor.Add(armorUnlock.type);
 			}
 			
 			
-			esi = MetagameController.SuitUpEnemy(1000, esi, eneArmor2, ArmorType.Steel);
+			esi = MetagameController.SuitUpEnemy(1000, esi, defenderArmor, ArmorType.Steel);
 
 			esi.speedBonus = 0.1f;
 			esi.rightHandWeapon = EnemyWeaponType.ArmorBreaker;
@@ -889,9 +889,9 @@ public class MetagameController : MonoBehaviour
 
 		if (GameController.AreShittyOptionsActiveAndAllowed)
 		{
-			float temp = enemyAmt;
-			temp *= Options.Instance.shittyOptions.EnemyAggressionMult;
-			enemyAmt = (int)temp;
+			float scaledAmt = enemyAmt;
+			scaledAmt *= Options.Instance.shittyOptions.EnemyAggressionMult;
+			enemyAmt = (int)scaledAmt;
 			if (enemyAmt < 1)
 				enemyAmt = 1;
 		}
@@ -915,13 +915,13 @@ public class MetagameController : MonoBehaviour
 			else
 				diff = difficulty / (enemyAmt - i);
 
-			float temp = diff;
-			EnemySetupInfo esi = GetSingleEnemySetupForEndless(ref temp, playerRank);
+			float budgetLeft = diff;
+			EnemySetupInfo esi = GetSingleEnemySetupForEndless(ref budgetLeft, playerRank);
 
 			info.enemies.Add(esi);
 			// Only the points actually spent are subtracted, so anything an enemy could not afford
 			// goes to the enemies after it.
-			difficulty -= diff - temp;
+			difficulty -= diff - budgetLeft;
 		}
 		return info;
 	}
