@@ -182,20 +182,19 @@ public class TutorialController : MonoBehaviour
 			AudioClip clip = LansaTor.SoundController.GetAudioClip(LansaTor.SoundController.EmperorSounds, part.audioClipName);
 
 			naziHead.GetComponent<GvrAudioSource>().clip = clip;
-			AudioClip audioClip = clip;
 
 			naziHead.GetComponent<GvrAudioSource>().PlayDelayed(delay);
 			naziHead.AnimateTalk();
-			if (audioClip != null && audioClip.length > 0)
+			if (clip != null && clip.length > 0)
 			{
 				// The +1 keeps an empty text from dividing by zero. For example, a 3 s clip over
 				// 59 letters gives 0.05 s per letter, and the result is clamped to between 0.01
 				// and 0.1.
 				float letters = part.startText.Length+1;
-				currentClipProgressDelay = Mathf.Clamp(audioClip.length / letters, 0.01f,0.1f);
+				currentClipProgressDelay = Mathf.Clamp(clip.length / letters, 0.01f,0.1f);
 				// The log prints letterProgressDelay, which is still 0.2 here, not the newly
 				// computed delay.
-				Debug.Log("Clip length: " + audioClip.length+" letters "+letters+ " prog delay "+ letterProgressDelay);
+				Debug.Log("Clip length: " + clip.length+" letters "+letters+ " prog delay "+ letterProgressDelay);
 			}
 		}
 		else
@@ -232,7 +231,7 @@ public class TutorialController : MonoBehaviour
 		{
 			return true;
 		}
-		Transform player = GameController.PlayerHead;
+		Transform playerHead = GameController.PlayerHead;
 
 		// The pass delay counts down only while criteria are being checked, and it is never reset
 		// between parts.
@@ -240,7 +239,7 @@ public class TutorialController : MonoBehaviour
 		RaycastHit hitInfo;
 		// Every criterion except CelebrateVictory also needs the player to be looking at something
 		// on the LookTrigger layer.
-		if (criteriaPassDelay < 0 && Physics.Raycast(player.transform.position, player.transform.forward, out hitInfo, 100000f, 1 << LayerMask.NameToLayer("LookTrigger")))
+		if (criteriaPassDelay < 0 && Physics.Raycast(playerHead.transform.position, playerHead.transform.forward, out hitInfo, 100000f, 1 << LayerMask.NameToLayer("LookTrigger")))
 		{
 			if (criteria == CutscenePart.CompletionCriteria.LookAtSign)
 			{
