@@ -70,7 +70,7 @@ public class CrowdController : MonoBehaviour
 			}
 			if (UnityEngine.Random.value < chance)
 			{
-				var head = Instantiate(prefabHolder.crowdPerson, seat.transform.position, seat.transform.rotation) as NaziTalkingHead;
+				var head = Instantiate(prefabHolder.crowdPerson, seat.transform.position, seat.transform.rotation);
 				heads.Add(head);
 				head.transform.parent = this.transform;
 			}

@@ -306,7 +306,7 @@ public class DiageticOptionsController : MonoBehaviour
     void NotifyButtonPointedAt(UnityEngine.Object button)
     {
         DiageticButton d = button as DiageticButton;
-        Debug.Log("Notified of being pointed at by " + ((UnityEngine.Object)d).ToString());
+        Debug.Log("Notified of being pointed at by " + d.ToString());
         // Reset on every notification. Update counts it down.
         hintTextDisplayTimeLeft = 0.2f;
 

@@ -105,7 +105,7 @@ public class Objective
 	public float ComboTimeLeft {
 		get {
 			// Clamped so the display never shows negative or more than timeOut seconds.
-			return Mathf.Clamp (((float)info.timeOut - (Time.time - startTime)), 0, info.timeOut);
+			return Mathf.Clamp ((info.timeOut - (Time.time - startTime)), 0, info.timeOut);
 		}
 	}
 
