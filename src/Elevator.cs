@@ -232,10 +232,10 @@ public class Elevator : MonoBehaviour {
             // Head height is dropped, so this is the horizontal distance from the world origin,
             // not from the lever.
             Vector3 playerPos = new Vector3(player.head.position.x, 0.0f, player.head.position.z);
-            // The name says squared, but magnitude is the plain distance, so playerUseDistance is
-            // in world units.
-            float sqrDistance = playerPos.magnitude;
-            if (sqrDistance > playerUseDistance) {
+            // magnitude is the plain distance, not its square, so playerUseDistance is in world
+            // units.
+            float distance = playerPos.magnitude;
+            if (distance > playerUseDistance) {
                 return false;
             }
         }
