@@ -58,12 +58,12 @@ public class ArenaDoor : MonoBehaviour {
 		}
 		else {
 			Vector3 pos = transform.localPosition;
-			Vector3 open = pos;
-			open.y = defaultYPos;
-			pos = Vector3.MoveTowards(pos, open, Time.deltaTime * 25f);
+			Vector3 closed = pos;
+			closed.y = defaultYPos;
+			pos = Vector3.MoveTowards(pos, closed, Time.deltaTime * 25f);
 			transform.localPosition = pos;
 			// Counts as ready within 1 unit of the closed height, before the door is fully shut.
-			if (Vector3.Distance(pos, open) < 1f) {
+			if (Vector3.Distance(pos, closed) < 1f) {
 				isReadyToSpawn = true;
                 }
 
